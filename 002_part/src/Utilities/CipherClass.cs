@@ -11,7 +11,6 @@ namespace Utilities
     /// </summary>
     public class CipherClass
     {
-        private static string sid = System.Security.Principal.WindowsIdentity.GetCurrent().User.Value;
         private static string password = "PASSWORD_PLACEHOLDER";
         /// <summary>
         /// Password can be reassigned at runtime; strings encrypted under the old value then fail

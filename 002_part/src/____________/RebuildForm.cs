@@ -148,7 +148,7 @@ namespace ヤフオク_取引管理アプリ
             ////////////////////////////////////////////////////////////////////////////////////////////////////
             // ヤフオクリストの出力準備
             ////////////////////////////////////////////////////////////////////////////////////////////////////
-            Utilities.UserData userData = new Utilities.UserData(user, string.Empty);
+            Utilities.UserInfo userData = new Utilities.UserInfo(user, string.Empty);
             ItemList list = new ItemList(userData);
             ItemData item = new ItemData(0);
             item.User = userData.ID;

@@ -1,4 +1,4 @@
-using ヤフオク_取引管理アプリ.Utilities;
+using Utilities;
 
 namespace ヤフオク_取引管理アプリ
 {
