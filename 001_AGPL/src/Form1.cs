@@ -406,12 +406,12 @@ public class Form1 : Form
                 cropBox.Bottom += iTextSharp.text.Utilities.MillimetersToPoints((float)this.Settings.Bottom) + cropBox.Height / 2f;
                 // The new box is written straight into the page dictionary; the stamper saves the
                 // altered pages when it is disposed at the end of the using block.
-                reader.GetPageN(page).Put(PdfName.CROPBOX, new PdfRectangle(cropBox));
+                reader.GetPageN(page).Put(PdfName.Cropbox, new PdfRectangle(cropBox));
             }
 
             // 印刷時は1部・拡大縮小なし
-            stamper.AddViewerPreference(PdfName.NUMCOPIES, new PdfNumber(1));
-            stamper.AddViewerPreference(PdfName.PRINTSCALING, PdfName.NONE);
+            stamper.AddViewerPreference(PdfName.Numcopies, new PdfNumber(1));
+            stamper.AddViewerPreference(PdfName.Printscaling, PdfName.None);
         }
     }
 
