@@ -235,7 +235,7 @@ namespace ヤフオク_取引管理アプリ
 			}
 			catch (ArgumentException ex)
 			{
-				MessageBox.Show(this, string.Format("正規表現が正しくありません。\n{0}", ex.Message), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				label1.Text = string.Format("正規表現が正しくありません。 {0}", ex.Message);
 				return false;
 			}
 			ShowItems();
