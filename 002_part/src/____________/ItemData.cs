@@ -625,7 +625,7 @@ namespace ヤフオク_取引管理アプリ
 			ID = items[1 - offset];
 			Title = items[2 - offset];
 			// Price is written with the currency format, so everything but digits (group commas and
-			// the currency sign, which Shift-JIS may turn into "\\" or "?") is stripped before
+			// the currency sign, which Shift-JIS may turn into "\" or "?") is stripped before
 			// parsing, e.g. "\1,200" gives 1200. A failed parse leaves 0, and the same holds for
 			// every TryParse below.
 			int.TryParse(Regex.Replace(items[3 - offset], @"\D", ""), out Price);
