@@ -75,7 +75,7 @@ namespace TradeManager.Tests
 				Assert.Equal(new DateTime(2024, 2, 1, 12, 0, 0), again[1].Date);
 				Assert.Equal(2, again[1].Type);
 				Assert.Equal("メモ", again[0].Comment.MultiText);
-				Assert.Null(again[1].Comment);
+				Assert.True(again[1].Comment.IsEmpty);
 			}
 		}
 
@@ -157,6 +157,48 @@ namespace TradeManager.Tests
 				while (!call.IsCompleted) Application.DoEvents();
 				call.Wait();
 				Assert.Equal(1, Rows(form));
+			}
+		}
+
+		static T Field<T>(object obj, string name) =>
+			(T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+
+		[Fact]
+		public void MemoIsSavedFromCommentFormAndTheRowRefreshed()
+		{
+			using (var account = new Account("tm_memo", lines))
+			using (var form = new MainForm())
+			{
+				form.Show();
+				form.LoadUsers("tm_memo");
+				ItemData item = form.Items[0];
+				form.ShowComment(item);
+				var comment = Field<CommentForm>(form, "commentForm");
+				Field<TextBox>(comment, "textBox1").Text = "届いた";
+				typeof(CommentForm).GetMethod("button3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(comment, new object[] { null, EventArgs.Empty });
+				Assert.Equal("届いた", account.Read()[0].Comment.MultiText);
+				var grid = form.Controls.OfType<DataGridView>().Single();
+				Assert.Same(item.Comment, grid.Rows[0].Cells[13].Value);
+				form.ShowComment(form.Items[1]);
+				Assert.Same(comment, Field<CommentForm>(form, "commentForm"));
+				Assert.Equal(form.Items[1].Title, comment.Text);
+				comment.Close();
+			}
+		}
+
+		[Fact]
+		public void NaviPopupShowsTheNaviToolTip()
+		{
+			using (var account = new Account("tm_info", lines))
+			using (var form = new MainForm())
+			{
+				form.Show();
+				form.LoadUsers("tm_info");
+				using (var info = new InfoForm(form.Items[0]))
+				{
+					info.Show(form);
+					Assert.Equal(form.Items[0].Navi.GetToolTip(), Field<RichTextBox>(info, "richTextBox1").Text);
+				}
 			}
 		}
 

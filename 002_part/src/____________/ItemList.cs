@@ -58,7 +58,7 @@ namespace ヤフオク_取引管理アプリ
 				ItemData item = new ItemData(line, User.ID);
 				item.Navi = new NaviList(item);
 				item.Discuss = new DiscussList(item);
-				item.Comment = comments.Find(c => c.Equals(new CommentData(item)));
+				item.Comment = comments.Find(c => c.Equals(new CommentData(item))) ?? new CommentData(item);
 				Add(item);
 			}
 		}

@@ -116,6 +116,7 @@ namespace ヤフオク_取引管理アプリ
 				if (list.Contains(item)) continue;
 				item.Navi = new NaviList(item);
 				item.Discuss = new DiscussList(item);
+				item.Comment = new CommentData(item);
 				list.Add(item);
 				count++;
 			}
