@@ -127,6 +127,11 @@ namespace TradeManager.Tests
 				Assert.Equal(2, Rows(form));
 				Assert.Equal(1, form.GetStatsData().NumBuy);
 				Assert.Equal(800, form.GetStatsData().SumBuy);
+
+				var period = (ToolStripComboBox)typeof(MainForm).GetField("comboBox2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				period.SelectedItem = period.Items.Cast<DateItem>().Single(d => d.ToString() == "2024年02月");
+				Assert.Equal(1, Rows(form));
+				Assert.Equal(0, form.GetStatsData().NumSale);
 			}
 		}
 

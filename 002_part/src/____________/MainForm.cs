@@ -416,8 +416,8 @@ namespace ヤフオク_取引管理アプリ
 			this.comboBox2 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, ToolTipText = "期間" };
 			this.textBox1 = new ToolStripTextBox() { ToolTipText = "正規表現で各項を検索します" };
 			this.buttonThumb = new ToolStripButton("サムネイル") { CheckOnClick = true, Checked = ThumbVisible };
-			this.dateTimePicker1 = new DateTimePicker() { Width = 110, Enabled = false };
-			this.dateTimePicker2 = new DateTimePicker() { Width = 110, Enabled = false };
+			this.dateTimePicker1 = new DateTimePicker() { Width = 110, Format = DateTimePickerFormat.Short, Enabled = false };
+			this.dateTimePicker2 = new DateTimePicker() { Width = 110, Format = DateTimePickerFormat.Short, Enabled = false };
 			this.filters = new ToolStripButton[] {
 				new ToolStripButton("出品(落札者あり)") { CheckOnClick = true, Checked = true },
 				new ToolStripButton("出品(落札者なし)") { CheckOnClick = true, Checked = false },
