@@ -209,7 +209,8 @@ namespace Stubs
 			var listed = a.Listing.FirstOrDefault(f => f.Name == "Duration");
 			var days = listed != null ? listed.Value : Math.Max(1, (SiteData.When(a.End) - SiteData.When(a.Start)).Days).ToString();
 			var fields = new NameValueCollection { { "aID", a.Id }, { "Title", a.Title }, { "StartPrice", a.StartPrice.ToString() }, { "BidOrBuyPrice", a.BuyNow > 0 ? a.BuyNow.ToString() : "" },
-				{ "Quantity", a.Quantity.ToString() }, { "submitUnixtime", ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString() } };
+				{ "Quantity", a.Quantity.ToString() }, { "submitUnixtime", ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString() },
+				{ "auc_payment_ypmOK", a.Payment.Contains("かんたん決済") ? "ypmOK" : "" } };
 			foreach (var f in a.Listing) fields[f.Name] = f.Value;
 			var sb = new StringBuilder("<script>\nvar FORMTIME = new setDefaultTime(\"" + DateTime.Now.Year + "\", \"" + DateTime.Now.Month + "\", \"" + DateTime.Now.Day + "\", \"" + days + "\");\n</script>\n");
 			if (a.OldForm) sb.Append("<div class=\"ptsBoxWht\">こちらは旧出品フォームです。</div>\n");

@@ -260,8 +260,12 @@ namespace Stubs
 			Func<bool, int> scoreAs = seller => got.Where(t => t.Item2 == seller).Sum(t => 2 - Grade(t.Item1.Kind)) / 2;
 			var sb = new StringBuilder("<h1>" + H(user) + "さんの評価</h1>\n<!--\nTITLE\n-->\n<table>\n<tr><td>総合評価</td><td><font size=\"5\">" + Score(user) + "</font></td></tr>\n");
 			sb.Append("<tr><td>出品者としての評価</td><td align=\"center\">" + scoreAs(true) + "</td></tr>\n<tr><td>落札者としての評価</td><td align=\"center\">" + scoreAs(false) + "</td></tr>\n");
-			foreach (var g in grades)
-				sb.Append("<tr><td>" + new[] { "良い", "", "どちらでもない", "", "悪い" }[g] + "の割合</td><td align=\"center\">" + (got.Count == 0 ? 0 : count(g) * 100.0 / got.Count).ToString("0.0") + "%</td></tr>\n");
+			// Good rates overall, as seller and as buyer (neutral ratings left out), as EvaStat reads them.
+			foreach (var role in new[] { "総合", "出品者として", "落札者として" })
+			{
+				var rated = got.Where(t => Grade(t.Item1.Kind) != 2 && (role == "総合" || t.Item2 == (role == "出品者として"))).ToList();
+				sb.Append("<tr><td>" + role + "の良い評価の割合</td><td align=\"center\">" + (rated.Count == 0 ? 0 : rated.Count(t => Grade(t.Item1.Kind) == 0) * 100.0 / rated.Count).ToString("0.0") + "%</td></tr>\n");
+			}
 			sb.Append("</table>\n<b><small>直近の評価の内訳</small></b>\n<table>\n<tr><td></td><td><small>1週間</small></td><td><small>1ヶ月</small></td><td><small>6ヶ月</small></td><td><small>直近100人</small></td><td><small>直近1000人</small></td></tr>\n");
 			var since = new[] { DateTime.Now.AddDays(-7), DateTime.Now.AddMonths(-1), DateTime.Now.AddMonths(-6) };
 			var firsts = got.GroupBy(t => t.Item1.From.ToLower()).Select(x => x.First()).ToList();

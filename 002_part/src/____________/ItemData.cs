@@ -989,7 +989,7 @@ namespace ヤフオク_取引管理アプリ
 
 					try
 					{
-						image.Save(file2);
+						using (var stream = File.Create(file2)) image.Save(stream, image.RawFormat);
 					}
 					catch (System.Exception e)
 					{
@@ -1056,7 +1056,7 @@ namespace ヤフオク_取引管理アプリ
 							var file2 = $"{dir}\\ex{k:D2}{ext}";
 							try
 							{
-								image.Save(file2);
+								using (var stream = File.Create(file2)) image.Save(stream, image.RawFormat);
 							}
 							catch (System.Exception e)
 							{
@@ -1169,9 +1169,9 @@ namespace ヤフオク_取引管理アプリ
 		public void CopyHtml(string src, string dst, string name)
 		{
 			var html = ExFile.ReadAllText(src);
-			// FileName begins with the ID in parentheses, and these are escaped so the name can be
-			// used inside the pattern.
-			var replace = Regex.Replace(FileName, @"(?<value>\(|\))", @"\${value}");
+			// SaveHtml writes the links with the URL-encoded FileName, which begins with the ID in
+			// parentheses, so it is escaped to be used inside the pattern.
+			var replace = Regex.Escape(HttpUtility.UrlEncode(FileName));
 			// Relative links of the form "./old" or "../old" followed by ".html" or "/" are
 			// renamed to the new folder name.
 			html = Regex.Replace(html, "(?<tag1><.+?\"\\.?\\./)" + replace + "(?<tag2>(\\.html|/).*?>)", "${tag1}" + name + "${tag2}", RegexOptions.IgnoreCase);

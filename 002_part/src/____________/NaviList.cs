@@ -467,6 +467,7 @@ namespace ヤフオク_取引管理アプリ
 			// data.
 			if (mc1.Count <= 0) return;
 			Clear();
+			IsBeta = true;
 			NaviBeta first = new NaviBeta(@"取引の概要");
 			Add(first);
 			Match match1 = Regex.Match(html, "<!-- ItemInfo -->(?<info>(?:.|\n)+?)<!-- (/)?ItemInfo -->");

@@ -236,7 +236,7 @@ namespace ヤフオク_取引管理アプリ
                 this.radioButton11.Checked = object.Equals((object)value, this.radioButton11.Tag);
                 this.radioButton12.Checked = object.Equals((object)value, this.radioButton12.Tag);
             }
-            this.exComboBox8.Items.Clear();
+            this.exComboBox7.Items.Clear();
             for (int index = 1; index <= 10; ++index)
             {
                 string key = string.Format("bkname{0}", (object)index);

@@ -289,7 +289,7 @@ namespace ヤフオク_取引管理アプリ {
             // This runs the resubmit on the form's UI thread and blocks the caller until it
             // returns, since it reads and writes controls.
             itemDelegate evt = new itemDelegate(this.ReSubmit);
-            return (bool)form.Invoke(evt);
+            return (bool)form.Invoke(evt, data);
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace ヤフオク_取引管理アプリ {
         /// </summary>
         private string GetDescription(string text) {
             if (this.radioButton4.Checked) {
-                string[] texta = text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                string[] texta = Regex.Replace(text, "\r\n$", "").Split(new string[] { "\r\n" }, StringSplitOptions.None);
                 for (int i = 0; i < texta.Length; i++) {
                     if (!string.IsNullOrEmpty(texta[i])) {
                         texta[i] = string.Format("<div>{0}</div>", texta[i]);

@@ -514,7 +514,7 @@ namespace ヤフオク_取引管理アプリ
             string description = GetDescription(textBox2.Text);
             // The placeholders are HTML comments in the resource, so they render as nothing if
             // left unreplaced.
-            return text.Replace("<!--<&body>-->", description).Replace("<!--<&title>-->", itemData.Title);
+            return text.Replace("<!--<&body>-->", description).Replace("<!--<&title>-->", textBox1.Text);
         }
 
         private void backgroundWorker1_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
@@ -652,6 +652,9 @@ namespace ヤフオク_取引管理アプリ
                     exForm.Close();
 
                 Enabled = true;
+                // The shipping controls' enabled states were worked out while the form was disabled
+                // (every control then reads Enabled=false), so they are worked out again.
+                if (state == 0) { SetEnabled(); SetBackColor(); SetLabelColor(); }
             }
         }
 

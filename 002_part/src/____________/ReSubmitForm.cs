@@ -237,7 +237,7 @@ namespace ヤフオク_取引管理アプリ
 				// size to minSize, and the form is then locked to minSize times that factor. For
 				// example a 930×395 design gives ratio 1.5 and a fixed 930×592 window.
 				ratio = Math.Max((double)Width / (double)minSize.Width, (double)Height / (double)minSize.Height);
-				Size = MinimumSize = MaximumSize = new Size((int)(minSize.Width * ratio), (int)(minSize.Height * ratio));
+				Size = MinimumSize = MaximumSize = minSize = new Size((int)(minSize.Width * ratio), (int)(minSize.Height * ratio));
 				// formSize is scaled by the same factor so the enlarged size stays in proportion;
 				// 890×500 at ratio 1.5 becomes 1335×750.
 				formSize = new Size((int)(formSize.Width * ratio), (int)(formSize.Height * ratio));
@@ -291,6 +291,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			try
 			{
+				autoFlag = auto;
 				exWebClient.SetCookie(client);
 			}
 			catch (Exception ex)
@@ -300,8 +301,8 @@ namespace ヤフオク_取引管理アプリ
 		}
 
 		/// <summary>
-		/// Chains to the cookie-copying constructor first, then stores the item; the auto argument
-		/// is not stored by either constructor.
+		/// Chains to the cookie-copying constructor first, which also stores the auto argument,
+		/// then stores the item.
 		/// </summary>
 		public ReSubmitForm(ExWebClient client, ItemData data, bool auto): this(client, auto)
 		{

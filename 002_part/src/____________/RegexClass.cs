@@ -153,7 +153,7 @@ namespace ヤフオク_取引管理アプリ
 						return property.ToString();
 				}
 			}
-			else if (string.Equals(this.Types, "ItemData") && data.Item != null)
+			else if (string.Equals(this.Types, "ItemData") && data != null && data.Item != null)
 			{
 				Type tp = typeof(ItemData);
 				FieldInfo fi = tp.GetField(Value);
@@ -171,7 +171,7 @@ namespace ヤフオク_取引管理アプリ
 						return property.ToString();
 				}
 			}
-			else if (string.Equals(this.Types, "AuctionInfo") &&
+			else if (string.Equals(this.Types, "AuctionInfo") && data != null &&
 				data.Item != null && data.Item.Info != null)
 			{
 				Type tp = typeof(AuctionInfo);
@@ -197,7 +197,7 @@ namespace ヤフオク_取引管理アプリ
 
 		public override bool Equals(object obj)
 		{
-			RegexData rd = obj as RegexData;
+			RegexClass rd = obj as RegexClass;
 			if (rd == null)
 				return base.Equals(obj);
 			return string.Equals(this.Name, rd.Name);

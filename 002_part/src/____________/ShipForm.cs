@@ -793,7 +793,7 @@ namespace ヤフオク_取引管理アプリ
 						// body.
 						string value = HttpUtility.UrlEncode(element.GetAttribute("value"), Encoding.UTF8);
 						if (string.Equals(idName, "pkg_no")) {
-							num = value;
+							num = element.GetAttribute("value");
 						}
 						// Submit inputs are left out, so only the data fields are posted.
 						if (!string.Equals(type, "submit")) {
@@ -806,7 +806,7 @@ namespace ヤフオク_取引管理アプリ
 					// ヘッダーの作成
 					Dictionary<string, string> head = new Dictionary<string, string>();
 					head.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.3; WOW64; Trident/7.0; Touch; rv:11.0) like Gecko");
-					head.Add("Content-Type", "application/pdf");
+					head.Add("Content-Type", "application/x-www-form-urlencoded");
 					string hedr = string.Empty;
 					foreach (KeyValuePair<string, string> keyValuePair in head) {
 						hedr += string.Format("{0}: {1}\r\n", keyValuePair.Key, keyValuePair.Value);
@@ -1130,8 +1130,8 @@ namespace ヤフオク_取引管理アプリ
 			}
 			//
 			// クリップボードにファイル名(フルパス)を設定する
+			string path = GetFilePath();
 			if (shipConfig.Clipboard) {
-				string path = GetFilePath();
 				if (!string.IsNullOrEmpty(path)) {
 					Clipboard.SetText(path);
 				}
@@ -1238,13 +1238,17 @@ namespace ヤフオク_取引管理アプリ
 		/// </summary>
 		public string GetFilePath()
 		{
-			string dir = GetRootedPath(shipConfig.FileDir);
+			return GetFilePath(this.shipConfig);
+		}
+		public string GetFilePath(ShipConfig data)
+		{
+			string dir = GetRootedPath(data.FileDir);
 			// The output folder is created when needed so the later download or file move does not
 			// fail.
 			if (!Directory.Exists(dir)) {
 				Directory.CreateDirectory(dir);
 			}
-			string file = GetPlaceValue("FileName");
+			string file = GetPlaceValue(data, "FileName");
 			string path = Path.Combine(dir, file);
 			if (slipForm!=null && slipForm.Slip!=null) {
 				slipForm.Slip.FilePath = path;
@@ -1448,7 +1452,7 @@ namespace ヤフオク_取引管理アプリ
 			// The test works on a copy, so unsaved edits on the page do not change shipConfig.
 			SaveConfig(test);
 			// プレースホルダーの結果を表示パーツに表示する
-			GetFilePath();
+			GetFilePath(test);
 			string value = GetPlaceValue(test, name);
 			HtmlElement element = webBrowser1.Document.GetElementById(result);
 			if (element != null) {

@@ -7,7 +7,7 @@ namespace ヤフオク_取引管理アプリ {
 		public static string Separater = " ";
 
 		public ItemData Item;
-		public string ItemName { get; set; } = "String.Empty";
+		public string ItemName { get; set; } = string.Empty;
 		public SlipData() {
 			this.Title = this.Name1 = this.Name2 = this.Address1 = this.Address2 = this.Address3 = this.Address4 = this.Tel1 = this.Tel2 = this.Tel3 = string.Empty;
 			this.ShipMethod = string.Empty;

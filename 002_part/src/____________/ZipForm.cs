@@ -250,7 +250,7 @@ namespace ヤフオク_取引管理アプリ
                     {
                         webClient.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
                         webClient.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
-                        Uri address = new Uri("http://www.post.japanpost.jp/zipcode/dl/kogaki/zip/ken_all.zip");
+                        Uri address = new Uri(ZipForm.ZipHost + "/zipcode/dl/kogaki/zip/ken_all.zip");
                         // The last argument, 0 or 1, comes back as UserState so the handlers know
                         // which jobs slot to update.
                         webClient.DownloadFileAsync(address, ZipForm.zip1, 0);
@@ -262,7 +262,7 @@ namespace ヤフオク_取引管理アプリ
                     {
                         webClient2.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
                         webClient2.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
-                        Uri addressKit = new Uri("http://www.post.japanpost.jp/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
+                        Uri addressKit = new Uri(ZipForm.ZipHost + "/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
                         webClient2.DownloadFileAsync(addressKit, ZipForm.zip2, 1);
                     }
                 }
@@ -447,7 +447,7 @@ namespace ヤフオク_取引管理アプリ
             // Separators are removed and the text passed through SlipData.GetWideText before the
             // address is split into an optional prefecture, a municipality and a remainder. For
             // example 東京都千代田区丸の内 gives add1=東京都, add2=千代田区, add3=丸の内.
-            Match match = Regex.Match(SlipData.GetWideText(Regex.Replace(this.slip.Address, SlipData.Separater, "")), "^(?<add1>.+?[都道府県])?(?<add2>(.+市.+区|.+?[市区町村]))(?<add3>.*)$");
+            Match match = Regex.Match(SlipData.GetWideText(Regex.Replace(this.slip.Address, SlipData.Separater, "")), "^(?<add1>京都府|.+?[都道府県])?(?<add2>(.+市.+区|.+?[市区町村]))(?<add3>.*)$");
             string str = string.Format("\"{0}\"", match.Groups["add2"].Value);
             if (!string.IsNullOrEmpty(match.Groups["add1"].Value))
             {
@@ -868,6 +868,9 @@ namespace ヤフオク_取引管理アプリ
 
         #endregion
 
+
+        // 郵便番号データの配布元(設定ZipAddressが空なら日本郵便)
+        private static string ZipHost => string.IsNullOrEmpty(Properties.Settings.Default.ZipAddress) ? "http://www.post.japanpost.jp" : Properties.Settings.Default.ZipAddress.TrimEnd('/');
 
         // データファイルのあるディレクトリ
         private static string zip_dir = Path.Combine(Application.StartupPath, "郵便番号データ");

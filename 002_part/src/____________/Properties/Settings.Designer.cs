@@ -73,5 +73,13 @@ namespace ヤフオク_取引管理アプリ.Properties {
                 return ((string)(this["SiteAddress"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string ZipAddress {
+            get {
+                return ((string)(this["ZipAddress"]));
+            }
+        }
     }
 }
