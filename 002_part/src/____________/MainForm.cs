@@ -229,7 +229,7 @@ namespace ヤフオク_取引管理アプリ
 		/// </summary>
 		public bool Search(string word)
 		{
-			textBox1.Text = word;
+			comboBox3.Text = word;
 			try
 			{
 				search = string.IsNullOrEmpty(word) ? null : new Regex(word, RegexOptions.IgnoreCase);
@@ -245,12 +245,12 @@ namespace ヤフオク_取引管理アプリ
 
 		private void buttonSearch_Click(object sender, EventArgs e)
 		{
-			Search(textBox1.Text);
+			Search(comboBox3.Text);
 		}
 
-		private void textBox1_KeyDown(object sender, KeyEventArgs e)
+		private void comboBox3_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Enter) Search(textBox1.Text);
+			if (e.KeyCode == Keys.Enter) Search(comboBox3.Text);
 		}
 
 		/// <summary>
@@ -387,7 +387,7 @@ namespace ヤフオク_取引管理アプリ
 		private ToolStrip toolStrip2;
 		private ToolStripComboBox comboBox1;
 		private ToolStripComboBox comboBox2;
-		private ToolStripTextBox textBox1;
+		private ToolStripComboBox comboBox3;
 		private ToolStripButton buttonThumb;
 		private ToolStripButton[] filters;
 		private DateTimePicker dateTimePicker1;
@@ -414,7 +414,7 @@ namespace ヤフオク_取引管理アプリ
 			this.toolStrip2 = new ToolStrip();
 			this.comboBox1 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, ToolTipText = "Yahoo! JAPAN ID" };
 			this.comboBox2 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, ToolTipText = "期間" };
-			this.textBox1 = new ToolStripTextBox() { ToolTipText = "正規表現で各項を検索します" };
+			this.comboBox3 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDown, Width = 160, ToolTipText = "正規表現で各項を検索します" };
 			this.buttonThumb = new ToolStripButton("サムネイル") { CheckOnClick = true, Checked = ThumbVisible };
 			this.dateTimePicker1 = new DateTimePicker() { Width = 110, Format = DateTimePickerFormat.Short, Enabled = false };
 			this.dateTimePicker2 = new DateTimePicker() { Width = 110, Format = DateTimePickerFormat.Short, Enabled = false };
@@ -424,7 +424,7 @@ namespace ヤフオク_取引管理アプリ
 				new ToolStripButton("落札") { CheckOnClick = true, Checked = true } };
 			this.comboBox1.SelectedIndexChanged += new EventHandler(this.comboBox1_SelectedIndexChanged);
 			this.comboBox2.SelectedIndexChanged += new EventHandler(this.comboBox2_SelectedIndexChanged);
-			this.textBox1.KeyDown += new KeyEventHandler(this.textBox1_KeyDown);
+			this.comboBox3.KeyDown += new KeyEventHandler(this.comboBox3_KeyDown);
 			this.buttonThumb.Click += new EventHandler(this.buttonThumb_Click);
 			this.dateTimePicker1.ValueChanged += new EventHandler(this.dateTimePicker_ValueChanged);
 			this.dateTimePicker2.ValueChanged += new EventHandler(this.dateTimePicker_ValueChanged);
@@ -433,7 +433,7 @@ namespace ヤフオク_取引管理アプリ
 			this.toolStrip1.Items.Add(this.comboBox1);
 			this.toolStrip1.Items.Add(new ToolStripButton("ID追加", null, this.buttonAdd_Click));
 			this.toolStrip1.Items.Add(new ToolStripSeparator());
-			this.toolStrip1.Items.Add(this.textBox1);
+			this.toolStrip1.Items.Add(this.comboBox3);
 			this.toolStrip1.Items.Add(new ToolStripButton("検索", null, this.buttonSearch_Click));
 			this.toolStrip1.Items.Add(new ToolStripSeparator());
 			this.toolStrip1.Items.Add(new ToolStripButton("メモ", null, this.buttonComment_Click));
