@@ -20,6 +20,7 @@ namespace ヤフオク_取引管理アプリ
 			{
 				SlipForm form = new SlipForm(Items, item);
 				form.FormClosed += (s, a) => UpdateDataGridView(item);
+				Program.subForm = form;
 				form.Show(this);
 			}
 		}

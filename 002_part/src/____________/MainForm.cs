@@ -62,7 +62,7 @@ namespace ヤフオク_取引管理アプリ
 			try
 			{
 				string key = Program.GetUniqueKey(Application.ExecutablePath);
-				ChannelServices.RegisterChannel(new IpcServerChannel(string.Format("TMA_{0}", key)), false);
+				ChannelServices.RegisterChannel(new IpcServerChannel(string.Format("TMA_{0}", key)), true);
 				RemotingServices.Marshal(new IpcRemoteObject(this), string.Format("TMA_{0}.{1}", Environment.UserName, Program.Compile));
 			}
 			catch (Exception)
@@ -371,6 +371,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			if (commentForm == null || commentForm.IsDisposed)
 				commentForm = new CommentForm(Client);
+			Program.subForm = commentForm;
 			commentForm.Show(this, item);
 		}
 
