@@ -56,6 +56,9 @@ namespace Stubs
 			foreach (var e in a.Events.AsEnumerable().Reverse())
 				sb.Append("<div class=\"decCnfWr\">・" + H(EventText(e, seller)) + "<span class=\"decTradeTime\">" + Jp(SiteData.When(e.Date)) + "</span></div>\n");
 			sb.Append("</td></tr></table>\n<div class=\"decThWrp\">お届け情報</div>\n<table>\n<tr><td><div class=\"decThWrp\">配送方法</div>\n<div class=\"decCnfWr\">" + H(a.ShipMethod) + "（送料：" + a.Postage.ToString("#,0") + "円）</div></td></tr>\n");
+			if (a.ShipName != "")
+				foreach (var row in new[] { new[] { "氏名", a.ShipName }, new[] { "住所", "〒" + a.ShipZip + " " + a.ShipAddress }, new[] { "電話番号", a.ShipTel } })
+					sb.Append("<tr><td><div class=\"decThWrp\">" + row[0] + "</div>\n<div class=\"decCnfWr\">" + H(row[1]) + "</div></td></tr>\n");
 			var shipped = a.Event("shipped");
 			if (shipped != null && shipped.Text != "")
 				sb.Append("<tr><td><div class=\"decThWrp\">伝票番号</div>\n<div class=\"decCnfWr\">" + H(shipped.Text) + "</div></td></tr>\n");

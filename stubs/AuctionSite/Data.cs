@@ -22,6 +22,7 @@ namespace Stubs
 		public bool Store, OldLayout, OldForm;
 		public string Oid = "", Payment = "Yahoo!かんたん決済", ShipCharge = "落札者", ShipFrom = "東京都", ShipDays = "1～2日で発送";
 		public string ShipMethod = "", Size = "", Weight = "", Description = "", FirstMessage = "";
+		public string ShipName = "", ShipZip = "", ShipAddress = "", ShipTel = "";
 		public string ResubmitError = "", RelistedFrom = "", RelistedAs = "";
 		[XmlElement("Image")] public List<string> Images = new List<string>();
 		[XmlElement("Bid")] public List<Entry> Bids = new List<Entry>();

@@ -290,6 +290,29 @@ namespace TradeManager.Tests
 		}
 
 		[Fact]
+		public void SlipIsFilledFromTheItemAndTheTradeNavisDelivery()
+		{
+			using (var site = new Site())
+			using (var account = new Account("sj_slip", Account.Line("d100", "品物 d100", 1000, day, "buyer1", 0)))
+			{
+				site.Add("d100", "sj_slip", "buyer1", a =>
+				{
+					a.Events.Add(Event("won"));
+					a.ShipName = "山田 花子"; a.ShipZip = "100-0001"; a.ShipAddress = "東京都 千代田区 見本町1-1"; a.ShipTel = "03-1234-5678";
+				});
+				var item = Item(account, 0);
+				item.Navi.DoWork(worker, new ExWebClient(), true);
+				item.Navi.WriteFile();
+				var list = account.Read();
+				SlipData slip = SlipForm.GetSlipData(list[0]);
+				Assert.Equal(new object[] { "品物 d100", 1000, "山田", "花子", 100, 1 }, new object[] { slip.Title, slip.Price, slip.Name1, slip.Name2, slip.Zip1, slip.Zip2 });
+				Assert.Equal(new[] { "東京都", "千代田区", "見本町1-1", "03", "1234", "5678" }, new[] { slip.Address1, slip.Address2, slip.Address3, slip.Tel1, slip.Tel2, slip.Tel3 });
+				Assert.StartsWith("クリックポスト", slip.ShipMethod);
+				Assert.Equal(string.Empty, SlipForm.GetSlipData(new ItemData(0) { Title = "x" }).Name1);
+			}
+		}
+
+		[Fact]
 		public void FeedbackAndRatingCountsByGrade()
 		{
 			using (var site = new Site())

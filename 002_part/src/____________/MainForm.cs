@@ -411,7 +411,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			this.components = new System.ComponentModel.Container();
 			this.toolTip1 = new ToolTip(this.components);
-			this.toolStrip1 = new ToolStrip();
+			this.toolStrip1 = new ToolStrip() { LayoutStyle = ToolStripLayoutStyle.Flow };
 			this.toolStrip2 = new ToolStrip();
 			this.comboBox1 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, ToolTipText = "Yahoo! JAPAN ID" };
 			this.comboBox2 = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, ToolTipText = "期間" };

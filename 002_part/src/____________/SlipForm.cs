@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
 using System.Windows.Forms;
 using Utilities;
 
@@ -24,9 +27,24 @@ namespace ヤフオク_取引管理アプリ
 			this.Items = items;
 			this.User = items.User;
 			this.Item = item;
-			this.Slip = new SlipData(item);
+			this.Slip = GetSlipData(item);
 			InitializeComponent();
 			ShowSlip();
+		}
+
+		/// <summary>
+		/// 項目と、取引ナビの「お届け情報」(項目名\t: 値 の行)から伝票を作る
+		/// </summary>
+		public static SlipData GetSlipData(ItemData item)
+		{
+			NaviBeta info = item.Navi == null ? null : item.Navi.OfType<NaviBeta>().FirstOrDefault(data => data.Title == "お届け情報");
+			if (info == null) return new SlipData(item);
+			MatchCollection lines = Regex.Matches(info.Message, "^(?<name>[^\t\r\n]+?)[ 　]*\t: (?<value>[^\r\n]*)", RegexOptions.Multiline);
+			Func<string, string> value = name => HttpUtility.HtmlDecode(lines.Cast<Match>().Where(m => m.Groups["name"].Value.Contains(name))
+				.Select(m => m.Groups["value"].Value).FirstOrDefault() ?? string.Empty);
+			string address = value("住所");
+			string zip = Regex.Match(address, @"^〒?\s*\d{3}-?\d{4}").Value;
+			return new SlipData(item, zip, value("氏名"), address.Substring(zip.Length).Trim(), value("電話番号"), value("配送方法"), value("伝票番号"), item.UrlNavi);
 		}
 
 		/// <summary>
