@@ -156,6 +156,11 @@ namespace Stubs
 				sb.Append("<script>\nvar pageData = {\"category\":{\"path\":[" + string.Join(",", cats.Select((s, i) => "{\"id\":\"" + i + "\",\"name\":\"" + s + "\"}")) + "]}};\n</script>\n");
 			sb.Append("<!--\nTopicPath\n-->\n" + string.Join(" &gt; ", cats.Select(s => "<a href=\"" + AucHost + "/category/list/\" >" + H(s) + "</a>")) + "\n<!--\n/TopicPath\n-->\n");
 			sb.Append("<h1 class=\"ProductTitle__text\">" + H(a.Title) + "\n</h1>\n");
+			// The summary in the older markup that RebuildForm reads back from a saved page.
+			sb.Append("<div class=\"hslice\" id=\"" + a.Id + "\">\n<h1 property=\"auction:Title\">" + H(a.Title) + "</h1>\n<p property=\"auction:Price\" class=\"decTxtAucPrice\">" + a.Price.ToString("#,0") + "円</p><p class=\"decTxtTaxIn\">（税込" + a.Price.ToString("#,0") + "円）</p>\n");
+			sb.Append("<table><tr><td property=\"auction:StartTime\">" + Jp(SiteData.When(a.Start)) + "</td><td property=\"auction:EndTime\">" + Jp(SiteData.When(a.End)) + "</td></tr></table>\n");
+			if (a.Oid != "") sb.Append("<a href=\"" + ContactHost + "/top?aid=" + a.Id + "&oid=" + a.Oid + "\" class=\"libBtnBlueL\">取引ナビ</a>\n");
+			sb.Append("</div>\n");
 			for (int i = 0; i < a.Images.Count; i++)
 				sb.Append("<img src=\"" + ImageHost + a.Id + "/" + a.Images[i] + "\" alt=\"" + H(a.Title) + "_画像" + (i + 1) + "\" />\n");
 			for (int i = 0; i < a.Images.Count; i++)
@@ -186,6 +191,8 @@ namespace Stubs
 			if (a.Size != "") sb.Append("<li class=\"ProductProcedure__item\"><span class=\"ProductProcedure__bullet\">：</span>縦、横、高さの合計：" + H(a.Size) + "</li>\n");
 			if (a.Weight != "") sb.Append("<li class=\"ProductProcedure__item\"><span class=\"ProductProcedure__bullet\">：</span>重さ：" + H(a.Weight) + "</li>\n");
 			sb.Append("</ul>\n<!--\n/PAYMENT\n-->\n");
+			if (a.Buyer != "")
+				sb.Append("<div class=\"ServiceInfo\">\n<div class=\"Partner\">\n<table>\n<tr>\n<td class=\"PartnerTable__data\">" + H(a.Buyer) + " / " + Score(a.Buyer) + "</td>\n<td class=\"PartnerTable__data\">" + a.Quantity + "</td>\n<td class=\"PartnerTable__data\">" + a.Price.ToString("#,0") + " 円</td>\n</tr>\n</table>\n</div>\n</div><!-- /.ServiceInfo -->\n");
 			var got = Received(a.Seller);
 			var good = got.Count == 0 ? 100.0 : got.Count(t => Grade(t.Item1.Kind) == 0) * 100.0 / got.Count;
 			sb.Append("<!--\nSELLERINFO\n-->\n<span class=\"Seller__name\"><a href=\"" + AucHost + "/seller/" + a.Seller + "\">" + H(a.Seller) + "</a><span class=\"Seller__badge\"></span></span>\n");
@@ -193,7 +200,7 @@ namespace Stubs
 			sb.Append("<span class=\"Seller__ratingGood\"><a href=\"" + AucHost + "/jp/show/rating?userID=" + a.Seller + "\">" + good.ToString("0.#") + "%</a></span>\n<!--\n/SELLERINFO\n-->\n");
 			sb.Append("<div id=\"description\">\n<section class=\"ProductExplanation\">\n<div class=\"ProductExplanation\">\n<div class=\"adoc\">\n<div class=\"ProductExplanation__body\">\n<div class=\"ProductExplanation__commentArea\">\n<div class=\"ProductExplanation__commentBody\">\n");
 			sb.Append((a.Description.Trim() == "" ? "&nbsp;" : a.Description.Trim()) + "\n</div>\n</div>\n</div>\n</div><!-- /adoc -->\n</div><!-- /.ProductExplanation -->\n</section>\n</div>");
-			return Page(a.Title + " - オークション", sb.ToString());
+			return Page(a.Title + " - オークション", sb.ToString()).Replace("</head>", "<link rel=\"canonical\" href=\"" + PageHost + "/jp/auction/" + a.Id + "\">\n</head>");
 		}
 
 		/// <summary>Bid history or Q&A, 50 entries a page; the "next 50" link only while more entries follow.</summary>

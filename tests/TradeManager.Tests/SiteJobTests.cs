@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Stubs;
 using Utilities;
@@ -110,6 +111,26 @@ namespace TradeManager.Tests
 				Assert.Contains("\t非常に良い\t", File.ReadAllText(new ItemList(account.User).FileName, ExFile.Default));
 				Assert.Equal("HT", account.Read()[1].SaveFlagText);
 				Assert.Equal("secret", new UserInfo(account.User.FileName).Pass);
+			}
+		}
+
+		[Fact]
+		public void RebuildReadsBackThePagesTheUpdateSaved()
+		{
+			using (var site = new Site())
+			using (var account = new Account("sj_rebuild", Account.Line("r100", "品物 r100", 1, day, "buyer1", 0), Account.Line("r101", "品物 r101", 1, day, "", 1)))
+			{
+				site.Add("r100", "sj_rebuild", "buyer1", a => a.Oid = "o100");
+				site.Add("r101", "sj_rebuild", "", a => a.Price = 700);
+				using (var form = new UpdateForm("sj_rebuild"))
+					Application.Run(form);
+				File.Delete(new ItemList(account.User).FileName);
+				using (var form = new RebuildForm("sj_rebuild"))
+					typeof(RebuildForm).GetMethod("backgroundWorker1_DoWork", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(form, new object[] { worker, new DoWorkEventArgs(null) });
+				var end = SiteData.When("-1 10:00");
+				Assert.Equal(new[] { $"r100 品物 r100 1000 {end} buyer1 o100", $"r101 品物 r101 700 {end}  " },
+					account.Read().OrderBy(i => i.ID).Select(i => $"{i.ID} {i.Title} {i.Price} {i.Date} {i.Partner} {i.Oid}"));
 			}
 		}
 
