@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -175,6 +177,34 @@ namespace TradeManager.Tests
 				using (var form = new ReSubmitForm(new ExWebClient(), true))
 					Assert.Equal("このオークションは既に再出品されています。", Assert.Throws<Exception>(() => form.ReSubmit(items[1])).Message);
 			}
+		}
+
+		[Fact]
+		public void AutomaticRelistFromTheMainWindowListsTheSelectedItemsAndReportsTheSitesError()
+		{
+			string template = Path.Combine(Application.StartupPath, "Template");
+			Directory.CreateDirectory(template);
+			File.WriteAllText(Path.Combine(template, "RegexList.csv"), "x710$,x710 値下げ,\r\n", Encoding.GetEncoding("Shift_JIS"));
+			using (var site = new Site())
+			using (var account = new Account("rs_autom", Account.Line("x700", "品物 x700", 500, day, "", 1), Account.Line("x710", "品物 x710", 500, day, "", 1), Account.Line("x720", "品物 x720", 500, day, "", 1)))
+			using (var main = Main(account))
+			using (var driver = new Driver())
+			try
+			{
+				AddListing(site, "x700", "rs_autom");
+				AddListing(site, "x710", "rs_autom");
+				site.Add("x720", "rs_autom", "", a => a.ResubmitError = "この商品は再出品できません。");
+				main.Controls.OfType<DataGridView>().Single().SelectAll();
+				Click(main, "自動再出品");
+				Assert.Equal(new[] { "(x700) 品物 x700 : 再出品しました", "(x710) 品物 x710 : 再出品しました", "(x720) 品物 x720 : この商品は再出品できません。" },
+					driver.Boxes.Last().Split('\n').OrderBy(l => l));
+				Assert.Equal(new[] { "品物 x700", "品物 x710 値下げ" }, new[] { "x701", "x711" }.Select(id => site.Data.Load(id).Title));
+				var fields = site.Data.Load("x701").Listing.ToDictionary(f => f.Name, f => f.Value);
+				Assert.Equal(new[] { "auction", "ゆうパック", "520", "1200" }, new[] { "salesmode", "shipname1", "shipfee1", "hokkaidoshipping1" }.Select(k => fields[k]));
+				Assert.Equal("<div>一行目</div><div>二行目</div>", site.Data.Load("x711").Description);
+				Assert.Null(site.Data.Load("x721"));
+			}
+			finally { Directory.Delete(template, true); }
 		}
 
 		[Fact]
