@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Utilities;
@@ -177,8 +181,13 @@ namespace TradeManager.Tests
 				form.Show();
 				form.LoadUsers("tm_memo");
 				ItemData item = form.Items[0];
+				Directory.CreateDirectory(item.DirHtml);
+				using (var image = new Bitmap(320, 240))
+				using (var file = File.Create(item.DirHtml + "\\img01.jpg")) image.Save(file, ImageFormat.Jpeg);
 				form.ShowComment(item);
 				var comment = Field<CommentForm>(form, "commentForm");
+				for (var thread = Field<Thread>(comment, "imageThread"); thread.IsAlive; ) Application.DoEvents();
+				Assert.Single(Field<List<Image>>(comment, "images"));
 				Field<TextBox>(comment, "textBox1").Text = "届いた";
 				typeof(CommentForm).GetMethod("button3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(comment, new object[] { null, EventArgs.Empty });
 				Assert.Equal("届いた", account.Read()[0].Comment.MultiText);

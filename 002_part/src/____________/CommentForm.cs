@@ -421,7 +421,7 @@ namespace ヤフオク_取引管理アプリ
 			// are read.
 			foreach (string name in Directory.GetFiles(dir, "img*"))
 			{
-				Image image = Image.FromFile(name);
+				Image image = ExImage.FromFile(name);
 				list.Add(image);
 			}
 			return list;
