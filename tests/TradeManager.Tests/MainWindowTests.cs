@@ -211,7 +211,11 @@ namespace TradeManager.Tests
 				using (var info = new InfoForm(form.Items[0]))
 				{
 					info.Show(form);
-					Assert.Equal(form.Items[0].Navi.GetToolTip(), Field<RichTextBox>(info, "richTextBox1").Text);
+					Application.DoEvents();
+					var box = Field<RichTextBox>(info, "richTextBox1");
+					// Shown has made the first line bold; painting it needs that font alive
+					using (var bitmap = new Bitmap(box.Width, box.Height)) box.DrawToBitmap(bitmap, box.ClientRectangle);
+					Assert.Equal(form.Items[0].Navi.GetToolTip(), box.Text);
 				}
 			}
 		}

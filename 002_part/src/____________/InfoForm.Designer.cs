@@ -48,8 +48,7 @@ namespace ヤフオク_取引管理アプリ
           return;
         this.richTextBox1.Select(0, 0);
         this.richTextBox1.SelectionLength = num;
-        using (Font font = new Font(this.richTextBox1.Font, FontStyle.Bold))
-          this.richTextBox1.SelectionFont = font;
+        this.richTextBox1.SelectionFont = new Font(this.richTextBox1.Font, FontStyle.Bold);
         this.richTextBox1.Select(0, 0);
       }
       catch (Exception ex)
