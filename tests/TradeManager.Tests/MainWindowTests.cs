@@ -144,7 +144,7 @@ namespace TradeManager.Tests
 		{
 			using (var account = new Account("tm_clip", lines[0]))
 			{
-				Clipboard.SetText(lines[0] + "\r\n" + lines[1] + "\r\nnot a list line\r\n");
+				Clipboard.SetText(lines[0] + "\r\n" + lines[1] + "\r\nnot a list line\r\n" + new string('\t', 19) + "\r\n");
 				Assert.Equal(1, MainForm.GetClipboardText("tm_clip"));
 				Assert.Equal(new[] { "a101", "a100" }, account.Read().Select(i => i.ID));
 

@@ -111,7 +111,8 @@ namespace ヤフオク_取引管理アプリ
 			int count = 0;
 			foreach (string line in text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				if (line.Split('\t').Length < 17) continue;
+				int n = line.Split('\t').Length;
+				if (n != 17 && n < 21) continue;
 				ItemData item = new ItemData(line, user);
 				if (list.Contains(item)) continue;
 				item.Navi = new NaviList(item);
