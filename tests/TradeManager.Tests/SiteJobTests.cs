@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Stubs;
 using Utilities;
@@ -286,6 +287,24 @@ namespace TradeManager.Tests
 				Assert.Equal("入金待ち", list[1].Recv.Status);
 				list[0].Navi.DoWork(worker, new ExWebClient(), true);
 				Assert.Contains("支払い状況", list[0].Navi.GetToolTip());
+			}
+		}
+
+		[Fact]
+		public void UpdateAllFetchesTheReceiptListAtTheFirstItemWithABuyer()
+		{
+			using (var site = new Site())
+			using (var account = new Account("sj_all", Account.Line("u100", "品物 u100", 500, day, "", 1), Account.Line("u101", "品物 u101", 700, day, "buyer1", 0)))
+			using (var form = new MainForm())
+			{
+				site.Add("u100", "sj_all", "");
+				site.Add("u101", "sj_all", "buyer1", a => a.Events.Add(Event("won")));
+				var main = typeof(Program).GetField("form", BindingFlags.NonPublic | BindingFlags.Static);
+				main.SetValue(null, form);
+				form.LoadUsers("sj_all");
+				typeof(MainForm).GetMethod("buttonUpdate_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new ToolStripButton("すべて更新"), EventArgs.Empty });
+				main.SetValue(null, null);
+				Assert.Equal("入金待ち", form.Items[1].Recv?.Status);
 			}
 		}
 

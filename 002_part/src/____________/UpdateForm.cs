@@ -24,6 +24,8 @@ namespace ヤフオク_取引管理アプリ
 
 		private List<ItemData> targets;
 		private UserInfo user;
+		// 支払い・受け取りの一覧は、出品・落札それぞれ取引ナビを更新する最初の項目でだけダウンロードする
+		private HashSet<bool> kantanDone = new HashSet<bool>();
 		private BackgroundWorker worker = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
 		private Label label1 = new Label() { Bounds = new Rectangle(12, 12, 460, 20) };
 		private Label label2 = new Label() { Bounds = new Rectangle(12, 36, 460, 20) };
@@ -69,15 +71,13 @@ namespace ヤフオク_取引管理アプリ
 
 		private void worker_DoWork(object sender, DoWorkEventArgs e)
 		{
-			// 支払い・受け取りの一覧は、出品・落札それぞれ最初の項目でだけダウンロードする
-			HashSet<bool> kantan = new HashSet<bool>();
 			for (int i = 0; i < targets.Count && !worker.CancellationPending; i++)
 			{
 				ItemData item = targets[i];
 				worker.ReportProgress(i * 100 / targets.Count, string.Format("{0:#,0}/{1:#,0}  ({2}) {3}", i + 1, targets.Count, item.ID, item.Title));
 				try
 				{
-					string error = UpdateItem(worker, item, kantan.Add(item.IsBidder));
+					string error = UpdateItem(worker, item, true);
 					if (error != null) Errors.Add(string.Format("({0}) {1} : {2}", item.ID, item.Title, error));
 				}
 				catch (Exception ex)
@@ -104,7 +104,7 @@ namespace ヤフオク_取引管理アプリ
 			worker.ReportProgress(-1, "連絡掲示板の取得中･･･。");
 			item.Discuss.DoWork(worker, Client);
 			worker.ReportProgress(-1, "取引ナビの取得中･･･。");
-			item.Navi.DoWork(worker, Client, kantan);
+			item.Navi.DoWork(worker, Client, kantan && kantanDone.Add(item.IsBidder));
 			if (worker.CancellationPending) return null;
 			item.Discuss.WriteFile();
 			item.Navi.WriteFile();
