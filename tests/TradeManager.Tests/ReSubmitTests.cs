@@ -193,6 +193,7 @@ namespace TradeManager.Tests
 					Assert.Contains("<SMALL>x500</SMALL>", table);
 					Assert.Contains("rs_info", table);
 					Assert.Contains("クリックポスト", table);
+					Assert.Contains("全国一律185円", table);
 					Assert.DoesNotContain("<&タイトル>", table);
 				}
 			}

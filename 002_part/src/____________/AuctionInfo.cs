@@ -436,7 +436,7 @@ namespace ヤフオク_取引管理アプリ
                     name = Regex.Replace(list2[i].Groups[1].Value, "<.*?>", "");
                 if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(etc))
                     value += " 他...";
-                else
+                else if (string.IsNullOrEmpty(value))
                     value = etc;
                 if (i == 0)
                 {
