@@ -432,7 +432,7 @@ public class Form1 : Form
 		return Regex.Replace(Regex.Replace(text2, "<%InputDir%>", text, RegexOptions.IgnoreCase), "<%InputName%>", fileNameWithoutExtension, RegexOptions.IgnoreCase);
 	}
 
-	private void ShowError(Exception ex)
+	internal void ShowError(Exception ex)
 	{
 		try
 		{

@@ -17,12 +17,17 @@ internal static class Program
 			return;
 		}
 		using (Form1 form = new Form1 { Settings = SettingClass.Deserialize() })
+		try
 		{
 			string output = form.DoWork(args[0]);
 			if (Array.IndexOf(args, "/open") > 0)
 			{
 				form.RunProcess(output);
 			}
+		}
+		catch (Exception ex)
+		{
+			form.ShowError(ex);
 		}
 	}
 }

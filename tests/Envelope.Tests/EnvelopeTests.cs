@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Xunit;
@@ -83,5 +84,26 @@ public class EnvelopeTests : IDisposable
 		Margins.Serialize();
 		Program.Main(new[] { this.MakePdf() });
 		AssertCropped(Path.Combine(this.dir, "out", "label-c.pdf"), Margins);
+	}
+
+	[Fact]
+	public void CommandLine_ShowsTheErrorForAPdfThatCannotBeRead()
+	{
+		string title = null;
+		using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+		{
+			// The timer ticks inside the error box's modal loop and closes it
+			timer.Tick += delegate
+			{
+				foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+				{
+					title = box.Text;
+					box.Close();
+				}
+			};
+			timer.Start();
+			Program.Main(new[] { Path.Combine(this.dir, "none.pdf"), "/open" });
+		}
+		Assert.Equal("クリックポスト封筒印刷アプリ(AGPL)", title);
 	}
 }
