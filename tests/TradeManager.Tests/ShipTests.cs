@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -146,14 +145,15 @@ namespace TradeManager.Tests
 					document.Add(new Paragraph("label"));
 					document.Close();
 				}
-				// ProgramFile is a Windows path relative to the program's folder (here the test host's is StartupPath)
+				// ProgramFile as a Windows path to the envelope program beside the tests (StartupPath is the test host's folder)
 				string home = Path.GetDirectoryName(new Uri(typeof(ShipForm).Assembly.CodeBase).LocalPath);
-				string exe = Path.Combine(home, new ShipConfig().ProgramFile.Replace('\\', Path.DirectorySeparatorChar));
-				Assert.True(File.Exists(exe), exe);
-				using (Process process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {ship.GetPlaceValue("ProgramArg")}") { UseShellExecute = false }))
-					Assert.True(process.WaitForExit(60000) && process.ExitCode == 0);
+				((ShipConfig)Field(typeof(ShipForm), ship, "shipConfig")).ProgramFile = home + @"\ClickPost\クリックポスト封筒印刷アプリ(AGPL).exe";
+				// The watcher sees the label saved at Slip.FilePath and runs it
+				Call(ship, "fileSystemWatcher1_Created", ship, new FileSystemEventArgs(WatcherChangeTypes.Created, Path.GetDirectoryName(path), Path.GetFileName(path)));
 				string output = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_out.pdf");
-				Rectangle box = new PdfReader(output).GetCropBox(1);
+				Rectangle box = null;
+				for (int i = 0; box == null && i < 300; i++)
+					try { box = new PdfReader(output).GetCropBox(1); } catch (Exception) { System.Threading.Thread.Sleep(200); }
 				Assert.True(box.Width < PageSize.A4.Width / 2 && box.Height < PageSize.A4.Height / 2);
 				File.Delete(path);
 				File.Delete(output);

@@ -1191,8 +1191,9 @@ namespace ヤフオク_取引管理アプリ
 		public void RunProcess(string file, string arg)
 		{
 			Process ps = new Process();
-			// The path is quoted so folder names that contain spaces still start the program.
-			ps.StartInfo.FileName =$"\"{file}\"";
+			// The path is given unquoted (Process.Start takes spaces as they are), with the settings'
+			// Windows separators made this system's (no change on Windows).
+			ps.StartInfo.FileName =file.Replace('\\', Path.DirectorySeparatorChar);
 			ps.StartInfo.Arguments =$"{arg}";
 			ps.Start();
 		}
