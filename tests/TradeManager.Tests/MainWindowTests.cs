@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Utilities;
@@ -140,7 +144,7 @@ namespace TradeManager.Tests
 		{
 			using (var account = new Account("tm_clip", lines[0]))
 			{
-				Clipboard.SetText(lines[0] + "\r\n" + lines[1] + "\r\nnot a list line\r\n");
+				Clipboard.SetText(lines[0] + "\r\n" + lines[1] + "\r\nnot a list line\r\n" + new string('\t', 19) + "\r\n");
 				Assert.Equal(1, MainForm.GetClipboardText("tm_clip"));
 				Assert.Equal(new[] { "a101", "a100" }, account.Read().Select(i => i.ID));
 
@@ -177,8 +181,13 @@ namespace TradeManager.Tests
 				form.Show();
 				form.LoadUsers("tm_memo");
 				ItemData item = form.Items[0];
+				Directory.CreateDirectory(item.DirHtml);
+				using (var image = new Bitmap(320, 240))
+				using (var file = File.Create(item.DirHtml + "\\img01.jpg")) image.Save(file, ImageFormat.Jpeg);
 				form.ShowComment(item);
 				var comment = Field<CommentForm>(form, "commentForm");
+				for (var thread = Field<Thread>(comment, "imageThread"); thread.IsAlive; ) Application.DoEvents();
+				Assert.Single(Field<List<Image>>(comment, "images"));
 				Field<TextBox>(comment, "textBox1").Text = "届いた";
 				typeof(CommentForm).GetMethod("button3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(comment, new object[] { null, EventArgs.Empty });
 				Assert.Equal("届いた", account.Read()[0].Comment.MultiText);
@@ -202,7 +211,11 @@ namespace TradeManager.Tests
 				using (var info = new InfoForm(form.Items[0]))
 				{
 					info.Show(form);
-					Assert.Equal(form.Items[0].Navi.GetToolTip(), Field<RichTextBox>(info, "richTextBox1").Text);
+					Application.DoEvents();
+					var box = Field<RichTextBox>(info, "richTextBox1");
+					// Shown has made the first line bold; painting it needs that font alive
+					using (var bitmap = new Bitmap(box.Width, box.Height)) box.DrawToBitmap(bitmap, box.ClientRectangle);
+					Assert.Equal(form.Items[0].Navi.GetToolTip(), box.Text);
 				}
 			}
 		}
