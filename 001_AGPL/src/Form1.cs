@@ -134,6 +134,8 @@ public class Form1 : Form
 				if (!this.Settings.Equals(SettingClass.Default) && System.Windows.Forms.MessageBox.Show(this, "値を規定値(デフォルト)に戻しますか？", this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
 					this.bindingSource1.DataSource = (this.Settings = new SettingClass());
+					this.SetToolTip1(this.pictureBox1);
+					this.SetToolTip2(this.pictureBox2);
 				}
 				// Both icons are repainted, because a reset can also change TopMost.
 				this.pictureBox1.Invalidate();
@@ -245,7 +247,10 @@ public class Form1 : Form
 	            this.backgroundWorker1.ReportProgress(percent);
 	        }
 	        
-	        string filename = this.DoWork(files[i]);
+	        string filename;
+	        // A file that can't be cropped counts as not written; the rest still run.
+	        try { filename = this.DoWork(files[i]); }
+	        catch { filename = null; }
 	        // Only outputs that exist on disk are counted. RunWorkerCompleted compares this count
 	        // with the input count to decide whether to show the warning.
 	        if (filename != null && File.Exists(filename))
@@ -367,13 +372,15 @@ public class Form1 : Form
 		try
 		{
 			string program = file?.Trim('"');
-			Process process = new Process();
-			// If the configured program is not an existing file, the output path itself is
-			// started, so the shell opens it with the default program. An empty setting takes this
-			// path as well.
-			process.StartInfo.FileName = (File.Exists(program) ? (program) : (arg));
-			process.StartInfo.Arguments = (File.Exists(program) ? (arg) : (string.Empty));
-			process.Start();
+			using (Process process = new Process())
+			{
+				// If the configured program is not an existing file, the output path itself is
+				// started, so the shell opens it with the default program. An empty setting takes this
+				// path as well.
+				process.StartInfo.FileName = (File.Exists(program) ? (program) : (arg));
+				process.StartInfo.Arguments = (File.Exists(program) ? (arg) : (string.Empty));
+				process.Start();
+			}
 		}
 		catch
 		{
@@ -382,7 +389,7 @@ public class Form1 : Form
 
     public void CropPDF(string inputPath, string outputPath)
     {
-        PdfReader reader = new PdfReader(inputPath);
+        using (PdfReader reader = new PdfReader(inputPath))
         using (FileStream fs = new FileStream(outputPath, FileMode.Create, FileAccess.Write))
         using (PdfStamper stamper = new PdfStamper(reader, fs))
         {

@@ -59,6 +59,41 @@ public class EnvelopeTests : IDisposable
 	}
 
 	[Fact]
+	public void Drop_ABrokenPdfIsSkipped_AndTheOthersAreWrittenAndReported()
+	{
+		Margins.Serialize();
+		string broken = Path.Combine(this.dir, "broken.pdf");
+		File.WriteAllText(broken, "not a pdf");
+		int boxes = 0;
+		using (Form1 form = new Form1())
+		using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+		{
+			// Closes each box (the question answers no), counting them
+			timer.Tick += delegate
+			{
+				foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f != form).ToList())
+				{
+					boxes++;
+					box.Close();
+				}
+			};
+			timer.Start();
+			form.Show();
+			System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.FileDrop, new[] { broken, this.MakePdf() });
+			typeof(Form1).GetMethod("label1_DragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(form, new object[] { null, new System.Windows.Forms.DragEventArgs(data, 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy) });
+			for (DateTime end = DateTime.Now.AddSeconds(20); !form.Enabled && DateTime.Now < end; )
+			{
+				System.Windows.Forms.Application.DoEvents();
+			}
+			Assert.True(form.Enabled);
+		}
+		AssertCropped(Path.Combine(this.dir, "out", "label-c.pdf"), Margins);
+		// Not all were written, the output was written, open it?
+		Assert.Equal(3, boxes);
+	}
+
+	[Fact]
 	public void GetFileName_ReplacesBothPlaceholders_AndUsesTheAppFolderForAMissingDir()
 	{
 		using (Form1 form = new Form1 { Settings = new SettingClass { Pattern = "<%inputdir%>/<%InputName%>_x.pdf" } })
