@@ -245,6 +245,34 @@ namespace TradeManager.Tests
 			}
 		}
 
+		[Fact]
+		public void RebuildPutsAnEndWithoutYearAfterItsStart()
+		{
+			using (var account = new Account("tm_rebuild2"))
+			{
+				var item = new ItemData(0) { User = "tm_rebuild2" };
+				Directory.CreateDirectory(item.DirType);
+				File.WriteAllText(Path.Combine(item.DirType, "(b201)page.html"),
+					"<div class=\"hslice\" id=\"b201\">\n<h1 property=\"auction:Title\">時計</h1>\n" +
+					"<td property=\"auction:StartTime\">12月28日(土)\n10時00分</td>\n<td property=\"auction:EndTime\">1月4日(土)\n21時30分</td>\n" +
+					"<div class=\"Partner\">\n<td class=\"PartnerTable__data\">buyer1 / 評価</td>\n<td class=\"PartnerTable__data\">1</td>\n" +
+					"<td class=\"PartnerTable__data\">1,000 円</td>\n<!-- /.ServiceInfo -->\n",
+					ExFile.Default);
+				using (var form = new RebuildForm("tm_rebuild2"))
+				{
+					var worker = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+					typeof(RebuildForm).GetMethod("backgroundWorker1_DoWork", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(form, new object[] { worker, new DoWorkEventArgs(null) });
+				}
+				// Without navi or board dates, the start is the last 12/28 before now
+				var start = new DateTime(DateTime.Now.Year, 12, 28, 10, 0, 0);
+				if (start > DateTime.Now) start = start.AddYears(-1);
+				var list = account.Read();
+				Assert.Equal("buyer1", list.Single().Partner);
+				Assert.Equal(new DateTime(start.Year + 1, 1, 4, 21, 30, 0), list[0].Date);
+			}
+		}
+
 		[Theory]
 		[InlineData("2020年1月9日 10時00分", 2020, 1, 9, 10, 0)]
 		[InlineData("2021年12月31日（金） 23時59分", 2021, 12, 31, 23, 59)]

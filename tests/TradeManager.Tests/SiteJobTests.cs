@@ -186,7 +186,7 @@ namespace TradeManager.Tests
 				site.Add("n101", "sj_navi", "buyer2", a =>
 				{
 					a.OldLayout = true;
-					a.Messages.Add(new Entry { From = "sj_navi", Date = "-1 12:00", Text = "発送しました。", Kind = "4" });
+					a.Messages.Add(new Entry { From = "sj_navi", Date = "-1 12:00", Text = "発送しました。A&B", Kind = "4" });
 				});
 				foreach (var item in new[] { Item(account, 0), Item(account, 1) })
 				{
@@ -202,6 +202,8 @@ namespace TradeManager.Tests
 				Assert.Equal(1, list[0].Navi.Msg);
 				Assert.False(list[1].Navi.IsBeta);
 				Assert.Equal("商品を発送しました", Assert.IsType<NaviData>(list[1].Navi.Data).Title);
+				// Escaped once, like the newer layout's messages
+				Assert.Equal("発送しました。A&amp;B", list[1].Navi.Data.Message);
 			}
 		}
 

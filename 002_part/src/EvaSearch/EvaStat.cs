@@ -18,7 +18,7 @@ namespace EvaSearch
   {
     /// <summary>
     /// Maps an EvaData.Flag value (0–13) to a grade slot in Count. Each even/odd pair shares a
-    /// slot, and the low bit picks the role instead.
+    /// slot, and the low bit picks the role instead. -1 has no grade slot and is not counted.
     /// </summary>
     private static int[] indexes = new int[14]
     {
@@ -168,6 +168,8 @@ namespace EvaSearch
           // Odd flags count under role 0, even flags under role 1.
           int num2 = ((int) evaData.Flag & 1) == 1 ? 0 : 1;
           int index = EvaStat.indexes[(int) evaData.Flag];
+          if (index < 0)
+            continue;
           bool flag = false;
           // IDs are compared case-insensitively under the current culture. "auction_master" is
           // counted every time it appears.

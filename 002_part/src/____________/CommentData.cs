@@ -67,7 +67,7 @@ namespace ヤフオク_取引管理アプリ
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return this.ID == null ? 0 : this.ID.GetHashCode();
     }
 
     public override string ToString()

@@ -203,7 +203,7 @@ namespace ヤフオク_取引管理アプリ {
 				string		type1 = match.Groups["type1"].Value ;
 				string		type2 = match.Groups["type2"].Value ;
 				string		date = match.Groups["date"].Value ;
-				string		msg = HttpUtility.HtmlDecode( match.Groups["message"].Value ) ;
+				string		msg = match.Groups["message"].Value ;
                 DiscussData		data = new DiscussData( number, by, bidder, type1, type2, date, msg ) ;
                 data.IsPerson = string.Equals( User, data.PostedBy, IgnoreCase ) ;
                 data.IsPartner = string.Equals( Partner, data.PostedBy, IgnoreCase ) ;

@@ -142,7 +142,7 @@ namespace ヤフオク_取引管理アプリ
 			// Line breaks are normalised to CRLF before wrapping, so each break resets
 			// GetMessage's line counter.
 			Message = match.Groups["msg"].Value.Replace("\n", "\r\n");
-			Message = GetMessage(Message);
+			Message = GetMessage(HttpUtility.HtmlDecode(Message));
 		}
 
 		private const int MAX_DISPLAY_LINE_LENGTH = 54;

@@ -453,9 +453,14 @@ namespace ヤフオク_取引管理アプリ
                     date1 = date1.AddYears(-1);
                 }
                 // Moves the end date to the year that was worked out while keeping its month, day
-                // and time. Every record parsed from this page then gets the same end date, and
-                // one log line is written for each record.
+                // and time; an end before the start falls in the next year. Every record parsed
+                // from this page then gets the same end date, and one log line is written for each
+                // record.
                 item.Date = item.Date.AddYears(date1.Year - item.Date.Year);
+                if (item.Date < date1)
+                {
+                    item.Date = item.Date.AddYears(1);
+                }
                 foreach (ItemData data in list)
                 {
                     data.Date = item.Date;
@@ -596,6 +601,7 @@ namespace ヤフオク_取引管理アプリ
                 bool isFirst = !File.Exists(logPath);
                 Encoding sjisEnc = Encoding.GetEncoding("Shift-JIS");
                 Utilities.ExFile.AppendAllLines(logPath, log.ToArray(), sjisEnc);
+                log.Clear();
 
                 if (process == null || process.HasExited)
                 {
