@@ -193,6 +193,9 @@ namespace TradeManager.Tests
 				Assert.Equal("届いた", account.Read()[0].Comment.MultiText);
 				var grid = form.Controls.OfType<DataGridView>().Single();
 				Assert.Same(item.Comment, grid.Rows[0].Cells[13].Value);
+				// Escape on the saved, unchanged note keeps it
+				typeof(Form).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(comment, new object[] { Keys.Escape });
+				Assert.Equal("届いた", account.Read()[0].Comment.MultiText);
 				form.ShowComment(form.Items[1]);
 				Assert.Same(comment, Field<CommentForm>(form, "commentForm"));
 				Assert.Equal(form.Items[1].Title, comment.Text);

@@ -119,6 +119,7 @@ namespace ヤフオク_取引管理アプリ
 				Properties.Settings.Default.Save();
 				// Stops a download still running for the photos.
 				if (imageThread != null) imageThread.Abort();
+				images.ForEach(i => i.Dispose());
 			}
 			catch (Exception) { }
 		}
@@ -245,7 +246,7 @@ namespace ヤフオク_取引管理アプリ
 					this.mainForm.Items.WriteComment();
 				}
 			}
-			catch (Exception) { }
+			catch (Exception ex) { Program.ShowMessage(this, ex); }
 		}
 		
 		private void button4_Click(object sender, EventArgs e)
@@ -271,7 +272,7 @@ namespace ヤフオク_取引管理アプリ
 				textBox1_TextChanged(sender, e);
 				if (this.mainForm != null) this.mainForm.UpdateDataGridView(this.item);
 			}
-			catch (Exception) { }
+			catch (Exception ex) { Program.ShowMessage(this, ex); }
 		}
 		
 		private void textBox1_TextChanged(object sender, EventArgs e)
@@ -286,6 +287,8 @@ namespace ヤフオク_取引管理アプリ
 				// empty; any difference shows revert.
 				button4.Text = (string.IsNullOrEmpty(textBox1.Text) || !string.IsNullOrEmpty(orgText))
 					&& string.Equals(textBox1.Text, orgText) ? "削除(&D)" : "元に戻す(&B)";
+				// Escape only reverts edits; it never deletes the stored note.
+				this.CancelButton = button4.Text.Contains("戻す") ? button4 : null;
 				button4.Enabled = !string.IsNullOrEmpty(textBox1.Text) || !string.IsNullOrEmpty(orgText);
 			}
 			catch (Exception) { }
@@ -334,7 +337,8 @@ namespace ヤフオク_取引管理アプリ
 				// download.
 				List<Image> list = (Directory.Exists(dir)) ? GetImages(dir)
 					: (checkBox1.Checked) ? new List<Image>() : GetImages(thread);
-				if (imageThread == thread) images = list;
+				if (imageThread == thread) { images.ForEach(i => i.Dispose()); images = list; }
+				else list.ForEach(i => i.Dispose());
 				return;
 			}
 			catch (Exception) { images = new List<Image>(); return; }
