@@ -120,7 +120,7 @@ namespace Utilities
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.S_Date.GetHashCode();
         }
         #endregion
     }

@@ -105,10 +105,10 @@ namespace Utilities
                         else if (_OnCursorFlag || !_NotOnCursorDisabled)
                         {
                             _Timer.Enabled = true;
-                            // The low word carries the key and button state. The high part carries
-                            // the signed wheel delta.
+                            // The low word carries the key and button state. The high word carries
+                            // the signed wheel delta; a 64-bit process does not sign-extend it.
                             long low = ((long)m.WParam & 0xffff);
-                            long hi = ((long)m.WParam >> 16);
+                            long hi = ((int)(long)m.WParam >> 16);
                             // Every delta is replaced by one fixed value of the same sign, so a
                             // fast multi-notch spin moves the selection the same as a single
                             // notch.

@@ -29,7 +29,7 @@ namespace Utilities
 		public string Source { get; set; } = string.Empty;
 		public string StackTrace { get; set; } = string.Empty;
 		public string HelpLink { get; set; } = string.Empty;
-		public KeyValuePair<object, object>[] Data { get; set; } = new KeyValuePair<object, object>[0];
+		public System.Collections.DictionaryEntry[] Data { get; set; } = new System.Collections.DictionaryEntry[0];
         #endregion
         #region コンストラクタ
         /// <summary>
@@ -52,10 +52,11 @@ namespace Utilities
 			HelpLink = ex.HelpLink;
 			if (ex.Data != null)
 			{
-				List<KeyValuePair<object, object>> data = new List<KeyValuePair<object, object>>();
+				List<System.Collections.DictionaryEntry> data = new List<System.Collections.DictionaryEntry>();
 				foreach (System.Collections.DictionaryEntry entry in ex.Data)
 				{
-					data.Add(new KeyValuePair<object, object>(entry.Key, entry.Value));
+					// Stored as text, since XmlSerializer writes only the types it knows.
+					data.Add(new System.Collections.DictionaryEntry(entry.Key.ToString(), Convert.ToString(entry.Value)));
 				}
 				this.Data = data.ToArray();
 			}

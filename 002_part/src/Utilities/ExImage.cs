@@ -40,10 +40,8 @@ namespace Utilities
         /// <returns></returns>
         public static Image FromBytes(byte[] bytes)
         {
-            using(var stream = new MemoryStream(bytes))
-            {
-                return Image.FromStream(stream);
-            }
+            // GDI+ reads the stream for the image's whole life, so it stays open with the image.
+            return Image.FromStream(new MemoryStream(bytes));
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Utilities
 		/// <param name="text"></param>
 		public void SetErrorText(string text)
 		{
-			string ret = Regex.Replace(text, @"(?<pre>.*?)\s*(?<msg>'.+?')?\s*(?<post>.*?)", "${pre}${post}");
+			string ret = Regex.Replace(text, @"(?<pre>.*?)\s*(?<msg>'.+?')\s*(?<post>.*?)", "${pre}${post}");
 			this.text = ret;
 			SetText();
 		}

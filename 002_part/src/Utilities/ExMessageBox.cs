@@ -139,8 +139,8 @@ namespace Utilities
                 // hidden button.
                 int[] indexes = this.indexes[(int)Buttons];
                 // MessageBoxDefaultButton uses 0, 0x100 and 0x200; starting at 128 and shifting
-                // left gives 128, 256, 512, so Button1 (0) selects none here, Button2 selects
-                // button1 and Button3 selects button2.
+                // left after each visible button gives 256 at the second visible one and 512 at the
+                // third, so Button1 (0) selects none here, Button2 the second and Button3 the third.
                 int value = 128;
 
                 for (int i = 0; i < 3; i++)
@@ -157,7 +157,7 @@ namespace Utilities
 
                     // ダイアログの既定ボタンを選択する
                     if (((int)Default & value) != 0) buttons[i].Select();
-                    value <<= 1;
+                    if (index != 0) value <<= 1;
                 }
 
                 // システムの警告音を鳴らす
@@ -180,10 +180,10 @@ namespace Utilities
         {
             try
             {
-                // Removes every extra line label added by SetLabeelText, all of which share the
-                // name "work"; RemoveByKey removes one per call, hence the loop.
+                // Disposes every extra line label added by SetLabeelText, all of which share the
+                // name "work"; disposing removes one from the panel per call, hence the loop.
                 while (panel.Controls.ContainsKey("work"))
-                    panel.Controls.RemoveByKey("work");
+                    panel.Controls["work"].Dispose();
             }
             catch (Exception ex) { ShowError(ex); return; }
         }

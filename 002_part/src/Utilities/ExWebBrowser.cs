@@ -203,6 +203,7 @@ namespace Utilities
                 var target = element.GetAttribute("target");
                 newUrl = exclusion.Contains("," + target + ",") ? string.Empty : element.GetAttribute("href");
             }
+            else newUrl = string.Empty;
         }
         #endregion
 

@@ -225,7 +225,7 @@ namespace Utilities
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.ID ?? string.Empty);
 		}
 
 		/// <summary>
