@@ -173,6 +173,53 @@ namespace TradeManager.Tests
 		}
 
 		[Fact]
+		public void SavedPageLinksTheImagesWhenTheUrlOrTheTitleHoldsRegexCharacters()
+		{
+			using (var site = new Site())
+			using (var account = new Account("sj_saveq", Account.Line("p200", "品物 p200 (訳あり", 1000, day, "buyer1", 0)))
+			using (var form = new Form())
+			{
+				site.Add("p200", "sj_saveq", "buyer1", a =>
+				{
+					a.Title = "品物 p200 (訳あり";
+					a.Images[0] = "img1.jpg?v=2";
+					a.Description = "<img src=\"https://auctions.c.yimg.jp/images.auctions.yahoo.co.jp/image/p200/img1.jpg?v=3\" />";
+				});
+				var file = Path.Combine(account.User.Dir, "copy1.html");
+				Item(account, 0).SaveHtml(form, worker, new ExWebClient(), file, false);
+				var html = File.ReadAllText(file, ExFile.Default);
+				Assert.Contains("<img src=\"./copy1/img01.jpg\" alt=\"品物 p200 (訳あり_画像1\" />", html);
+				Assert.Contains("<img src=\"./copy1/ex01.jpg\" />", html);
+				Assert.True(File.Exists(Path.Combine(account.User.Dir, "copy1", "img01.jpg")));
+				Assert.True(File.Exists(Path.Combine(account.User.Dir, "copy1", "ex01.jpg")));
+			}
+		}
+
+		[Fact]
+		public void CanceledSaveDeletesThePartFolderWhenAsked()
+		{
+			using (var site = new Site())
+			using (var account = new Account("sj_cancel", Account.Line("p300", "品物 p300", 1000, day, "buyer1", 0)))
+			using (var form = new Form())
+			using (var timer = new Timer { Interval = 200 })
+			{
+				site.Add("p300", "sj_cancel", "buyer1");
+				var canceled = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+				canceled.CancelAsync();
+				// Answers Yes (delete at once) to the question the cancel brings up; Mono's box names its buttons in English.
+				timer.Tick += delegate
+				{
+					foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+						box.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick();
+				};
+				timer.Start();
+				var file = Path.Combine(account.User.Dir, "copy1.html");
+				Item(account, 0).SaveHtml(form, canceled, new ExWebClient(), file, false);
+				Assert.False(Directory.Exists(Path.Combine(account.User.Dir, "copy1")));
+			}
+		}
+
+		[Fact]
 		public void NaviLayoutIsChosenByThePageAndSurvivesAReload()
 		{
 			using (var site = new Site())

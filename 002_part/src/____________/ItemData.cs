@@ -48,7 +48,7 @@ namespace ヤフオク_取引管理アプリ
 		public string Title;
 		public string User;
 		public string Partner;
-		public string Category;
+		public string Category = string.Empty;
 		public string Page;
 		public string Oid;
 		public string Edit;
@@ -900,18 +900,18 @@ namespace ヤフオク_取引管理アプリ
 			{
 				case DialogResult.Yes:
 					worker.ReportProgress(-1, "フォルダの削除中･･･。");
-					if (!worker.CancellationPending && Directory.Exists(dir))
+					if (Directory.Exists(dir))
 						Directory.Delete(dir, recursive: true);
 					worker.ReportProgress(-1, "ファイルの削除中･･･。");
-					if (!worker.CancellationPending && File.Exists(file))
+					if (File.Exists(file))
 						File.Delete(file);
 					break;
 				case DialogResult.No:
 					worker.ReportProgress(-1, "ファイルの削除中･･･。(ごみ箱)");
-					if (!worker.CancellationPending && Directory.Exists(dir))
+					if (Directory.Exists(dir))
 						FileSystem.DeleteDirectory(dir, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
 					worker.ReportProgress(-1, "ファイルの削除中･･･。(ごみ箱)");
-					if (!worker.CancellationPending && File.Exists(file))
+					if (File.Exists(file))
 						FileSystem.DeleteFile(file, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
 					break;
 			}
@@ -977,7 +977,7 @@ namespace ヤフオク_取引管理アプリ
 				int percent = -3;
 				worker.ReportProgress(percent, "商品画像の保存中･･･。");
 				var url = matchA.Groups["img"].Value;
-				var ext = Path.GetExtension(url);
+				var ext = Path.GetExtension(url.Split('?')[0]);
 				var file1 = $"./{name}/img{k:D2}{ext}";
 				var file2 = $"{dir}\\img{k:D2}{ext}";
 				// A repeated URL is saved only once, and k counts only new images, so the files
@@ -995,15 +995,16 @@ namespace ヤフオク_取引管理アプリ
 					{
 						Program.AppendLog(e);
 					}
+					if (image != null) image.Dispose();
 					// Every quoted reference that starts with this URL, including any query
 					// suffix, is rewritten to the local relative path.
-					html = Regex.Replace(html, "\"" + url + ".*?\"", "\"" + file1 + "\"");
+					html = Regex.Replace(html, "\"" + Regex.Escape(url) + ".*?\"", "\"" + file1 + "\"");
 					// サムネイル画像へのリンクを修正
 					var matchT = Regex.Match(matchA.Value, "alt=\"(.+?)_(画像\\d+)\"");
 					var tmb = matchT.Groups[1].Value + "_サムネイル" + matchT.Groups[2].Value;
 					// The matching thumbnail is located through its alt text and pointed at the
 					// same local file.
-					html = Regex.Replace(html, "<img src=\"([^>]+?)\"([^>]*? alt=\"" + tmb + "\"[^>]*?)/>", "<img src=\"" + file1 + "\"${2}/>");
+					html = Regex.Replace(html, "<img src=\"([^>]+?)\"([^>]*? alt=\"" + Regex.Escape(tmb) + "\"[^>]*?)/>", "<img src=\"" + file1 + "\"${2}/>");
 
 					k++;
 					if (worker.CancellationPending)
@@ -1024,7 +1025,7 @@ namespace ヤフオク_取引管理アプリ
 					int percent = -3;
 					worker.ReportProgress(percent, "追加画像の保存中･･･。");
 					var img = matchB.Groups["img"].Value;
-					var ext = Path.GetExtension(img);
+					var ext = Path.GetExtension(img.Split('?')[0]);
 					// Inline data: URIs are left in place.
 					if (!img.StartsWith("data:"))
 					{
@@ -1066,6 +1067,7 @@ namespace ヤフオク_取引管理アプリ
 
 							k++;
 						}
+						if (image != null) image.Dispose();
 					}
 					if (worker.CancellationPending)
 					{
@@ -1389,10 +1391,13 @@ namespace ヤフオク_取引管理アプリ
 				// Waits 500 ms. Returns -1 on any failure and 0 when the Content-Length header is
 				// missing.
 				req.Timeout = 500;
-				var s = req.GetResponse().Headers["Content-Length"];
-				int length = 0;
-				int.TryParse(s, out length);
-				return length;
+				using (var res = req.GetResponse())
+				{
+					var s = res.Headers["Content-Length"];
+					int length = 0;
+					int.TryParse(s, out length);
+					return length;
+				}
 			}
 			catch
 			{
