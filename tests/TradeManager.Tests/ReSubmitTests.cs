@@ -230,6 +230,27 @@ namespace TradeManager.Tests
 		}
 
 		[Fact]
+		public void AuctionInfoTabKeepsSmallUnsizedImagesOfTheDescription()
+		{
+			using (var site = new Site())
+			using (var account = new Account("rs_imgs", Account.Line("x800", "品物 x800", 500, day, "", 1)))
+			using (var driver = new Driver())
+			{
+				AddListing(site, "x800", "rs_imgs");
+				var a = site.Data.Load("x800");
+				var images = Enumerable.Range(1, 4).Select(i => $"<img src=\"{ヤフオク_取引管理アプリ.Properties.Settings.Default.SiteAddress}image/x800/img1.jpg?n={i}\">").ToList();
+				a.Description += string.Concat(images);
+				site.Data.Save(a);
+				using (var form = Open(account.Read()[0]))
+				{
+					Get<TabControl>(form, "tabControl1").SelectedIndex = 5;
+					var explain = Get<AuctionInfo>(form, "info").Explain;
+					Assert.All(images, image => Assert.Contains(image, explain));
+				}
+			}
+		}
+
+		[Fact]
 		public void CheckValuesRefusesAMissingOrLongTitleAndAMissingDescription()
 		{
 			using (var site = new Site())

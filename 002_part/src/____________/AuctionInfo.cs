@@ -69,7 +69,7 @@ namespace ヤフオク_取引管理アプリ
                     if (string.Equals(winners[i].Groups["partner"].Value, item.Partner, IgnoreCase))
                         partner = "<B>" + partner + "</B>";
                     var title = string.Format("{0:#,0} 円 × {1:#,0} 個 = {2:#,0} 円", pay_price, pay_num, pay_price * pay_num);
-                    if (rate != 100.0f)
+                    if (rate != 1.0f)
                         title += string.Format("&nbsp;&nbsp;<SMALL>(税込 @{0:#,0} 円)</SMALL>", Math.Floor(pay_price * rate));
                     if (i == 0)
                     {
@@ -91,7 +91,7 @@ namespace ヤフオク_取引管理アプリ
                     Table = Table.Replace("<!--<&落札情報>-->", body);
                 }
                 var title2 = string.Format("{0:#,0} 円（{1:#,0} 個）", sum, count);
-                if (rate != 100.0f)
+                if (rate != 1.0f)
                     title2 += string.Format("&nbsp;&nbsp;<small>（税込 {0:#,0} 円）</small>", Math.Floor(sum * rate));
                 Table = Table.Replace("<&合計金額>", title2);
                 Table = Table.Replace("<&落札情報>", (item.Type != 2) ? "落札者一覧" : "落札結果");
@@ -127,7 +127,7 @@ namespace ヤフオク_取引管理アプリ
                 "<td property=\"auction:ItemStatus\".*?>\n(?<商品の状態>.*?)(\n)?</td>(?:.|\n)+?" +
                 "<td property=\"auction:ReturnPolicy\".*?>\n(?<返品の可否>.*?)</td>(?:.|\n)+?" +
                 "<!--\n/ITEMSUMMARY\n-->");
-            var item_status = Regex.Replace(info.Groups["商品の状態"].Value, "[<span>|</span>]", "");
+            var item_status = Regex.Replace(info.Groups["商品の状態"].Value, "<span.*?>|</span>", "");
             Table = Table.Replace("<&タイトル>", info.Groups["タイトル"].Value);
             var stime = Regex.Replace(info.Groups["開始日"].Value, "(?<date>.+?)\\(.+?\\)", "${date}") + " " + info.Groups["開始時間"].Value;
             var etime = Regex.Replace(info.Groups["終了日"].Value, "(?<date>.+?)\\(.+?\\)", "${date}") + " " + info.Groups["終了時間"].Value;
@@ -282,7 +282,7 @@ namespace ヤフオク_取引管理アプリ
             if (local)
             {
                 var dir = item.DirHtml.Replace(@"\\", "/");
-                var name = item.FileName.Replace("(", @"\(").Replace(")", @"\)");
+                var name = Regex.Escape(item.FileName);
                 explain = Regex.Replace(explain, "(?<tag1><img.*?src=)\"?./" + name + "(?<img>.*?)\"?(?<tag2>[\\s>])", "${tag1}\"" + dir + "/${img}\"${tag2}", RegexOptions.IgnoreCase);
             }
             Explain = Properties.Resources.auc_exp;
@@ -555,9 +555,12 @@ namespace ヤフオク_取引管理アプリ
                 var objRequest = WebRequest.Create(url);
                 ((HttpWebRequest)objRequest).Referer = "https://auctions.yahoo.co.jp/";
                 objRequest.Timeout = 500;
-                var contentLength = objRequest.GetResponse().Headers["Content-Length"];
-                int.TryParse(contentLength, out var num);
-                return num;
+                using (var response = objRequest.GetResponse())
+                {
+                    var contentLength = response.Headers["Content-Length"];
+                    int.TryParse(contentLength, out var num);
+                    return num;
+                }
             }
             catch
             {
