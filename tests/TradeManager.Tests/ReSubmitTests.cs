@@ -56,15 +56,15 @@ namespace TradeManager.Tests
 
 		static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
-		/// <summary>An ended auction without a buyer, listed with the fields a relisting page holds.</summary>
-		static void AddListing(Site site, string id, string seller)
+		/// <summary>An ended auction without a buyer, listed with the fields a relisting page holds (and the extra ones given).</summary>
+		static void AddListing(Site site, string id, string seller, params string[] extra)
 		{
 			site.Add(id, seller, "", a =>
 			{
 				a.StartPrice = 500;
 				a.Description = "<div>一行目</div><div>二行目</div>";
 				a.Listing.AddRange(new[] { "Duration=3", "salesmode=auction", "istatus=used", "loc_cd=13", "shipping=buyer", "shipname1=ゆうパック", "shipfee1=520",
-					"longdistshipping1=1", "hokkaidoshipping1=1200", "shiptime=after", "shippinginput=now", "shipschedule=2", "retpolicy=0", "submit_description=rte" }
+					"longdistshipping1=1", "hokkaidoshipping1=1200", "shiptime=after", "shippinginput=now", "shipschedule=2", "retpolicy=0", "submit_description=rte" }.Concat(extra)
 					.Select(f => new Stubs.Field { Name = f.Split('=')[0], Value = f.Split('=')[1] }));
 			});
 		}
@@ -101,7 +101,7 @@ namespace TradeManager.Tests
 			using (var account = new Account("rs_main", Account.Line("x200", "品物 x200", 500, day, "", 1)))
 			using (var main = Main(account))
 			{
-				AddListing(site, "x200", "rs_main");
+				AddListing(site, "x200", "rs_main", "BidOrBuyPrice=1000", "yupacket=1", "is_jp_yupacket_official_ship=yes");
 				bool edited = false;
 				using (var driver = new Driver(() =>
 				{
@@ -113,6 +113,13 @@ namespace TradeManager.Tests
 						edited = true;
 						Get<TextBox>(form, "textBox1").Text = "品物 x200 値下げ";
 						Get<NumericUpDown>(form, "numericUpDown1").Value = 400;
+						Get<NumericUpDown>(form, "numericUpDown4").Value = 800; // a reserve price between the start and buy-now prices
+						// The ゆうパケット entry is removed from the shipping list with its menu (opened by Shift+F10's message).
+						var ships = Get<ComboBox>(form, "exComboBox11");
+						ships.SelectedIndex = ships.Items.IndexOf("ゆうパケット (お手軽版)");
+						typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ships, new object[] { Message.Create(ships.Handle, 0x7B, ships.Handle, (IntPtr)(-1)) });
+						Get<ToolStripMenuItem>(form, "削除ToolStripMenuItem").PerformClick();
+						Get<ContextMenuStrip>(form, "contextMenuStrip1").Close();
 						form.BeginInvoke(new Action(button.PerformClick));
 					}
 					else if (button.Text == "閉じる")
@@ -128,8 +135,9 @@ namespace TradeManager.Tests
 				Assert.Equal(400, listed.StartPrice);
 				var fields = listed.Listing.ToDictionary(f => f.Name, f => f.Value);
 				// (Not the remote-area fees: Mono disables the dialog while the progress box is modal, and GetValues drops them when checkBox18 reads disabled.)
-				Assert.Equal(new[] { "auction", "used", "13", "buyer", "ゆうパック", "520", "2" },
-					new[] { "salesmode", "istatus", "loc_cd", "shipping", "shipname1", "shipfee1", "shipschedule" }.Select(k => fields[k]));
+				Assert.Equal(new[] { "auction", "used", "13", "buyer", "ゆうパック", "520", "2", "1000", "800" },
+					new[] { "salesmode", "istatus", "loc_cd", "shipping", "shipname1", "shipfee1", "shipschedule", "BidOrBuyPrice", "ReservePrice" }.Select(k => fields[k]));
+				Assert.False(fields.ContainsKey("is_jp_yupacket_official_ship"));
 				Assert.Equal("<div>一行目</div><div>二行目</div>", listed.Description);
 				Assert.Equal("品物 x200 値下げ", account.Read()[0].Title);
 			}

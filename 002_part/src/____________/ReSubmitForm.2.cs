@@ -461,6 +461,8 @@ namespace ヤフオク_取引管理アプリ
                 this.dict.Remove("is_yahuneko_nekoposu_ship");
                 this.dict.Remove("is_yahuneko_taqbin_compact_ship");
                 this.dict.Remove("is_yahuneko_taqbin_ship");
+                this.dict.Remove("is_jp_yupacket_official_ship");
+                this.dict.Remove("is_jp_yupack_official_ship");
                 this.dict.Remove("is_hb_ship");
                 this.dict.Remove("hb_ship_fee");
                 this.dict.Remove("longdistshipping0");

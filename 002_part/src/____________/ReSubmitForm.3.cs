@@ -106,15 +106,15 @@ namespace ヤフオク_取引管理アプリ {
                 this.radioButton2.Checked = true;
                 return false;
             }
-            //「最低落札価格」が入力されている場合
-            if (this.radioButton1.Checked && !string.IsNullOrEmpty(this.numericUpDown4.Text)) {
+            //「最低落札価格」が「開始価格」または「即決価格」と同じ場合
+            if (this.radioButton1.Checked && !string.IsNullOrEmpty(this.numericUpDown4.Text) && (this.numericUpDown4.Value == this.numericUpDown1.Value || !string.IsNullOrEmpty(this.numericUpDown2.Text) && this.numericUpDown4.Value == this.numericUpDown2.Value)) {
                 this.tabControl1.SelectedIndex = 0;
                 this.numericUpDown4.Select();
                 if (this.numericUpDown4.Value == this.numericUpDown1.Value) {
                     string msg = "『開始価格』と『最低落札価格』に同じ価格を入力した場合、\n「最低落札価格オプション」は無効になります。".PadRight(Program.MsgPad);
                     this.ShowError(msg, MessageBoxIcon.Warning);
                 }
-                if (this.numericUpDown4.Value == this.numericUpDown2.Value) {
+                if (!string.IsNullOrEmpty(this.numericUpDown2.Text) && this.numericUpDown4.Value == this.numericUpDown2.Value) {
                     string msg = "『即決価格』と『最低落札価格』に同じ価格を入力した場合、\n「最低落札価格オプション」は無効になります。".PadRight(Program.MsgPad);
                     this.ShowError(msg, MessageBoxIcon.Warning);
                 }
@@ -529,6 +529,7 @@ namespace ヤフオク_取引管理アプリ {
                         }
                     } else {
                         flag = false;
+                        control.Tag = false;
                     }
                 }
                 // The tooltip shows bytes halved as full-width characters. For example, 131 bytes
@@ -611,10 +612,11 @@ namespace ヤフオク_取引管理アプリ {
                 // Only the selected entry is painted in the combo's own back colour, and the rest
                 // use the window colour.
                 Color color = (e.Index != combo.SelectedIndex) ? SystemColors.Window : combo.BackColor;
-                e.Graphics.FillRectangle(new SolidBrush(color), r);
+                using (SolidBrush brush = new SolidBrush(color)) e.Graphics.FillRectangle(brush, r);
 
                 string txt = combo.Items[e.Index].ToString();
-                e.Graphics.DrawString(txt, this.Font, new SolidBrush(Color.Black), r, sf);
+                e.Graphics.DrawString(txt, this.Font, Brushes.Black, r, sf);
+                sf.Dispose();
             } catch (Exception) {
             }
         }

@@ -708,7 +708,7 @@ namespace ヤフオク_取引管理アプリ
                     else if (!dic3.ContainsKey(name))
                         dic3.Add(name, value);
                 }
-                else
+                else if (!dic2.ContainsKey(name))
                     dic2.Add(name, value);
             }
             return new Dictionary<string, string>[3] { dic1, dic2, dic3 };

@@ -211,7 +211,7 @@ namespace ヤフオク_取引管理アプリ
                         Arguments = selectedText == null ? string.Empty : selectedText.ToString()
                     }
                 };
-				process.Start();
+				using (process) process.Start();
 			}
 			catch (Exception ex)
 			{
