@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -74,6 +77,47 @@ namespace TradeManager.Tests
 		}
 
 		[Fact]
+		public void ZipForm_FailedDownloadIsReportedAndCanBeTriedAgain()
+		{
+			// The stand-in has no postal-code lists to serve, so the download of ken_all.zip fails
+			string dir = (string)Field(typeof(ZipForm), null, "zip_dir"), data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			var free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			var site = new Stubs.AuctionSite(data).Start(port);
+			ヤフオク_取引管理アプリ.Properties.Settings.Default["ZipAddress"] = site.Address;
+			try
+			{
+				using (var driver = new Driver())
+				using (ZipForm form = new ZipForm(new SlipData(Item())))
+				{
+					Button button = (Button)Field(typeof(ZipForm), form, "button1");
+					form.Show();
+					for (var watch = Stopwatch.StartNew(); !button.Enabled && watch.Elapsed.TotalSeconds < 10; System.Threading.Thread.Sleep(20))
+						Application.DoEvents();
+					// No ken_all.csv yet, so only the office list is asked about (the driver's close answers no)
+					button.PerformClick();
+					Assert.False(button.Enabled);
+					for (var watch = Stopwatch.StartNew(); !button.Enabled && watch.Elapsed.TotalSeconds < 20; System.Threading.Thread.Sleep(20))
+						Application.DoEvents();
+					Assert.True(button.Enabled);
+					Assert.Equal("ダウンロード", button.Text);
+					Assert.Contains("404", driver.Boxes.Last());
+				}
+			}
+			finally
+			{
+				site.Stop();
+				ヤフオク_取引管理アプリ.Properties.Settings.Default["ZipAddress"] = string.Empty;
+				if (Directory.Exists(dir))
+					Directory.Delete(dir, true);
+				if (Directory.Exists(data))
+					Directory.Delete(data, true);
+			}
+		}
+
+		[Fact]
 		public void RegexForm_PreviewsAppendsAndReplaces()
 		{
 			RegexClass.GetRegexList(true);
@@ -89,6 +133,18 @@ namespace TradeManager.Tests
 				SetText(form, "richTextBox1", "NAME=[^<]*");
 				SetText(form, "richTextBox2", "NAME=<%Name1%>");
 				form.Replace(other, sjis);
+				Assert.Equal("NAME=山田\r\nX=1\r\n", File.ReadAllText(other, sjis));
+
+				// The run button refuses replace mode without a pattern and leaves the file as it is
+				form.Show();
+				SetText(form, "textBox2", other);
+				((RadioButton)Field(typeof(RegexForm), form, "radioButton2")).Checked = true;
+				SetText(form, "richTextBox1", string.Empty);
+				using (var driver = new Driver())
+				{
+					Call(form, "button7_Click", form, EventArgs.Empty);
+					Assert.Equal(new[] { "置換元が指定されていません。" }, driver.Boxes);
+				}
 				Assert.Equal("NAME=山田\r\nX=1\r\n", File.ReadAllText(other, sjis));
 			}
 			File.Delete(file);

@@ -19,6 +19,7 @@ namespace ヤフオク_取引管理アプリ
         private string filePath = Path.Combine(Application.StartupPath, "追記置換設定ファイル.xml");
         private Keys listKeys = Keys.None;
         private bool editFlag = false;
+        private bool loadFlag = true;
 
         private IContainer components;
         private ComboBox comboBox1;
@@ -147,6 +148,7 @@ namespace ヤフオク_取引管理アプリ
             }
             catch (Exception excep)
             {
+                loadFlag = false;
                 Program.ShowMessage(this, excep);
             }
         }
@@ -192,10 +194,10 @@ namespace ヤフオク_取引管理アプリ
                 {
                     RegexData.Serialize(filePath, list);
                 }
-                else
+                else if (loadFlag)
                 {
                     // With no jobs left the file is deleted rather than written empty; File.Delete
-                    // does not throw when the file is absent.
+                    // does not throw when the file is absent. A file that failed to load is kept.
                     File.Delete(filePath);
                 }
             }
@@ -312,8 +314,9 @@ namespace ヤフオク_取引管理アプリ
                         bool F6 = false;
                         string text = item.GetDefinision(F1, F2, F3, F6);
                         // Any move while pressed over an item starts the drag; DoDragDrop returns
-                        // only when the drag ends.
+                        // only when the drag ends, and the list gets no mouse-up for it.
                         listBox1.DoDragDrop(text, DragDropEffects.All);
+                        listPoint = Point.Empty;
                     }
                 }
             }
@@ -555,10 +558,12 @@ namespace ヤフオク_取引管理アプリ
                 }
                 else
                 {
-                    Process process = new Process();
-                    process.StartInfo.FileName = path;
-                    process.StartInfo.Arguments = arg;
-                    process.Start();
+                    using (Process process = new Process())
+                    {
+                        process.StartInfo.FileName = path;
+                        process.StartInfo.Arguments = arg;
+                        process.Start();
+                    }
                 }
             }
             catch (Exception excep)
@@ -594,6 +599,10 @@ namespace ヤフオク_取引管理アプリ
                 else if (enc == null)
                 {
                     Program.ShowMessage(this, "テキストエンコーディングの指定が不正です。");
+                }
+                else if (!radioButton1.Checked && string.IsNullOrEmpty(richTextBox1.Text))
+                {
+                    Program.ShowMessage(this, "置換元が指定されていません。");
                 }
                 else
                 {

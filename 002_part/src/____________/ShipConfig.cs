@@ -167,11 +167,7 @@ namespace ヤフオク_取引管理アプリ
         //シリアル化して保存
         public static void Serialize(ShipConfig data)
         {
-            // Write failures are swallowed; the caller cannot tell whether the settings were
-            // saved.
-            try
-            { Serialize(GetFileName(), data); }
-            catch { };
+            Serialize(GetFileName(), data);
         }
 
         //逆シリアル化

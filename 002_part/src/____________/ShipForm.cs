@@ -362,7 +362,7 @@ namespace ヤフオク_取引管理アプリ
 				toolStripTextBox2.Text = url;
 				//
 				// 設定ページをブックマークにする
-				if (urlText.StartsWith("about:config")) {
+				if (urlText.StartsWith("about:config") && GetButton(urlText, urlText)==null) {
 					// A settings page bookmark is added directly because its scheme would fail the
 					// URL check in CheckBookmark.
 					AddButton(name = urlText, url = urlText);
@@ -1190,12 +1190,13 @@ namespace ヤフオク_取引管理アプリ
 		/// <param name="arg">引数</param>
 		public void RunProcess(string file, string arg)
 		{
-			Process ps = new Process();
-			// The path is given unquoted (Process.Start takes spaces as they are), with the settings'
-			// Windows separators made this system's (no change on Windows).
-			ps.StartInfo.FileName =file.Replace('\\', Path.DirectorySeparatorChar);
-			ps.StartInfo.Arguments =$"{arg}";
-			ps.Start();
+			using (Process ps = new Process()) {
+				// The path is given unquoted (Process.Start takes spaces as they are), with the settings'
+				// Windows separators made this system's (no change on Windows).
+				ps.StartInfo.FileName =file.Replace('\\', Path.DirectorySeparatorChar);
+				ps.StartInfo.Arguments =$"{arg}";
+				ps.Start();
+			}
 		}
 		///==================================================
 		/// <summary>

@@ -136,7 +136,7 @@ namespace ヤフオク_取引管理アプリ {
 			// The pattern is anchored to the end of the string and the separators are optional.
 			// For example, "03-1234-5678" or "0312345678" splits into 03 / 1234 / 5678. With no
 			// match, all three parts stay empty.
-			Match m = Regex.Match(tel, @"(?<tel1>\d{2,3})[-ー－―‐－]?(?<tel2>\d{2,4})[-ー－―‐－]?(?<tel3>\d{4})$");
+			Match m = Regex.Match(tel, @"(?<tel1>\d{2,3}?)[-ー－―‐－]?(?<tel2>\d{2,4})[-ー－―‐－]?(?<tel3>\d{4})$");
 			dest[0] = m.Groups["tel1"].Value;
 			dest[1] = m.Groups["tel2"].Value;
 			dest[2] = m.Groups["tel3"].Value;

@@ -326,10 +326,20 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
+                // A failed download counts as not requested, so the other one can still start
+                // the reading; with neither left the button is given back for another try.
+                if (e.Error != null)
+                {
+                    this.jobs[(int)e.UserState] = -1;
+                    if (this.jobs[0] == -1 && this.jobs[1] == -1)
+                    {
+                        this.button1.Text = "ダウンロード";
+                        this.button1.Enabled = true;
+                    }
+                }
                 int i = this.jobs[0] * this.jobs[1];
                 // Same combination as the progress handler. Reading starts only when it reaches
-                // 100, e.g. {100, 100} or {-1, 100}. A partial or failed download leaves it below
-                // 100.
+                // 100, e.g. {100, 100} or {-1, 100}. A partial download leaves it below 100.
                 i = ((i < 0) ? (-i) : (this.jobs[0] + this.jobs[1]) / 2);
                 if (i == 100 && !this.backgroundWorker.IsBusy)
                 {
@@ -338,6 +348,10 @@ namespace ヤフオク_取引管理アプリ
                     this.button1.Enabled = false;
                     // true forces the fresh zips to overwrite the CSVs already extracted.
                     this.backgroundWorker.RunWorkerAsync(true);
+                }
+                if (e.Error != null)
+                {
+                    Program.ShowMessage(this, e.Error);
                 }
             }
             catch (Exception ex)
@@ -377,15 +391,17 @@ namespace ヤフオク_取引管理アプリ
                 // A zip is expanded only when it exists and its CSV is missing or overwrite is
                 // set. Both processes start before either is waited on, so they run at the same
                 // time.
-                Process process = (File.Exists(ZipForm.zip1) && (overwrite || !File.Exists(ZipForm.file1))) ? this.ExpandFile(ZipForm.zip1, ZipForm.file1) : null;
-                Process process2 = (File.Exists(ZipForm.zip2) && (overwrite || !File.Exists(ZipForm.file2))) ? this.ExpandFile(ZipForm.zip2, ZipForm.file2) : null;
-                if (process != null && !process.HasExited)
+                using (Process process = (File.Exists(ZipForm.zip1) && (overwrite || !File.Exists(ZipForm.file1))) ? this.ExpandFile(ZipForm.zip1, ZipForm.file1) : null)
+                using (Process process2 = (File.Exists(ZipForm.zip2) && (overwrite || !File.Exists(ZipForm.file2))) ? this.ExpandFile(ZipForm.zip2, ZipForm.file2) : null)
                 {
-                    process.WaitForExit();
-                }
-                if (process2 != null && !process2.HasExited)
-                {
-                    process2.WaitForExit();
+                    if (process != null && !process.HasExited)
+                    {
+                        process.WaitForExit();
+                    }
+                    if (process2 != null && !process2.HasExited)
+                    {
+                        process2.WaitForExit();
+                    }
                 }
             }
             catch (Exception)
@@ -631,6 +647,12 @@ namespace ヤフオク_取引管理アプリ
                 if (e.Error != null)
                 {
                     Program.ShowMessage(this, e.Error);
+                    // A failed load can be fixed by downloading again.
+                    if (sender == this.backgroundWorker)
+                    {
+                        this.button1.Text = "ダウンロード";
+                        this.button1.Enabled = true;
+                    }
                 }
                 else if (e.Cancelled)
                 {
