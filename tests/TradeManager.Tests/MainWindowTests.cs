@@ -223,24 +223,28 @@ namespace TradeManager.Tests
 			}
 		}
 
+		/// <summary>Saves one won item's page in the account and runs RebuildForm's work on it.</summary>
+		static ItemList Rebuild(Account account, string page)
+		{
+			var item = new ItemData(0) { User = account.User.ID };
+			Directory.CreateDirectory(item.DirType);
+			File.WriteAllText(Path.Combine(item.DirType, "(b200)page.html"), page, ExFile.Default);
+			using (var form = new RebuildForm(account.User.ID))
+			{
+				var worker = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+				typeof(RebuildForm).GetMethod("backgroundWorker1_DoWork", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(form, new object[] { worker, new DoWorkEventArgs(null) });
+			}
+			return account.Read();
+		}
+
 		[Fact]
 		public void RebuildMakesTheListFromSavedPagesAndKeepsABackup()
 		{
 			using (var account = new Account("tm_rebuild", lines[0]))
 			{
-				var item = new ItemData(0) { User = "tm_rebuild" };
-				Directory.CreateDirectory(item.DirType);
-				File.WriteAllText(Path.Combine(item.DirType, "(b200)page.html"),
-					"<div class=\"hslice\" id=\"b200\">\n<h1 property=\"auction:Title\">時計</h1>\n" +
-					"<td property=\"auction:EndTime\">2024年3月5日(火)\n21時30分</td>\n",
-					ExFile.Default);
-				using (var form = new RebuildForm("tm_rebuild"))
-				{
-					var worker = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
-					typeof(RebuildForm).GetMethod("backgroundWorker1_DoWork", BindingFlags.NonPublic | BindingFlags.Instance)
-						.Invoke(form, new object[] { worker, new DoWorkEventArgs(null) });
-				}
-				var list = account.Read();
+				var list = Rebuild(account, "<div class=\"hslice\" id=\"b200\">\n<h1 property=\"auction:Title\">時計</h1>\n" +
+					"<td property=\"auction:EndTime\">2024年3月5日(火)\n21時30分</td>\n");
 				Assert.Equal("b200", list.Single().ID);
 				Assert.Equal("時計", list[0].Title);
 				Assert.Equal(new DateTime(2024, 3, 5, 21, 30, 0), list[0].Date);
@@ -253,24 +257,13 @@ namespace TradeManager.Tests
 		{
 			using (var account = new Account("tm_rebuild2"))
 			{
-				var item = new ItemData(0) { User = "tm_rebuild2" };
-				Directory.CreateDirectory(item.DirType);
-				File.WriteAllText(Path.Combine(item.DirType, "(b201)page.html"),
-					"<div class=\"hslice\" id=\"b201\">\n<h1 property=\"auction:Title\">時計</h1>\n" +
+				var list = Rebuild(account, "<div class=\"hslice\" id=\"b201\">\n<h1 property=\"auction:Title\">時計</h1>\n" +
 					"<td property=\"auction:StartTime\">12月28日(土)\n10時00分</td>\n<td property=\"auction:EndTime\">1月4日(土)\n21時30分</td>\n" +
 					"<div class=\"Partner\">\n<td class=\"PartnerTable__data\">buyer1 / 評価</td>\n<td class=\"PartnerTable__data\">1</td>\n" +
-					"<td class=\"PartnerTable__data\">1,000 円</td>\n<!-- /.ServiceInfo -->\n",
-					ExFile.Default);
-				using (var form = new RebuildForm("tm_rebuild2"))
-				{
-					var worker = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
-					typeof(RebuildForm).GetMethod("backgroundWorker1_DoWork", BindingFlags.NonPublic | BindingFlags.Instance)
-						.Invoke(form, new object[] { worker, new DoWorkEventArgs(null) });
-				}
+					"<td class=\"PartnerTable__data\">1,000 円</td>\n<!-- /.ServiceInfo -->\n");
 				// Without navi or board dates, the start is the last 12/28 before now
 				var start = new DateTime(DateTime.Now.Year, 12, 28, 10, 0, 0);
 				if (start > DateTime.Now) start = start.AddYears(-1);
-				var list = account.Read();
 				Assert.Equal("buyer1", list.Single().Partner);
 				Assert.Equal(new DateTime(start.Year + 1, 1, 4, 21, 30, 0), list[0].Date);
 			}
