@@ -293,7 +293,7 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                string str = string.Empty;
+                string result = string.Empty;
 
                 ////////////////////////////////////////////////////////////////////////////////////////////////////
                 // エラーの発生
@@ -302,7 +302,7 @@ namespace ヤフオク_取引管理アプリ
                 {
                     // The message is padded to 30 characters to widen the dialog. The log keeps
                     // the name of the last file read, so the error can be traced to it.
-                    MessageBox.Show(this, (str = "・エラーが発生しました。").PadRight(30),
+                    MessageBox.Show(this, (result = "・エラーが発生しました。").PadRight(30),
                         Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     log.Add(string.Format("・{0} \t: {1}", target, e.Error.Message));
                 }
@@ -312,7 +312,7 @@ namespace ヤフオク_取引管理アプリ
                 ////////////////////////////////////////////////////////////////////////////////////////////////////
                 else if (e.Cancelled)
                 {
-                    MessageBox.Show(this, (str = "・再構築を中止しました。").PadRight(30),
+                    MessageBox.Show(this, (result = "・再構築を中止しました。").PadRight(30),
                         Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
 
@@ -321,12 +321,12 @@ namespace ヤフオク_取引管理アプリ
                 ////////////////////////////////////////////////////////////////////////////////////////////////////
                 else
                 {
-                    MessageBox.Show(this, (str = "・再構築を完了しました。").PadRight(30), 
+                    MessageBox.Show(this, (result = "・再構築を完了しました。").PadRight(30), 
                         Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
 
                 // The leading "・" is removed so the result line reads plainly in the log.
-                log.Add(string.Format("結果 \t: {0}", str.TrimStart('・')));
+                log.Add(string.Format("結果 \t: {0}", result.TrimStart('・')));
                 log.Add(string.Empty);
                 log.Add(string.Empty);
 
@@ -439,25 +439,25 @@ namespace ヤフオク_取引管理アプリ
             }
             else if (close.IndexOf("年") == -1)
             {
-                DateTime date1;
-                DateTime date2 = GetDateTime(list);
+                DateTime startDate;
+                DateTime referenceDate = GetDateTime(list);
                 string start = Regex.Match(html, @"<td property=""auction:StartTime"">(?<date>(?:.|\n)+?)<.+?>").Groups["date"].Value;
                 start = Regex.Replace(start, @"(?<date>.+?月.+?日)(\(.+?\))?\n*(?<time>.+?時.+?分)", "${date} ${time}");
                 // The start time has no year either, so it is given the reference year. A start
                 // later than the reference date means the auction began in the year before, so one
                 // year is taken off; for example, a December start with a January reference
                 // becomes the previous December.
-                DateTime.TryParse(string.Format("{0} 年 {1}", date2.Year, start), out date1);
-                if (date1 > date2)
+                DateTime.TryParse(string.Format("{0} 年 {1}", referenceDate.Year, start), out startDate);
+                if (startDate > referenceDate)
                 {
-                    date1 = date1.AddYears(-1);
+                    startDate = startDate.AddYears(-1);
                 }
                 // Moves the end date to the year that was worked out while keeping its month, day
                 // and time; an end before the start falls in the next year. Every record parsed
                 // from this page then gets the same end date, and one log line is written for each
                 // record.
-                item.Date = item.Date.AddYears(date1.Year - item.Date.Year);
-                if (item.Date < date1)
+                item.Date = item.Date.AddYears(startDate.Year - item.Date.Year);
+                if (item.Date < startDate)
                 {
                     item.Date = item.Date.AddYears(1);
                 }
@@ -478,27 +478,27 @@ namespace ヤフオク_取引管理アプリ
             ////////////////////////////////////////////////////////////////////////////////////////////////////
             // カテゴリ
             ////////////////////////////////////////////////////////////////////////////////////////////////////
-            MatchCollection match1 = Regex.Matches(Regex.Match(html, "<!--\nTopicPath\n-->(?<category>(?:.|\n)+?)<!--\n/TopicPath\n-->").Groups["category"].Value, @"<a.+?\s>[\n|\s|<b>]*(.*?)</[ab]>");
-            string[] categ = new string[match1.Count];
-            for (int i = 0; i < categ.Length; i++)
+            MatchCollection links = Regex.Matches(Regex.Match(html, "<!--\nTopicPath\n-->(?<category>(?:.|\n)+?)<!--\n/TopicPath\n-->").Groups["category"].Value, @"<a.+?\s>[\n|\s|<b>]*(.*?)</[ab]>");
+            string[] categories = new string[links.Count];
+            for (int i = 0; i < categories.Length; i++)
             {
-                categ[i] = match1[i].Groups[1].Value;
+                categories[i] = links[i].Groups[1].Value;
             }
-            item.Category = string.Join(" > ", categ);
+            item.Category = string.Join(" > ", categories);
 
             ////////////////////////////////////////////////////////////////////////////////////////////////////
             // 消費税
             ////////////////////////////////////////////////////////////////////////////////////////////////////
-            Match match2 = Regex.Match(html, @"<p property=""auction:.*?Price"">(?<price1>[\d,]+)円</p><p class=.*?>（税込(?<price2>[\d,]+)円）</p>");
-            int.TryParse(match2.Groups["price1"].Value.Replace(",", ""), out int tp);
-            int.TryParse(match2.Groups["price2"].Value.Replace(",", ""), out int ip);
+            Match prices = Regex.Match(html, @"<p property=""auction:.*?Price"">(?<price1>[\d,]+)円</p><p class=.*?>（税込(?<price2>[\d,]+)円）</p>");
+            int.TryParse(prices.Groups["price1"].Value.Replace(",", ""), out int taxless);
+            int.TryParse(prices.Groups["price2"].Value.Replace(",", ""), out int taxed);
             float rate;
             {
                 // Derives the tax rate from the price without tax and the price with tax, rounded
                 // up to a whole percent and then divided by 100. For example, 1,000 and 1,100 give
                 // 110 and then 1.1. When no price without tax is found, the rate stays at 1.00.
                 // The value is not used later in this method.
-                rate = tp == 0 ? 1.00f : ip * 100f / tp;
+                rate = taxless == 0 ? 1.00f : taxed * 100f / taxless;
                 if (rate != 1.00f)
                 {
                     rate = (float)Math.Ceiling(rate);
@@ -509,20 +509,20 @@ namespace ヤフオク_取引管理アプリ
             ////////////////////////////////////////////////////////////////////////////////////////////////////
             // 取引情報(複数あり)
             ////////////////////////////////////////////////////////////////////////////////////////////////////
-            MatchCollection match3 = Regex.Matches(Regex.Match(html, @"<div class=""Partner.*?"">(?<info>(?:.|\n)+?)<!-- /.ServiceInfo -->").Groups["info"].Value,@"<td class=""PartnerTable__data"">(?<partner>.*?) /(?:.|\n)+?(<a href=""http(s)?://.*?&oid=(?<oid>.*?)"">(?:.|\n)+?)?<td class=""PartnerTable__data"">(?<num>[\d,]+)</td>(?:.|\n)+?<td class=""PartnerTable__data"">(?<price>[\d,]+) 円.*?</td>");
-            int c = 1;
-            foreach (Match tmp in match3)
+            MatchCollection partners = Regex.Matches(Regex.Match(html, @"<div class=""Partner.*?"">(?<info>(?:.|\n)+?)<!-- /.ServiceInfo -->").Groups["info"].Value,@"<td class=""PartnerTable__data"">(?<partner>.*?) /(?:.|\n)+?(<a href=""http(s)?://.*?&oid=(?<oid>.*?)"">(?:.|\n)+?)?<td class=""PartnerTable__data"">(?<num>[\d,]+)</td>(?:.|\n)+?<td class=""PartnerTable__data"">(?<price>[\d,]+) 円.*?</td>");
+            int number = 1;
+            foreach (Match match in partners)
             {
                 // Records are numbered from 1 in page order, and each one starts as a copy of the
                 // page-level item.
-                ItemData data = item.Clone(c);
-                data.Partner = tmp.Groups["partner"].Value;
+                ItemData data = item.Clone(number);
+                data.Partner = match.Groups["partner"].Value;
 
                 ////////////////////////////////////////////////////////////////////////////////////////////////////
                 // 数量
                 ////////////////////////////////////////////////////////////////////////////////////////////////////
-                int.TryParse(tmp.Groups["price"].Value.Replace(",", ""), out data.Price);
-                int.TryParse(tmp.Groups["num"].Value.Replace(",", ""), out data.Num);
+                int.TryParse(match.Groups["price"].Value.Replace(",", ""), out data.Price);
+                int.TryParse(match.Groups["num"].Value.Replace(",", ""), out data.Num);
 
                 data.Navi = new NaviList(data);
                 data.Discuss = new DiscussList(data);
@@ -540,7 +540,7 @@ namespace ヤフオク_取引管理アプリ
                 }
 
                 list.Add(data);
-                c++;
+                number++;
             }
 
             return list;
@@ -551,10 +551,10 @@ namespace ヤフオク_取引管理アプリ
             DateTime date = DateTime.MaxValue;
             foreach (ItemData item in list)
             {
-                DateTime tmp = GetDateTime(item);
-                if(tmp < date)
+                DateTime itemDate = GetDateTime(item);
+                if(itemDate < date)
                 {
-                    date = tmp;
+                    date = itemDate;
                 }
             }
             return date == DateTime.MaxValue ? DateTime.Now : date;
@@ -606,12 +606,12 @@ namespace ヤフオク_取引管理アプリ
                 if (process == null || process.HasExited)
                 {
                     process = new System.Diagnostics.Process();
-                    string system = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "notepad.exe");
+                    string notepad = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "notepad.exe");
                     // Uses notepad from the system folder when it exists, so that its Edit control
                     // can be found below. Otherwise the log file is opened by its file
                     // association.
-                    process.StartInfo.FileName = File.Exists(system) ? system : logPath;
-                    if (File.Exists(system))
+                    process.StartInfo.FileName = File.Exists(notepad) ? notepad : logPath;
+                    if (File.Exists(notepad))
                     {
                         process.StartInfo.Arguments = logPath;
                     }
@@ -654,8 +654,8 @@ namespace ヤフオク_取引管理アプリ
                     // SendMessage関数
                     // 機能: ウィンドウプロシージャに対して指定したメッセージを送信
                     ////////////////////////////////////////////////////////////////////////////////////////////////////
-                    int Length = SendMessage(editorHwnd, WM_GETTEXTLENGTH, 0, 0);
-                    SendMessage(editorHwnd, EM_SETSEL, Length, Length);
+                    int length = SendMessage(editorHwnd, WM_GETTEXTLENGTH, 0, 0);
+                    SendMessage(editorHwnd, EM_SETSEL, length, length);
                     SendMessage(editorHwnd, EM_SCROLLCARET, 0, 0);
                 }
             }
