@@ -599,8 +599,7 @@ namespace ヤフオク_取引管理アプリ
                 // This is checked before the append, so a log file that was just created is opened
                 // but not scrolled.
                 bool isFirst = !File.Exists(logPath);
-                Encoding sjisEnc = Encoding.GetEncoding("Shift-JIS");
-                Utilities.ExFile.AppendAllLines(logPath, log.ToArray(), sjisEnc);
+                Utilities.ExFile.AppendAllLines(logPath, log.ToArray(), Encoding.GetEncoding("Shift-JIS"));
                 log.Clear();
 
                 if (process == null || process.HasExited)
