@@ -198,8 +198,7 @@ namespace ヤフオク_取引管理アプリ
 					// Aborting the old thread makes its IsAlive false, which the download loops
 					// check, and LoadImage(object) only keeps a list built by the current thread.
 					if (imageThread != null) imageThread.Abort();
-					ParameterizedThreadStart threadMethod = new ParameterizedThreadStart(Thread_DoWork);
-					imageThread = new Thread(threadMethod);
+					imageThread = new Thread(new ParameterizedThreadStart(Thread_DoWork));
 					// The thread is passed itself so the worker can tell whether it is still the
 					// current one.
 					imageThread.Start(imageThread);
@@ -299,8 +298,7 @@ namespace ヤフオク_取引管理アプリ
 			textBox1.Text = Regex.Replace(comment.MultiText, "\r?\n", "\r\n");
 			textBox1_TextChanged(null, null);
 			textBox1.SelectionStart = textBox1.Text.Length;
-			string tooltip = (comment.Date == DateTime.MinValue) ? CommentForm.tooltip : comment.Date.ToString("g");
-			toolTip1.SetToolTip(this.textBox1, tooltip);
+			toolTip1.SetToolTip(this.textBox1, (comment.Date == DateTime.MinValue) ? tooltip : comment.Date.ToString("g"));
 		}
 		
 		private void LoadImage(int index)
@@ -317,8 +315,7 @@ namespace ヤフオク_取引管理アプリ
 				pictureBox1.Image = Properties.Resources.image;
 			}
 			// One-based for display: index 0 of 3 images gives "1 / 3".
-			string tooltip = string.Format("{0:#,0} / {1:#,0}", this.index + 1, this.images.Count);
-			toolTip1.SetToolTip(this.pictureBox1, tooltip);
+			toolTip1.SetToolTip(this.pictureBox1, string.Format("{0:#,0} / {1:#,0}", this.index + 1, this.images.Count));
 			button1.Enabled = this.images.Count > 1 && index > 0;
 			button2.Enabled = this.images.Count > 1 && index < this.images.Count - 1;
 		}
@@ -359,10 +356,9 @@ namespace ヤフオク_取引管理アプリ
 				// and sets controls.
 				if (InvokeRequired)
 				{
-					ThreadDelegate d = new ThreadDelegate(Thread_DoWork);
 					// A disposed form would throw on Invoke, so the call is skipped once the form
 					// has closed.
-					if (!this.IsDisposed) this.Invoke(d, sender);
+					if (!this.IsDisposed) this.Invoke(new ThreadDelegate(Thread_DoWork), sender);
 				}
 				else
 				{
@@ -408,8 +404,7 @@ namespace ヤフオク_取引管理アプリ
 			List<Image> list = new List<Image>();
 			foreach (Match match in matches)
 			{
-				string u = match.Groups["img"].Value;
-				Image image = exWebClient.GetImage(u);
+				Image image = exWebClient.GetImage(match.Groups["img"].Value);
 				// Images under 200 pixels in either dimension are dropped as icons or thumbnails
 				// rather than photos.
 				if (image != null && image.Width >= 200 && image.Height >= 200) list.Add(image);
@@ -425,8 +420,7 @@ namespace ヤフオク_取引管理アプリ
 			// are read.
 			foreach (string name in Directory.GetFiles(dir, "img*"))
 			{
-				Image image = ExImage.FromFile(name);
-				list.Add(image);
+				list.Add(ExImage.FromFile(name));
 			}
 			return list;
 		}
