@@ -290,11 +290,11 @@ namespace ヤフオク_取引管理アプリ
 				string name = string.Format("TMA_{0}.{1}", Environment.UserName, Compile);
 				// IPCで接続するIPCRemoteObjectを取得する
 				string newUri = string.Format("ipc://TMA_{0}/{1}", key, name);
-				IpcRemoteObject win = Activator.GetObject(typeof(IpcRemoteObject), newUri) as IpcRemoteObject;
+				IpcRemoteObject remote = Activator.GetObject(typeof(IpcRemoteObject), newUri) as IpcRemoteObject;
 				// 呼び出し
 				string arg = (args == null || args.Length == 0) ? "Focus" : args[0];
-				if ((args != null) && (args.Length > 1)) win.Text = args[1];
-				win.Invoke(arg);
+				if ((args != null) && (args.Length > 1)) remote.Text = args[1];
+				remote.Invoke(arg);
 				return true;
 			}
 			catch   // パス名に使用できない文字が含まれている場合は失敗する事がある
@@ -343,17 +343,17 @@ namespace ヤフオク_取引管理アプリ
 			string text = string.Format(
 				"「{0}」  - Version {1} ({2})\n{3}\n{4}\n",
 				Application.ProductName, Application.ProductVersion, Compile, " - Yahoo! Auction Trade Management Application - ", "---------------------------------------------------------------------------");
-			string form_in = " ・このアプリの著作権は、作者である 'fenroria' が保有しています。\n\n";
-			form_in += " ・このアプリを使用したことによって生じたすべての障害・損害・\n";
-			form_in += "  不具合等に関して、作者は一切の責任を負いません。\n";
+			string body = " ・このアプリの著作権は、作者である 'fenroria' が保有しています。\n\n";
+			body += " ・このアプリを使用したことによって生じたすべての障害・損害・\n";
+			body += "  不具合等に関して、作者は一切の責任を負いません。\n";
 			// When a form is given, a dialog is always shown. Otherwise a dialog appears only if
 			// console output was not possible.
-			if ((form != null) || !AttachText("\n\n" + text + form_in))
+			if ((form != null) || !AttachText("\n\n" + text + body))
 			{
 				string caption;
 				caption = string.Format(
 					"{0}  - {1}", Application.ProductName, "著作権および免責事項");
-				MessageBox.Show(form, (text + "\n" + form_in).PadRight(20),
+				MessageBox.Show(form, (text + "\n" + body).PadRight(20),
 					caption,
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
@@ -365,18 +365,18 @@ namespace ヤフオク_取引管理アプリ
 			string text = string.Format(
 				"「{0}」  - Version {1} ({2})\n{3}\n{4}\n",
 				Application.ProductName, Application.ProductVersion, Compile, " - Yahoo! Auction Trade Management Application - ", "---------------------------------------------------------------------------");
-			string form_in = " /Update [Yahoo!JAPAN ID]  \t: 自動更新\n" +
+			string body = " /Update [Yahoo!JAPAN ID]  \t: 自動更新\n" +
 				" (メインフォームで設定した項目のデータを取得・保存します。)\n\n" + 
 				" /Search [Word]            \t: グレップ検索\n" +
 				" (指定した単語を正規表現を用いて各項から検索します。)\n\n" +
 				" /Rebuild [Yahoo!JAPAN ID] \t: リストの再構築\n" +
 				" (データ損失があった場合、保存ファイルから再構築を行います。)\n";
-			if ((form != null) || !AttachText("\n\n" + text + form_in))
+			if ((form != null) || !AttachText("\n\n" + text + body))
 			{
 				string caption;
 				caption = string.Format(
 					"{0}  - {1}", Application.ProductName, "ヘルプ");
-				MessageBox.Show(form, (text + "\n" + form_in).PadRight(20),
+				MessageBox.Show(form, (text + "\n" + body).PadRight(20),
 					caption,
 					MessageBoxButtons.OK, MessageBoxIcon.Question);
 			}
@@ -392,10 +392,10 @@ namespace ヤフオク_取引管理アプリ
 				string myProcName = Process.GetCurrentProcess().ProcessName;
 				PerformanceCounter parentCounter = new PerformanceCounter("Process", "Creating Process Id", myProcName);
 				// 親プロセス名を取得
-				Process prt = Process.GetProcessById((int)parentCounter.RawValue);
+				Process parent = Process.GetProcessById((int)parentCounter.RawValue);
 				// Output goes to the console only when the parent process is cmd.
 				// AttachConsole(0xffffffff) attaches to the parent's console.
-				if (Regex.Match(prt.ProcessName, "^Cmd$", RegexOptions.IgnoreCase).Success)
+				if (Regex.Match(parent.ProcessName, "^Cmd$", RegexOptions.IgnoreCase).Success)
 				{
 					AttachConsole(0xffffffff);
 					Console.WriteLine(text);
