@@ -43,11 +43,11 @@ namespace ヤフオク_取引管理アプリ
     {
       try
       {
-        int num = this.richTextBox1.Text.IndexOf('\n');
-        if (num <= 0)
+        int lineEnd = this.richTextBox1.Text.IndexOf('\n');
+        if (lineEnd <= 0)
           return;
         this.richTextBox1.Select(0, 0);
-        this.richTextBox1.SelectionLength = num;
+        this.richTextBox1.SelectionLength = lineEnd;
         this.richTextBox1.SelectionFont = new Font(this.richTextBox1.Font, FontStyle.Bold);
         this.richTextBox1.Select(0, 0);
       }
