@@ -97,7 +97,7 @@ namespace ヤフオク_取引管理アプリ
       this.AutoScaleMode = AutoScaleMode.Font;
       this.BackColor = Color.White;
       this.ClientSize = new Size(520, 400);
-      this.Controls.Add((Control) this.richTextBox1);
+      this.Controls.Add(this.richTextBox1);
       this.FormBorderStyle = FormBorderStyle.None;
       this.Name = nameof (InfoForm);
       this.Text = nameof (InfoForm);
