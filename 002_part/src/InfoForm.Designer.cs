@@ -43,11 +43,11 @@ namespace ヤフオク_取引管理アプリ
     {
       try
       {
-        int num = this.richTextBox1.Text.IndexOf('\n');
-        if (num <= 0)
+        int lineEnd = this.richTextBox1.Text.IndexOf('\n');
+        if (lineEnd <= 0)
           return;
         this.richTextBox1.Select(0, 0);
-        this.richTextBox1.SelectionLength = num;
+        this.richTextBox1.SelectionLength = lineEnd;
         this.richTextBox1.SelectionFont = new Font(this.richTextBox1.Font, FontStyle.Bold);
         this.richTextBox1.Select(0, 0);
       }
@@ -97,7 +97,7 @@ namespace ヤフオク_取引管理アプリ
       this.AutoScaleMode = AutoScaleMode.Font;
       this.BackColor = Color.White;
       this.ClientSize = new Size(520, 400);
-      this.Controls.Add((Control) this.richTextBox1);
+      this.Controls.Add(this.richTextBox1);
       this.FormBorderStyle = FormBorderStyle.None;
       this.Name = nameof (InfoForm);
       this.Text = nameof (InfoForm);
