@@ -129,11 +129,11 @@ namespace ヤフオク_取引管理アプリ
             if (!this.isBeta)
             {
                 // Outside beta, itemsize is used as a list index, while itemweight is a value that
-                // is looked up by position in indexes.
+                // is looked up by position in weights.
                 int num8 = this.GetNumber("itemsize");
                 this.exComboBox9.SelectedIndex = num8 < 0 ? 0 : num8;
-                // A weight that is not in indexes gives -1 and falls back to the first entry.
-                int num9 = Array.IndexOf<int>(this.indexes, this.GetNumber("itemweight"));
+                // A weight that is not in weights gives -1 and falls back to the first entry.
+                int num9 = Array.IndexOf<int>(this.weights, this.GetNumber("itemweight"));
                 this.exComboBox10.SelectedIndex = num9 < 0 ? 0 : num9;
             }
             this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals((object)this.dict["ypkOK"], this.checkBox16.Tag);
@@ -162,7 +162,7 @@ namespace ヤフオク_取引管理アプリ
             if (this.isBeta)
             {
                 // In beta, delivery_size and delivery_weight override itemsize and itemweight when
-                // present. Size is looked up by value in items. Weight is used directly as an
+                // present. Size is looked up by value in sizes. Weight is used directly as an
                 // index, and out-of-range results become 0.
                 int num8 = this.GetNumber("itemsize");
                 int num9 = this.GetNumber("itemweight");
@@ -170,7 +170,7 @@ namespace ヤフオク_取引管理アプリ
                     num8 = this.GetNumber("delivery_size");
                 if (this.dict.ContainsKey("delivery_weight"))
                     num9 = this.GetNumber("delivery_weight");
-                int num10 = Array.IndexOf<int>(this.items, num8);
+                int num10 = Array.IndexOf<int>(this.sizes, num8);
                 this.exComboBox9.SelectedIndex = num10 < 0 || num10 >= this.exComboBox9.Items.Count ? 0 : num10;
                 this.exComboBox10.SelectedIndex = num9 < 0 || num9 >= this.exComboBox10.Items.Count ? 0 : num9;
             }
@@ -427,13 +427,13 @@ namespace ヤフオク_取引管理アプリ
                 if (this.radioButton10.Checked)
                     this.dict["shipping"] = this.radioButton10.Tag.ToString();
                 // Index 0 means no size or weight, so the key is removed. Weight is written as the
-                // value from indexes, not as the index.
+                // value from weights, not as the index.
                 if (this.exComboBox9.SelectedIndex > 0)
                     this.dict["itemsize"] = this.exComboBox9.SelectedIndex.ToString();
                 else
                     this.dict.Remove("itemsize");
                 if (this.exComboBox10.SelectedIndex > 0)
-                    this.dict["itemweight"] = this.indexes[this.exComboBox10.SelectedIndex].ToString();
+                    this.dict["itemweight"] = this.weights[this.exComboBox10.SelectedIndex].ToString();
                 else
                     this.dict.Remove("itemweight");
                 this.dict["ypkOK"] = this.checkBox16.Checked ? "1" : "0";
@@ -444,9 +444,9 @@ namespace ヤフオク_取引管理アプリ
                     this.dict["shippinginput"] = this.radioButton19.Tag.ToString();
                 if (this.radioButton20.Checked)
                     this.dict["shippinginput"] = this.radioButton20.Tag.ToString();
-                // items is read at the size combo's index, so items must have at least as many
+                // sizes is read at the size combo's index, so sizes must have at least as many
                 // entries as exComboBox9.
-                int num1 = this.items[this.exComboBox9.SelectedIndex];
+                int num1 = this.sizes[this.exComboBox9.SelectedIndex];
                 int selectedIndex = this.exComboBox10.SelectedIndex;
                 if (this.isBeta && (this.exComboBox11.Items.Contains((object)"ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains((object)"はこBOON") || this.exComboBox11.Items.Contains((object)"ゆうパック (お手軽版)")))
                 {
