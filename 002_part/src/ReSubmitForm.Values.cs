@@ -23,7 +23,7 @@ namespace ヤフオク_取引管理アプリ
             int duration = 0;
             if (this.dict.ContainsKey("submitUnixtime") && !string.IsNullOrEmpty(this.dict["submitUnixtime"]))
                 this.startDate = ReSubmitForm.GetDateTime(this.dict["submitUnixtime"]);
-            this.labelSDate.Text = string.Format("{0:MM月dd日(ddd)}", (object)this.startDate);
+            this.labelSDate.Text = string.Format("{0:MM月dd日(ddd)}", this.startDate);
             DateTime dateTime;
             this.exComboBox1.Items.Clear();
             // One end-day entry per day, starting 12 hours after the start and running up to
@@ -32,17 +32,17 @@ namespace ヤフオク_取引管理アプリ
             for (DateTime date = this.startDate.AddHours(12.0); date <= this.endDate; date = date.AddDays(1.0))
             {
                 DateTime dt = date;
-                this.exComboBox1.Items.Add((object)new ReSubmitForm.EndDayItem(dt));
+                this.exComboBox1.Items.Add(new ReSubmitForm.EndDayItem(dt));
             }
             // If Duration does not parse, duration stays 0 and the lookup target is the start time
             // itself.
             int.TryParse(this.dict["Duration"], out duration);
             dateTime = this.startDate.AddDays((double)duration);
-            int num2 = this.exComboBox1.Items.IndexOf((object)dateTime);
+            int num2 = this.exComboBox1.Items.IndexOf(dateTime);
             // When no entry matches, the first end day is selected instead of leaving the box
             // empty.
             this.exComboBox1.SelectedIndex = num2 == -1 ? 0 : num2;
-            int num3 = this.exComboBox2.Items.IndexOf((object)this.itemData.Date.Hour);
+            int num3 = this.exComboBox2.Items.IndexOf(this.itemData.Date.Hour);
             this.exComboBox2.SelectedIndex = num3 == -1 ? 0 : num3;
             this.textBox1.Text = !this.dict.ContainsKey("Title") ? string.Empty : this.dict["Title"];
             if (this.dict.ContainsKey("submit_description"))
@@ -50,8 +50,8 @@ namespace ヤフオク_取引管理アプリ
                 string value = this.dict["submit_description"];
                 // A radio button is checked only when the stored value equals its Tag. A value
                 // that matches no Tag leaves every button in the group unchecked.
-                this.radioButton4.Checked = object.Equals((object)value, this.radioButton4.Tag);
-                this.radioButton5.Checked = object.Equals((object)value, this.radioButton5.Tag);
+                this.radioButton4.Checked = object.Equals(value, this.radioButton4.Tag);
+                this.radioButton5.Checked = object.Equals(value, this.radioButton5.Tag);
             }
             this.textBox2.Text = !this.dict.ContainsKey("Description") ? string.Empty : this.dict["Description"];
             // In rich-text mode the stored HTML is turned into plain lines for editing.
@@ -71,9 +71,9 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("salesmode"))
             {
                 string value = this.dict["salesmode"];
-                this.radioButton1.Checked = object.Equals((object)value, this.radioButton1.Tag);
-                this.radioButton2.Checked = object.Equals((object)value, this.radioButton2.Tag);
-                this.radioButton3.Checked = object.Equals((object)value, this.radioButton3.Tag);
+                this.radioButton1.Checked = object.Equals(value, this.radioButton1.Tag);
+                this.radioButton2.Checked = object.Equals(value, this.radioButton2.Tag);
+                this.radioButton3.Checked = object.Equals(value, this.radioButton3.Tag);
             }
             // The stored count is used directly as the list index. A negative value falls back to
             // 0.
@@ -84,13 +84,13 @@ namespace ヤフオク_取引管理アプリ
             // 0.
             int num5 = this.GetNumber("markdown_ratio") / 5 - 1;
             this.exComboBox4.SelectedIndex = num5 < 0 ? 0 : num5;
-            this.checkBox1.Checked = this.dict.ContainsKey("markdown") && object.Equals((object)this.dict["markdown"], this.checkBox1.Tag);
+            this.checkBox1.Checked = this.dict.ContainsKey("markdown") && object.Equals(this.dict["markdown"], this.checkBox1.Tag);
             if (this.dict.ContainsKey("istatus"))
             {
                 string value = this.dict["istatus"];
-                this.radioButton13.Checked = object.Equals((object)value, this.radioButton13.Tag);
-                this.radioButton14.Checked = object.Equals((object)value, this.radioButton14.Tag);
-                this.radioButton15.Checked = object.Equals((object)value, this.radioButton15.Tag);
+                this.radioButton13.Checked = object.Equals(value, this.radioButton13.Tag);
+                this.radioButton14.Checked = object.Equals(value, this.radioButton14.Tag);
+                this.radioButton15.Checked = object.Equals(value, this.radioButton15.Tag);
             }
             this.textBox3.Text = !this.dict.ContainsKey("istatus_comment") ? string.Empty : this.dict["istatus_comment"];
             if (this.dict.ContainsKey("charityOption"))
@@ -99,32 +99,32 @@ namespace ヤフオク_取引管理アプリ
                 // An empty charityOption selects radioButton6. On save, GetValues writes the empty
                 // string back for that button.
                 this.radioButton6.Checked = string.IsNullOrEmpty(value);
-                this.radioButton7.Checked = object.Equals((object)value, this.radioButton7.Tag);
-                this.radioButton8.Checked = object.Equals((object)value, this.radioButton8.Tag);
+                this.radioButton7.Checked = object.Equals(value, this.radioButton7.Tag);
+                this.radioButton8.Checked = object.Equals(value, this.radioButton8.Tag);
             }
-            this.checkBox6.Checked = this.dict.ContainsKey("minBidRating") && object.Equals((object)this.dict["minBidRating"], this.checkBox6.Tag);
-            this.checkBox7.Checked = this.dict.ContainsKey("badRatingRatio") && object.Equals((object)this.dict["badRatingRatio"], this.checkBox7.Tag);
-            this.checkBox8.Checked = this.dict.ContainsKey("bidCreditLimit") && object.Equals((object)this.dict["bidCreditLimit"], this.checkBox8.Tag);
-            this.checkBox9.Checked = this.dict.ContainsKey("AutoExtension") && object.Equals((object)this.dict["AutoExtension"], this.checkBox9.Tag);
-            this.checkBox10.Checked = this.dict.ContainsKey("CloseEarly") && object.Equals((object)this.dict["CloseEarly"], this.checkBox10.Tag);
+            this.checkBox6.Checked = this.dict.ContainsKey("minBidRating") && object.Equals(this.dict["minBidRating"], this.checkBox6.Tag);
+            this.checkBox7.Checked = this.dict.ContainsKey("badRatingRatio") && object.Equals(this.dict["badRatingRatio"], this.checkBox7.Tag);
+            this.checkBox8.Checked = this.dict.ContainsKey("bidCreditLimit") && object.Equals(this.dict["bidCreditLimit"], this.checkBox8.Tag);
+            this.checkBox9.Checked = this.dict.ContainsKey("AutoExtension") && object.Equals(this.dict["AutoExtension"], this.checkBox9.Tag);
+            this.checkBox10.Checked = this.dict.ContainsKey("CloseEarly") && object.Equals(this.dict["CloseEarly"], this.checkBox10.Tag);
             this.numericUpDown5.Value = (Decimal)this.GetNumber("featuredAmount");
-            this.checkBox2.Checked = this.dict.ContainsKey("boldSelected") && object.Equals((object)this.dict["boldSelected"], this.checkBox2.Tag);
-            this.checkBox3.Checked = this.dict.ContainsKey("highlightlistingSelected") && object.Equals((object)this.dict["highlightlistingSelected"], this.checkBox3.Tag);
-            this.checkBox4.Checked = this.dict.ContainsKey("wrappingSelected") && object.Equals((object)this.dict["wrappingSelected"], this.checkBox4.Tag);
-            this.checkBox5.Checked = this.dict.ContainsKey("affiliate") && object.Equals((object)this.dict["affiliate"], this.checkBox5.Tag);
+            this.checkBox2.Checked = this.dict.ContainsKey("boldSelected") && object.Equals(this.dict["boldSelected"], this.checkBox2.Tag);
+            this.checkBox3.Checked = this.dict.ContainsKey("highlightlistingSelected") && object.Equals(this.dict["highlightlistingSelected"], this.checkBox3.Tag);
+            this.checkBox4.Checked = this.dict.ContainsKey("wrappingSelected") && object.Equals(this.dict["wrappingSelected"], this.checkBox4.Tag);
+            this.checkBox5.Checked = this.dict.ContainsKey("affiliate") && object.Equals(this.dict["affiliate"], this.checkBox5.Tag);
             // giftSelected is stored as index + 1, so "3" selects index 2. Empty or missing gives
             // -1, which becomes 0. GetValues writes empty for index 0.
             int num6 = this.GetNumber("giftSelected") - 1;
             this.exComboBox5.SelectedIndex = num6 < 0 ? 0 : num6;
-            this.checkBox19.Checked = this.dict.ContainsKey("salesContract") && object.Equals((object)this.dict["salesContract"], this.checkBox19.Tag);
+            this.checkBox19.Checked = this.dict.ContainsKey("salesContract") && object.Equals(this.dict["salesContract"], this.checkBox19.Tag);
             int num7 = this.GetNumber("loc_cd");
             this.exComboBox6.SelectedIndex = num7 < 0 ? 0 : num7;
             this.textBox4.Text = !this.dict.ContainsKey("city") ? string.Empty : this.dict["city"];
             if (this.dict.ContainsKey("shipping"))
             {
                 string value = this.dict["shipping"];
-                this.radioButton9.Checked = object.Equals((object)value, this.radioButton9.Tag);
-                this.radioButton10.Checked = object.Equals((object)value, this.radioButton10.Tag);
+                this.radioButton9.Checked = object.Equals(value, this.radioButton9.Tag);
+                this.radioButton10.Checked = object.Equals(value, this.radioButton10.Tag);
             }
             if (!this.isBeta)
             {
@@ -136,29 +136,29 @@ namespace ヤフオク_取引管理アプリ
                 int num9 = Array.IndexOf<int>(this.weights, this.GetNumber("itemweight"));
                 this.exComboBox10.SelectedIndex = num9 < 0 ? 0 : num9;
             }
-            this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals((object)this.dict["ypkOK"], this.checkBox16.Tag);
-            this.checkBox17.Checked = this.dict.ContainsKey("intlOK") && object.Equals((object)this.dict["intlOK"], this.checkBox17.Tag);
+            this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals(this.dict["ypkOK"], this.checkBox16.Tag);
+            this.checkBox17.Checked = this.dict.ContainsKey("intlOK") && object.Equals(this.dict["intlOK"], this.checkBox17.Tag);
             if (this.dict.ContainsKey("shippinginput"))
             {
                 string value = this.dict["shippinginput"];
-                this.radioButton18.Checked = object.Equals((object)value, this.radioButton18.Tag);
-                this.radioButton19.Checked = object.Equals((object)value, this.radioButton19.Tag);
-                this.radioButton20.Checked = object.Equals((object)value, this.radioButton20.Tag);
+                this.radioButton18.Checked = object.Equals(value, this.radioButton18.Tag);
+                this.radioButton19.Checked = object.Equals(value, this.radioButton19.Tag);
+                this.radioButton20.Checked = object.Equals(value, this.radioButton20.Tag);
             }
             // The fixed carrier entries are added before the custom shipname entries. GetValues
             // tells them apart by display name, so these strings must match the ones it compares
             // against.
             this.exComboBox11.Items.Clear();
             if (this.dict.ContainsKey("nekoposu") && !string.IsNullOrEmpty(this.dict["nekoposu"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (ネコポス)", 205));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (ネコポス)", 205));
             if (this.dict.ContainsKey("compact") && !string.IsNullOrEmpty(this.dict["compact"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)", -1));
             if (this.dict.ContainsKey("taqbin") && !string.IsNullOrEmpty(this.dict["taqbin"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便)", -1));
             if (this.dict.ContainsKey("yupacket") && !string.IsNullOrEmpty(this.dict["yupacket"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ゆうパケット (お手軽版)", 205));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ゆうパケット (お手軽版)", 205));
             if (this.dict.ContainsKey("yupack") && !string.IsNullOrEmpty(this.dict["yupack"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ゆうパック (お手軽版)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ゆうパック (お手軽版)", -1));
             if (this.isBeta)
             {
                 // In beta, delivery_size and delivery_weight override itemsize and itemweight when
@@ -181,19 +181,19 @@ namespace ヤフオク_取引管理アプリ
                 if (this.dict.ContainsKey("hbminipref"))
                     int.TryParse(this.dict["hbminipref"], out num8);
                 this.exComboBox13.SelectedIndex = num8;
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("はこBOON mini", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("はこBOON mini", -1));
             }
             // Up to ten custom shipping slots are read. Slots with an empty name are skipped, so
             // the list closes up gaps. GetValues then renumbers the entries from 1.
             for (int index = 1; index <= 10; ++index)
             {
-                string key1 = string.Format("shipname{0}", (object)index);
+                string key1 = string.Format("shipname{0}", index);
                 string str1 = !this.dict.ContainsKey(key1) ? string.Empty : this.dict[key1];
                 if (!string.IsNullOrEmpty(str1))
                 {
-                    string key2 = string.Format("shipratelink{0}", (object)index);
+                    string key2 = string.Format("shipratelink{0}", index);
                     string str2 = !this.dict.ContainsKey(key2) ? string.Empty : this.dict[key2];
-                    string key3 = string.Format("shipfee{0}", (object)index);
+                    string key3 = string.Format("shipfee{0}", index);
                     string str3 = !this.dict.ContainsKey(key3) ? string.Empty : this.dict[key3];
                     // A missing fee stays -1. A fee that is present but not numeric becomes 0,
                     // because TryParse sets its output to 0 on failure.
@@ -201,29 +201,29 @@ namespace ヤフオク_取引管理アプリ
                     if (!string.IsNullOrEmpty(str3))
                         int.TryParse(str3, out result);
                     ReSubmitForm.ShipItem shipItem = new ReSubmitForm.ShipItem(str1, str2, result);
-                    string key4 = string.Format("longdistshipping{0}", (object)index);
+                    string key4 = string.Format("longdistshipping{0}", index);
                     // The regional fees are only read when longdistshipping is exactly "1".
                     // Otherwise the item keeps no regional prices.
                     if (string.Equals(!this.dict.ContainsKey(key4) ? string.Empty : this.dict[key4], "1"))
                     {
-                        string key5 = string.Format("hokkaidoshipping{0}", (object)index);
+                        string key5 = string.Format("hokkaidoshipping{0}", index);
                         string str4 = !this.dict.ContainsKey(key5) ? string.Empty : this.dict[key5];
                         int hokkaido = -1;
                         if (!string.IsNullOrEmpty(str4))
                             int.TryParse(str4, out hokkaido);
-                        string key6 = string.Format("okinawashipping{0}", (object)index);
+                        string key6 = string.Format("okinawashipping{0}", index);
                         string str5 = !this.dict.ContainsKey(key6) ? string.Empty : this.dict[key6];
                         int okinawa = -1;
                         if (!string.IsNullOrEmpty(str5))
                             int.TryParse(str5, out okinawa);
-                        string key7 = string.Format("isolatedislandshipping{0}", (object)index);
+                        string key7 = string.Format("isolatedislandshipping{0}", index);
                         string str6 = !this.dict.ContainsKey(key7) ? string.Empty : this.dict[key7];
                         int isolated = -1;
                         if (!string.IsNullOrEmpty(str6))
                             int.TryParse(str6, out isolated);
                         shipItem.SetPrice(hokkaido, okinawa, isolated);
                     }
-                    this.exComboBox11.Items.Add((object)shipItem);
+                    this.exComboBox11.Items.Add(shipItem);
                 }
             }
             // The first shipping entry is selected so the fee controls show a value. An empty list
@@ -233,40 +233,40 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("shiptime"))
             {
                 string value = this.dict["shiptime"];
-                this.radioButton11.Checked = object.Equals((object)value, this.radioButton11.Tag);
-                this.radioButton12.Checked = object.Equals((object)value, this.radioButton12.Tag);
+                this.radioButton11.Checked = object.Equals(value, this.radioButton11.Tag);
+                this.radioButton12.Checked = object.Equals(value, this.radioButton12.Tag);
             }
             this.exComboBox7.Items.Clear();
             for (int index = 1; index <= 10; ++index)
             {
-                string key = string.Format("bkname{0}", (object)index);
+                string key = string.Format("bkname{0}", index);
                 string str = !this.dict.ContainsKey(key) ? string.Empty : this.dict[key];
                 if (!string.IsNullOrEmpty(str))
-                    this.exComboBox7.Items.Add((object)str);
+                    this.exComboBox7.Items.Add(str);
             }
             if (this.exComboBox7.Items.Count != 0)
                 this.exComboBox7.SelectedIndex = 0;
             this.exComboBox8.Items.Clear();
             for (int index = 1; index <= 10; ++index)
             {
-                string key = string.Format("paymethod{0}", (object)index);
+                string key = string.Format("paymethod{0}", index);
                 string str = !this.dict.ContainsKey(key) ? string.Empty : this.dict[key];
                 if (!string.IsNullOrEmpty(str))
-                    this.exComboBox8.Items.Add((object)str);
+                    this.exComboBox8.Items.Add(str);
             }
             if (this.exComboBox8.Items.Count != 0)
                 this.exComboBox8.SelectedIndex = 0;
             this.checkBox11.Checked = this.dict.ContainsKey("auc_payment_ypmOK") && this.dict["auc_payment_ypmOK"] == "ypmOK";
-            this.checkBox12.Checked = this.dict.ContainsKey("aspj1") && object.Equals((object)this.dict["aspj1"], this.checkBox12.Tag);
-            this.checkBox13.Checked = this.dict.ContainsKey("aspj3") && object.Equals((object)this.dict["aspj3"], this.checkBox13.Tag);
-            this.checkBox14.Checked = this.dict.ContainsKey("aspj4") && object.Equals((object)this.dict["aspj4"], this.checkBox14.Tag);
+            this.checkBox12.Checked = this.dict.ContainsKey("aspj1") && object.Equals(this.dict["aspj1"], this.checkBox12.Tag);
+            this.checkBox13.Checked = this.dict.ContainsKey("aspj3") && object.Equals(this.dict["aspj3"], this.checkBox13.Tag);
+            this.checkBox14.Checked = this.dict.ContainsKey("aspj4") && object.Equals(this.dict["aspj4"], this.checkBox14.Tag);
             // This box is ticked whenever at least one payment method was loaded.
             this.checkBox15.Checked = this.exComboBox8.Items.Count != 0;
             if (this.dict.ContainsKey("retpolicy"))
             {
                 string value = this.dict["retpolicy"];
-                this.radioButton16.Checked = object.Equals((object)value, this.radioButton16.Tag);
-                this.radioButton17.Checked = object.Equals((object)value, this.radioButton17.Tag);
+                this.radioButton16.Checked = object.Equals(value, this.radioButton16.Tag);
+                this.radioButton17.Checked = object.Equals(value, this.radioButton17.Tag);
             }
             this.textBox6.Text = !this.dict.ContainsKey("retpolicy_comment") ? string.Empty : this.dict["retpolicy_comment"];
             // A missing shipschedule selects radioButton24. GetValues removes the key again when
@@ -274,10 +274,10 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("shipschedule"))
             {
                 string value = this.dict["shipschedule"];
-                this.radioButton21.Checked = object.Equals((object)value, this.radioButton21.Tag);
-                this.radioButton22.Checked = object.Equals((object)value, this.radioButton22.Tag);
-                this.radioButton23.Checked = object.Equals((object)value, this.radioButton23.Tag);
-                this.radioButton25.Checked = object.Equals((object)value, this.radioButton25.Tag);
+                this.radioButton21.Checked = object.Equals(value, this.radioButton21.Tag);
+                this.radioButton22.Checked = object.Equals(value, this.radioButton22.Tag);
+                this.radioButton23.Checked = object.Equals(value, this.radioButton23.Tag);
+                this.radioButton25.Checked = object.Equals(value, this.radioButton25.Tag);
             }
             else
                 this.radioButton24.Checked = true;
@@ -295,7 +295,7 @@ namespace ヤフオク_取引管理アプリ
                 // Invoke blocks until the UI-thread call finishes, so dict is fully written when
                 // the calling thread continues.
                 voidDelegate = new ReSubmitForm.voidDelegate(this.GetValues);
-                this.Invoke((Delegate)voidDelegate);
+                this.Invoke(voidDelegate);
             }
             else
             {
@@ -448,7 +448,7 @@ namespace ヤフオク_取引管理アプリ
                 // entries as exComboBox9.
                 int num1 = this.sizes[this.exComboBox9.SelectedIndex];
                 int selectedIndex = this.exComboBox10.SelectedIndex;
-                if (this.isBeta && (this.exComboBox11.Items.Contains((object)"ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains((object)"はこBOON") || this.exComboBox11.Items.Contains((object)"ゆうパック (お手軽版)")))
+                if (this.isBeta && (this.exComboBox11.Items.Contains("ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains("はこBOON") || this.exComboBox11.Items.Contains("ゆうパック (お手軽版)")))
                 {
                     // In beta, size and weight are written under both key pairs. A value of 0
                     // becomes empty.
@@ -482,19 +482,19 @@ namespace ヤフオク_取引管理アプリ
                     int selectedIndex1;
                     // Fixed carriers are recognised by comparing the ShipItem with its display
                     // name. The names must match those used in SetValues.
-                    if (shipItem.Equals((object)"ヤフネコ!パック (ネコポス)"))
+                    if (shipItem.Equals("ヤフネコ!パック (ネコポス)"))
                         this.dict["is_yahuneko_nekoposu_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)"))
+                    else if (shipItem.Equals("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)"))
                         this.dict["is_yahuneko_taqbin_compact_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ヤフネコ!パック (宅急便)"))
+                    else if (shipItem.Equals("ヤフネコ!パック (宅急便)"))
                         this.dict["is_yahuneko_taqbin_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ゆうパケット (お手軽版)"))
+                    else if (shipItem.Equals("ゆうパケット (お手軽版)"))
                         this.dict["is_jp_yupacket_official_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ゆうパック (お手軽版)"))
+                    else if (shipItem.Equals("ゆうパック (お手軽版)"))
                         this.dict["is_jp_yupack_official_ship"] = "yes";
-                    else if (!shipItem.Equals((object)"はこBOON"))
+                    else if (!shipItem.Equals("はこBOON"))
                     {
-                        if (shipItem.Equals((object)"はこBOON mini"))
+                        if (shipItem.Equals("はこBOON mini"))
                         {
                             this.dict["is_hbmini_ship"] = "yes";
                             Dictionary<string, string> dict = this.dict;
@@ -508,13 +508,13 @@ namespace ヤフオク_取引管理アプリ
                         }
                         else
                         {
-                            string key1 = string.Format("shipname{0}", (object)num2);
-                            string key2 = string.Format("shipratelink{0}", (object)num2);
-                            string key3 = string.Format("shipfee{0}", (object)num2);
-                            string key4 = string.Format("longdistshipping{0}", (object)num2);
-                            string key5 = string.Format("hokkaidoshipping{0}", (object)num2);
-                            string key6 = string.Format("okinawashipping{0}", (object)num2);
-                            string key7 = string.Format("isolatedislandshipping{0}", (object)num2);
+                            string key1 = string.Format("shipname{0}", num2);
+                            string key2 = string.Format("shipratelink{0}", num2);
+                            string key3 = string.Format("shipfee{0}", num2);
+                            string key4 = string.Format("longdistshipping{0}", num2);
+                            string key5 = string.Format("hokkaidoshipping{0}", num2);
+                            string key6 = string.Format("okinawashipping{0}", num2);
+                            string key7 = string.Format("isolatedislandshipping{0}", num2);
                             this.dict["is_other_ship"] = "yes";
                             this.dict[key1] = shipItem.Name;
                             // A rate link is kept only outside beta, when a URL exists and the
@@ -558,13 +558,13 @@ namespace ヤフオク_取引管理アプリ
                 // saves do not remain.
                 for (; num2 <= 10; ++num2)
                 {
-                    string key1 = string.Format("shipname{0}", (object)num2);
-                    string key2 = string.Format("shipratelink{0}", (object)num2);
-                    string key3 = string.Format("shipfee{0}", (object)num2);
-                    string key4 = string.Format("longdistshipping{0}", (object)num2);
-                    string key5 = string.Format("hokkaidoshipping{0}", (object)num2);
-                    string key6 = string.Format("okinawashipping{0}", (object)num2);
-                    string key7 = string.Format("isolatedislandshipping{0}", (object)num2);
+                    string key1 = string.Format("shipname{0}", num2);
+                    string key2 = string.Format("shipratelink{0}", num2);
+                    string key3 = string.Format("shipfee{0}", num2);
+                    string key4 = string.Format("longdistshipping{0}", num2);
+                    string key5 = string.Format("hokkaidoshipping{0}", num2);
+                    string key6 = string.Format("okinawashipping{0}", num2);
+                    string key7 = string.Format("isolatedislandshipping{0}", num2);
                     this.dict[key3] = string.Empty;
                     this.dict.Remove(key4);
                     if (this.isBeta)
@@ -593,7 +593,7 @@ namespace ヤフオク_取引管理アプリ
                     this.dict["shiptime"] = this.radioButton12.Tag.ToString();
                 for (int index = 0; index < 10; ++index)
                 {
-                    string key = string.Format("bkname{0}", (object)(index + 1));
+                    string key = string.Format("bkname{0}", index + 1);
                     // Bank names are kept only while the combo box is enabled. Otherwise all ten
                     // keys are removed.
                     if (index < this.exComboBox7.Items.Count && this.exComboBox7.Enabled)
@@ -603,7 +603,7 @@ namespace ヤフオク_取引管理アプリ
                 }
                 for (int index = 0; index < 10; ++index)
                 {
-                    string key = string.Format("paymethod{0}", (object)(index + 1));
+                    string key = string.Format("paymethod{0}", index + 1);
                     // Payment methods follow the same rule: they are kept only while exComboBox8
                     // is enabled.
                     if (index < this.exComboBox8.Items.Count && this.exComboBox8.Enabled)
@@ -674,7 +674,7 @@ namespace ヤフオク_取引管理アプリ
                         return;
                     // The worker is started before ShowDialog, because ShowDialog blocks until the
                     // dialog closes.
-                    this.backgroundWorker1.RunWorkerAsync((object)1);
+                    this.backgroundWorker1.RunWorkerAsync(1);
                     if (this.exForm == null || this.exForm.IsDisposed)
                         this.exForm = new Utilities.ExForm(new EventHandler(this.exForm_CancelEvent));
                     // The dialog button starts disabled. Code elsewhere is expected to enable it.
@@ -683,7 +683,7 @@ namespace ヤフオク_取引管理アプリ
                     // returns instead.
                     if (this.exForm.Visible)
                         return;
-                    this.exForm.ShowDialog((IWin32Window)this);
+                    this.exForm.ShowDialog(this);
                 }
             }
             catch (Exception ex)
