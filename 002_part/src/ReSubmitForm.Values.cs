@@ -38,12 +38,12 @@ namespace ヤフオク_取引管理アプリ
             // itself.
             int.TryParse(this.dict["Duration"], out duration);
             dateTime = this.startDate.AddDays((double)duration);
-            int num2 = this.exComboBox1.Items.IndexOf(dateTime);
+            int dayIndex = this.exComboBox1.Items.IndexOf(dateTime);
             // When no entry matches, the first end day is selected instead of leaving the box
             // empty.
-            this.exComboBox1.SelectedIndex = num2 == -1 ? 0 : num2;
-            int num3 = this.exComboBox2.Items.IndexOf(this.itemData.Date.Hour);
-            this.exComboBox2.SelectedIndex = num3 == -1 ? 0 : num3;
+            this.exComboBox1.SelectedIndex = dayIndex == -1 ? 0 : dayIndex;
+            int hourIndex = this.exComboBox2.Items.IndexOf(this.itemData.Date.Hour);
+            this.exComboBox2.SelectedIndex = hourIndex == -1 ? 0 : hourIndex;
             this.textBox1.Text = !this.dict.ContainsKey("Title") ? string.Empty : this.dict["Title"];
             if (this.dict.ContainsKey("submit_description"))
             {
@@ -77,13 +77,13 @@ namespace ヤフオク_取引管理アプリ
             }
             // The stored count is used directly as the list index. A negative value falls back to
             // 0.
-            int num4 = this.GetNumber("numResubmit");
-            this.exComboBox3.SelectedIndex = num4 < 0 ? 0 : num4;
+            int resubmitCount = this.GetNumber("numResubmit");
+            this.exComboBox3.SelectedIndex = resubmitCount < 0 ? 0 : resubmitCount;
             // markdown_ratio is a percentage in steps of 5, stored as (index + 1) * 5. For
             // example, 15 gives index 2. A missing value gives 0 / 5 - 1 = -1, which is clamped to
             // 0.
-            int num5 = this.GetNumber("markdown_ratio") / 5 - 1;
-            this.exComboBox4.SelectedIndex = num5 < 0 ? 0 : num5;
+            int ratioIndex = this.GetNumber("markdown_ratio") / 5 - 1;
+            this.exComboBox4.SelectedIndex = ratioIndex < 0 ? 0 : ratioIndex;
             this.checkBox1.Checked = this.dict.ContainsKey("markdown") && object.Equals(this.dict["markdown"], this.checkBox1.Tag);
             if (this.dict.ContainsKey("istatus"))
             {
@@ -114,11 +114,11 @@ namespace ヤフオク_取引管理アプリ
             this.checkBox5.Checked = this.dict.ContainsKey("affiliate") && object.Equals(this.dict["affiliate"], this.checkBox5.Tag);
             // giftSelected is stored as index + 1, so "3" selects index 2. Empty or missing gives
             // -1, which becomes 0. GetValues writes empty for index 0.
-            int num6 = this.GetNumber("giftSelected") - 1;
-            this.exComboBox5.SelectedIndex = num6 < 0 ? 0 : num6;
+            int giftIndex = this.GetNumber("giftSelected") - 1;
+            this.exComboBox5.SelectedIndex = giftIndex < 0 ? 0 : giftIndex;
             this.checkBox19.Checked = this.dict.ContainsKey("salesContract") && object.Equals(this.dict["salesContract"], this.checkBox19.Tag);
-            int num7 = this.GetNumber("loc_cd");
-            this.exComboBox6.SelectedIndex = num7 < 0 ? 0 : num7;
+            int prefIndex = this.GetNumber("loc_cd");
+            this.exComboBox6.SelectedIndex = prefIndex < 0 ? 0 : prefIndex;
             this.textBox4.Text = !this.dict.ContainsKey("city") ? string.Empty : this.dict["city"];
             if (this.dict.ContainsKey("shipping"))
             {
@@ -130,11 +130,11 @@ namespace ヤフオク_取引管理アプリ
             {
                 // Outside beta, itemsize is used as a list index, while itemweight is a value that
                 // is looked up by position in weights.
-                int num8 = this.GetNumber("itemsize");
-                this.exComboBox9.SelectedIndex = num8 < 0 ? 0 : num8;
+                int sizeIndex = this.GetNumber("itemsize");
+                this.exComboBox9.SelectedIndex = sizeIndex < 0 ? 0 : sizeIndex;
                 // A weight that is not in weights gives -1 and falls back to the first entry.
-                int num9 = Array.IndexOf<int>(this.weights, this.GetNumber("itemweight"));
-                this.exComboBox10.SelectedIndex = num9 < 0 ? 0 : num9;
+                int weightIndex = Array.IndexOf<int>(this.weights, this.GetNumber("itemweight"));
+                this.exComboBox10.SelectedIndex = weightIndex < 0 ? 0 : weightIndex;
             }
             this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals(this.dict["ypkOK"], this.checkBox16.Tag);
             this.checkBox17.Checked = this.dict.ContainsKey("intlOK") && object.Equals(this.dict["intlOK"], this.checkBox17.Tag);
@@ -164,23 +164,23 @@ namespace ヤフオク_取引管理アプリ
                 // In beta, delivery_size and delivery_weight override itemsize and itemweight when
                 // present. Size is looked up by value in sizes. Weight is used directly as an
                 // index, and out-of-range results become 0.
-                int num8 = this.GetNumber("itemsize");
-                int num9 = this.GetNumber("itemweight");
+                int size = this.GetNumber("itemsize");
+                int weightIndex = this.GetNumber("itemweight");
                 if (this.dict.ContainsKey("delivery_size"))
-                    num8 = this.GetNumber("delivery_size");
+                    size = this.GetNumber("delivery_size");
                 if (this.dict.ContainsKey("delivery_weight"))
-                    num9 = this.GetNumber("delivery_weight");
-                int num10 = Array.IndexOf<int>(this.sizes, num8);
-                this.exComboBox9.SelectedIndex = num10 < 0 || num10 >= this.exComboBox9.Items.Count ? 0 : num10;
-                this.exComboBox10.SelectedIndex = num9 < 0 || num9 >= this.exComboBox10.Items.Count ? 0 : num9;
+                    weightIndex = this.GetNumber("delivery_weight");
+                int sizeIndex = Array.IndexOf<int>(this.sizes, size);
+                this.exComboBox9.SelectedIndex = sizeIndex < 0 || sizeIndex >= this.exComboBox9.Items.Count ? 0 : sizeIndex;
+                this.exComboBox10.SelectedIndex = weightIndex < 0 || weightIndex >= this.exComboBox10.Items.Count ? 0 : weightIndex;
             }
             if (this.dict.ContainsKey("hbmini") && !string.IsNullOrEmpty(this.dict["hbmini"]))
             {
                 // The prefecture index defaults to 0 when hbminipref is missing or does not parse.
-                int num8 = 0;
+                int miniPrefIndex = 0;
                 if (this.dict.ContainsKey("hbminipref"))
-                    int.TryParse(this.dict["hbminipref"], out num8);
-                this.exComboBox13.SelectedIndex = num8;
+                    int.TryParse(this.dict["hbminipref"], out miniPrefIndex);
+                this.exComboBox13.SelectedIndex = miniPrefIndex;
                 this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("はこBOON mini", -1));
             }
             // Up to ten custom shipping slots are read. Slots with an empty name are skipped, so
@@ -188,19 +188,19 @@ namespace ヤフオク_取引管理アプリ
             for (int index = 1; index <= 10; ++index)
             {
                 string key1 = string.Format("shipname{0}", index);
-                string str1 = !this.dict.ContainsKey(key1) ? string.Empty : this.dict[key1];
-                if (!string.IsNullOrEmpty(str1))
+                string name = !this.dict.ContainsKey(key1) ? string.Empty : this.dict[key1];
+                if (!string.IsNullOrEmpty(name))
                 {
                     string key2 = string.Format("shipratelink{0}", index);
-                    string str2 = !this.dict.ContainsKey(key2) ? string.Empty : this.dict[key2];
+                    string url = !this.dict.ContainsKey(key2) ? string.Empty : this.dict[key2];
                     string key3 = string.Format("shipfee{0}", index);
-                    string str3 = !this.dict.ContainsKey(key3) ? string.Empty : this.dict[key3];
+                    string fee = !this.dict.ContainsKey(key3) ? string.Empty : this.dict[key3];
                     // A missing fee stays -1. A fee that is present but not numeric becomes 0,
                     // because TryParse sets its output to 0 on failure.
-                    int result = -1;
-                    if (!string.IsNullOrEmpty(str3))
-                        int.TryParse(str3, out result);
-                    ReSubmitForm.ShipItem shipItem = new ReSubmitForm.ShipItem(str1, str2, result);
+                    int price = -1;
+                    if (!string.IsNullOrEmpty(fee))
+                        int.TryParse(fee, out price);
+                    ReSubmitForm.ShipItem shipItem = new ReSubmitForm.ShipItem(name, url, price);
                     string key4 = string.Format("longdistshipping{0}", index);
                     // The regional fees are only read when longdistshipping is exactly "1".
                     // Otherwise the item keeps no regional prices.
@@ -446,14 +446,14 @@ namespace ヤフオク_取引管理アプリ
                     this.dict["shippinginput"] = this.radioButton20.Tag.ToString();
                 // sizes is read at the size combo's index, so sizes must have at least as many
                 // entries as exComboBox9.
-                int num1 = this.sizes[this.exComboBox9.SelectedIndex];
-                int selectedIndex = this.exComboBox10.SelectedIndex;
+                int size = this.sizes[this.exComboBox9.SelectedIndex];
+                int weightIndex = this.exComboBox10.SelectedIndex;
                 if (this.isBeta && (this.exComboBox11.Items.Contains("ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains("はこBOON") || this.exComboBox11.Items.Contains("ゆうパック (お手軽版)")))
                 {
                     // In beta, size and weight are written under both key pairs. A value of 0
                     // becomes empty.
-                    this.dict["delivery_size"] = this.dict["itemsize"] = num1 == 0 ? string.Empty : num1.ToString();
-                    this.dict["delivery_weight"] = this.dict["itemweight"] = selectedIndex == 0 ? string.Empty : selectedIndex.ToString();
+                    this.dict["delivery_size"] = this.dict["itemsize"] = size == 0 ? string.Empty : size.ToString();
+                    this.dict["delivery_weight"] = this.dict["itemweight"] = weightIndex == 0 ? string.Empty : weightIndex.ToString();
                 }
                 // All carrier flags are cleared before the list is rebuilt, so a carrier dropped
                 // from the list does not stay set.
@@ -473,7 +473,7 @@ namespace ヤフオク_取引管理アプリ
                 this.dict.Remove("selectedHacoboonMiniCvsPref");
                 // Custom slot numbering starts at 1 and only advances for custom entries. For
                 // example, the list [ネコポス, A, B] stores A as shipname1 and B as shipname2.
-                int num2 = 1;
+                int slot = 1;
                 foreach (ReSubmitForm.ShipItem shipItem in this.exComboBox11.Items)
                 {
                     // A null entry ends the scan. Later entries are not written.
@@ -508,13 +508,13 @@ namespace ヤフオク_取引管理アプリ
                         }
                         else
                         {
-                            string key1 = string.Format("shipname{0}", num2);
-                            string key2 = string.Format("shipratelink{0}", num2);
-                            string key3 = string.Format("shipfee{0}", num2);
-                            string key4 = string.Format("longdistshipping{0}", num2);
-                            string key5 = string.Format("hokkaidoshipping{0}", num2);
-                            string key6 = string.Format("okinawashipping{0}", num2);
-                            string key7 = string.Format("isolatedislandshipping{0}", num2);
+                            string key1 = string.Format("shipname{0}", slot);
+                            string key2 = string.Format("shipratelink{0}", slot);
+                            string key3 = string.Format("shipfee{0}", slot);
+                            string key4 = string.Format("longdistshipping{0}", slot);
+                            string key5 = string.Format("hokkaidoshipping{0}", slot);
+                            string key6 = string.Format("okinawashipping{0}", slot);
+                            string key7 = string.Format("isolatedislandshipping{0}", slot);
                             this.dict["is_other_ship"] = "yes";
                             this.dict[key1] = shipItem.Name;
                             // A rate link is kept only outside beta, when a URL exists and the
@@ -550,21 +550,21 @@ namespace ヤフオク_取引管理アプリ
                                 this.dict[key6] = this.checkBox18.Enabled && shipItem.LongFlag && shipItem.Okinawa != -1 ? shipItem.Okinawa.ToString() : string.Empty;
                                 this.dict[key7] = this.checkBox18.Enabled && shipItem.LongFlag && shipItem.Isolated != -1 ? shipItem.Isolated.ToString() : string.Empty;
                             }
-                            ++num2;
+                            ++slot;
                         }
                     }
                 }
                 // Slots after the last custom entry, up to 10, are cleared so entries from earlier
                 // saves do not remain.
-                for (; num2 <= 10; ++num2)
+                for (; slot <= 10; ++slot)
                 {
-                    string key1 = string.Format("shipname{0}", num2);
-                    string key2 = string.Format("shipratelink{0}", num2);
-                    string key3 = string.Format("shipfee{0}", num2);
-                    string key4 = string.Format("longdistshipping{0}", num2);
-                    string key5 = string.Format("hokkaidoshipping{0}", num2);
-                    string key6 = string.Format("okinawashipping{0}", num2);
-                    string key7 = string.Format("isolatedislandshipping{0}", num2);
+                    string key1 = string.Format("shipname{0}", slot);
+                    string key2 = string.Format("shipratelink{0}", slot);
+                    string key3 = string.Format("shipfee{0}", slot);
+                    string key4 = string.Format("longdistshipping{0}", slot);
+                    string key5 = string.Format("hokkaidoshipping{0}", slot);
+                    string key6 = string.Format("okinawashipping{0}", slot);
+                    string key7 = string.Format("isolatedislandshipping{0}", slot);
                     this.dict[key3] = string.Empty;
                     this.dict.Remove(key4);
                     if (this.isBeta)
