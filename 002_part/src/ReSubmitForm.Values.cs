@@ -24,21 +24,18 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("submitUnixtime") && !string.IsNullOrEmpty(this.dict["submitUnixtime"]))
                 this.startDate = ReSubmitForm.GetDateTime(this.dict["submitUnixtime"]);
             this.labelSDate.Text = string.Format("{0:MM月dd日(ddd)}", this.startDate);
-            DateTime dateTime;
             this.exComboBox1.Items.Clear();
             // One end-day entry per day, starting 12 hours after the start and running up to
             // endDate inclusive. A start at 10:00 gives 22:00 that day, then 22:00 each following
             // day.
             for (DateTime date = this.startDate.AddHours(12.0); date <= this.endDate; date = date.AddDays(1.0))
             {
-                DateTime dt = date;
-                this.exComboBox1.Items.Add(new ReSubmitForm.EndDayItem(dt));
+                this.exComboBox1.Items.Add(new ReSubmitForm.EndDayItem(date));
             }
             // If Duration does not parse, duration stays 0 and the lookup target is the start time
             // itself.
             int.TryParse(this.dict["Duration"], out duration);
-            dateTime = this.startDate.AddDays((double)duration);
-            int dayIndex = this.exComboBox1.Items.IndexOf(dateTime);
+            int dayIndex = this.exComboBox1.Items.IndexOf(this.startDate.AddDays((double)duration));
             // When no entry matches, the first end day is selected instead of leaving the box
             // empty.
             this.exComboBox1.SelectedIndex = dayIndex == -1 ? 0 : dayIndex;
@@ -289,13 +286,11 @@ namespace ヤフオク_取引管理アプリ
         /// </summary>
         private void GetValues()
         {
-            ReSubmitForm.voidDelegate voidDelegate;
             if (this.InvokeRequired)
             {
                 // Invoke blocks until the UI-thread call finishes, so dict is fully written when
                 // the calling thread continues.
-                voidDelegate = new ReSubmitForm.voidDelegate(this.GetValues);
-                this.Invoke(voidDelegate);
+                this.Invoke(new ReSubmitForm.voidDelegate(this.GetValues));
             }
             else
             {
@@ -479,7 +474,6 @@ namespace ヤフオク_取引管理アプリ
                     // A null entry ends the scan. Later entries are not written.
                     if (shipItem == null)
                         break;
-                    int selectedIndex1;
                     // Fixed carriers are recognised by comparing the ShipItem with its display
                     // name. The names must match those used in SetValues.
                     if (shipItem.Equals("ヤフネコ!パック (ネコポス)"))
@@ -497,14 +491,9 @@ namespace ヤフオク_取引管理アプリ
                         if (shipItem.Equals("はこBOON mini"))
                         {
                             this.dict["is_hbmini_ship"] = "yes";
-                            Dictionary<string, string> dict = this.dict;
-                            string key = "selectedHacoboonMiniCvsPref";
-                            int num3;
                             // The chosen prefecture index is also kept in miniPref.
-                            this.miniPref = num3 = this.exComboBox13.SelectedIndex;
-                            int num4 = num3;
-                            string str = num4.ToString();
-                            dict[key] = str;
+                            this.miniPref = this.exComboBox13.SelectedIndex;
+                            this.dict["selectedHacoboonMiniCvsPref"] = this.miniPref.ToString();
                         }
                         else
                         {
@@ -523,19 +512,16 @@ namespace ヤフオク_取引管理アプリ
                                 this.dict[key2] = shipItem.URL;
                             else
                                 this.dict.Remove(key2);
-                            Dictionary<string, string> dictionary1 = this.dict;
-                            string key8 = key3;
-                            string str1;
+                            string fee;
                             // A fixed fee is stored only when radioButton9 is checked, the item
                             // has no URL and the price is 0 or more. Otherwise the fee is empty.
                             if (this.radioButton9.Checked && string.IsNullOrEmpty(shipItem.URL) && shipItem.Price >= 0)
                             {
-                                selectedIndex1 = shipItem.Price;
-                                str1 = selectedIndex1.ToString();
+                                fee = shipItem.Price.ToString();
                             }
                             else
-                                str1 = string.Empty;
-                            dictionary1[key8] = str1;
+                                fee = string.Empty;
+                            this.dict[key3] = fee;
                             // The long-distance flag requires checkBox18 to be enabled. A disabled
                             // checkBox18 removes the flag for every entry.
                             if (this.checkBox18.Enabled && shipItem.LongFlag)
@@ -704,11 +690,10 @@ namespace ヤフオク_取引管理アプリ
                 if (!Clipboard.ContainsText())
                     return;
                 string input = Clipboard.GetText();
-                string str = string.Empty;
+                string tags = string.Empty;
                 foreach (Match match in Regex.Matches(input, "<(img|IMG).+?>"))
-                    str = str + match.Value + "<br />\r\n";
-                TextBox textBox = this.textBox2;
-                textBox.Text = textBox.Text.Substring(0, this.textBox2.SelectionStart) + str + this.textBox2.Text.Substring(this.textBox2.SelectionStart + this.textBox2.SelectionLength);
+                    tags = tags + match.Value + "<br />\r\n";
+                this.textBox2.Text = this.textBox2.Text.Substring(0, this.textBox2.SelectionStart) + tags + this.textBox2.Text.Substring(this.textBox2.SelectionStart + this.textBox2.SelectionLength);
             }
             catch (Exception ex)
             {
@@ -724,8 +709,7 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                bool flag = this.LoadValue();
-                if (flag)
+                if (this.LoadValue())
                     this.ShowError(("タイトルと商品説明の差し替えに成功しました。").PadRight(Program.MsgPad), MessageBoxIcon.Asterisk);
                 else
                     this.ShowError(("タイトルと商品説明の差し替えに失敗しました。").PadRight(Program.MsgPad), MessageBoxIcon.Exclamation);
