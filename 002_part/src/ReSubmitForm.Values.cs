@@ -23,35 +23,32 @@ namespace ヤフオク_取引管理アプリ
             int duration = 0;
             if (this.dict.ContainsKey("submitUnixtime") && !string.IsNullOrEmpty(this.dict["submitUnixtime"]))
                 this.startDate = ReSubmitForm.GetDateTime(this.dict["submitUnixtime"]);
-            this.labelSDate.Text = string.Format("{0:MM月dd日(ddd)}", (object)this.startDate);
-            DateTime dateTime;
+            this.labelSDate.Text = string.Format("{0:MM月dd日(ddd)}", this.startDate);
             this.exComboBox1.Items.Clear();
             // One end-day entry per day, starting 12 hours after the start and running up to
             // endDate inclusive. A start at 10:00 gives 22:00 that day, then 22:00 each following
             // day.
             for (DateTime date = this.startDate.AddHours(12.0); date <= this.endDate; date = date.AddDays(1.0))
             {
-                DateTime dt = date;
-                this.exComboBox1.Items.Add((object)new ReSubmitForm.EndDayItem(dt));
+                this.exComboBox1.Items.Add(new ReSubmitForm.EndDayItem(date));
             }
             // If Duration does not parse, duration stays 0 and the lookup target is the start time
             // itself.
             int.TryParse(this.dict["Duration"], out duration);
-            dateTime = this.startDate.AddDays((double)duration);
-            int num2 = this.exComboBox1.Items.IndexOf((object)dateTime);
+            int dayIndex = this.exComboBox1.Items.IndexOf(this.startDate.AddDays((double)duration));
             // When no entry matches, the first end day is selected instead of leaving the box
             // empty.
-            this.exComboBox1.SelectedIndex = num2 == -1 ? 0 : num2;
-            int num3 = this.exComboBox2.Items.IndexOf((object)this.itemData.Date.Hour);
-            this.exComboBox2.SelectedIndex = num3 == -1 ? 0 : num3;
+            this.exComboBox1.SelectedIndex = dayIndex == -1 ? 0 : dayIndex;
+            int hourIndex = this.exComboBox2.Items.IndexOf(this.itemData.Date.Hour);
+            this.exComboBox2.SelectedIndex = hourIndex == -1 ? 0 : hourIndex;
             this.textBox1.Text = !this.dict.ContainsKey("Title") ? string.Empty : this.dict["Title"];
             if (this.dict.ContainsKey("submit_description"))
             {
                 string value = this.dict["submit_description"];
                 // A radio button is checked only when the stored value equals its Tag. A value
                 // that matches no Tag leaves every button in the group unchecked.
-                this.radioButton4.Checked = object.Equals((object)value, this.radioButton4.Tag);
-                this.radioButton5.Checked = object.Equals((object)value, this.radioButton5.Tag);
+                this.radioButton4.Checked = object.Equals(value, this.radioButton4.Tag);
+                this.radioButton5.Checked = object.Equals(value, this.radioButton5.Tag);
             }
             this.textBox2.Text = !this.dict.ContainsKey("Description") ? string.Empty : this.dict["Description"];
             // In rich-text mode the stored HTML is turned into plain lines for editing.
@@ -71,26 +68,26 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("salesmode"))
             {
                 string value = this.dict["salesmode"];
-                this.radioButton1.Checked = object.Equals((object)value, this.radioButton1.Tag);
-                this.radioButton2.Checked = object.Equals((object)value, this.radioButton2.Tag);
-                this.radioButton3.Checked = object.Equals((object)value, this.radioButton3.Tag);
+                this.radioButton1.Checked = object.Equals(value, this.radioButton1.Tag);
+                this.radioButton2.Checked = object.Equals(value, this.radioButton2.Tag);
+                this.radioButton3.Checked = object.Equals(value, this.radioButton3.Tag);
             }
             // The stored count is used directly as the list index. A negative value falls back to
             // 0.
-            int num4 = this.GetNumber("numResubmit");
-            this.exComboBox3.SelectedIndex = num4 < 0 ? 0 : num4;
+            int resubmitCount = this.GetNumber("numResubmit");
+            this.exComboBox3.SelectedIndex = resubmitCount < 0 ? 0 : resubmitCount;
             // markdown_ratio is a percentage in steps of 5, stored as (index + 1) * 5. For
             // example, 15 gives index 2. A missing value gives 0 / 5 - 1 = -1, which is clamped to
             // 0.
-            int num5 = this.GetNumber("markdown_ratio") / 5 - 1;
-            this.exComboBox4.SelectedIndex = num5 < 0 ? 0 : num5;
-            this.checkBox1.Checked = this.dict.ContainsKey("markdown") && object.Equals((object)this.dict["markdown"], this.checkBox1.Tag);
+            int ratioIndex = this.GetNumber("markdown_ratio") / 5 - 1;
+            this.exComboBox4.SelectedIndex = ratioIndex < 0 ? 0 : ratioIndex;
+            this.checkBox1.Checked = this.dict.ContainsKey("markdown") && object.Equals(this.dict["markdown"], this.checkBox1.Tag);
             if (this.dict.ContainsKey("istatus"))
             {
                 string value = this.dict["istatus"];
-                this.radioButton13.Checked = object.Equals((object)value, this.radioButton13.Tag);
-                this.radioButton14.Checked = object.Equals((object)value, this.radioButton14.Tag);
-                this.radioButton15.Checked = object.Equals((object)value, this.radioButton15.Tag);
+                this.radioButton13.Checked = object.Equals(value, this.radioButton13.Tag);
+                this.radioButton14.Checked = object.Equals(value, this.radioButton14.Tag);
+                this.radioButton15.Checked = object.Equals(value, this.radioButton15.Tag);
             }
             this.textBox3.Text = !this.dict.ContainsKey("istatus_comment") ? string.Empty : this.dict["istatus_comment"];
             if (this.dict.ContainsKey("charityOption"))
@@ -99,131 +96,131 @@ namespace ヤフオク_取引管理アプリ
                 // An empty charityOption selects radioButton6. On save, GetValues writes the empty
                 // string back for that button.
                 this.radioButton6.Checked = string.IsNullOrEmpty(value);
-                this.radioButton7.Checked = object.Equals((object)value, this.radioButton7.Tag);
-                this.radioButton8.Checked = object.Equals((object)value, this.radioButton8.Tag);
+                this.radioButton7.Checked = object.Equals(value, this.radioButton7.Tag);
+                this.radioButton8.Checked = object.Equals(value, this.radioButton8.Tag);
             }
-            this.checkBox6.Checked = this.dict.ContainsKey("minBidRating") && object.Equals((object)this.dict["minBidRating"], this.checkBox6.Tag);
-            this.checkBox7.Checked = this.dict.ContainsKey("badRatingRatio") && object.Equals((object)this.dict["badRatingRatio"], this.checkBox7.Tag);
-            this.checkBox8.Checked = this.dict.ContainsKey("bidCreditLimit") && object.Equals((object)this.dict["bidCreditLimit"], this.checkBox8.Tag);
-            this.checkBox9.Checked = this.dict.ContainsKey("AutoExtension") && object.Equals((object)this.dict["AutoExtension"], this.checkBox9.Tag);
-            this.checkBox10.Checked = this.dict.ContainsKey("CloseEarly") && object.Equals((object)this.dict["CloseEarly"], this.checkBox10.Tag);
+            this.checkBox6.Checked = this.dict.ContainsKey("minBidRating") && object.Equals(this.dict["minBidRating"], this.checkBox6.Tag);
+            this.checkBox7.Checked = this.dict.ContainsKey("badRatingRatio") && object.Equals(this.dict["badRatingRatio"], this.checkBox7.Tag);
+            this.checkBox8.Checked = this.dict.ContainsKey("bidCreditLimit") && object.Equals(this.dict["bidCreditLimit"], this.checkBox8.Tag);
+            this.checkBox9.Checked = this.dict.ContainsKey("AutoExtension") && object.Equals(this.dict["AutoExtension"], this.checkBox9.Tag);
+            this.checkBox10.Checked = this.dict.ContainsKey("CloseEarly") && object.Equals(this.dict["CloseEarly"], this.checkBox10.Tag);
             this.numericUpDown5.Value = (Decimal)this.GetNumber("featuredAmount");
-            this.checkBox2.Checked = this.dict.ContainsKey("boldSelected") && object.Equals((object)this.dict["boldSelected"], this.checkBox2.Tag);
-            this.checkBox3.Checked = this.dict.ContainsKey("highlightlistingSelected") && object.Equals((object)this.dict["highlightlistingSelected"], this.checkBox3.Tag);
-            this.checkBox4.Checked = this.dict.ContainsKey("wrappingSelected") && object.Equals((object)this.dict["wrappingSelected"], this.checkBox4.Tag);
-            this.checkBox5.Checked = this.dict.ContainsKey("affiliate") && object.Equals((object)this.dict["affiliate"], this.checkBox5.Tag);
+            this.checkBox2.Checked = this.dict.ContainsKey("boldSelected") && object.Equals(this.dict["boldSelected"], this.checkBox2.Tag);
+            this.checkBox3.Checked = this.dict.ContainsKey("highlightlistingSelected") && object.Equals(this.dict["highlightlistingSelected"], this.checkBox3.Tag);
+            this.checkBox4.Checked = this.dict.ContainsKey("wrappingSelected") && object.Equals(this.dict["wrappingSelected"], this.checkBox4.Tag);
+            this.checkBox5.Checked = this.dict.ContainsKey("affiliate") && object.Equals(this.dict["affiliate"], this.checkBox5.Tag);
             // giftSelected is stored as index + 1, so "3" selects index 2. Empty or missing gives
             // -1, which becomes 0. GetValues writes empty for index 0.
-            int num6 = this.GetNumber("giftSelected") - 1;
-            this.exComboBox5.SelectedIndex = num6 < 0 ? 0 : num6;
-            this.checkBox19.Checked = this.dict.ContainsKey("salesContract") && object.Equals((object)this.dict["salesContract"], this.checkBox19.Tag);
-            int num7 = this.GetNumber("loc_cd");
-            this.exComboBox6.SelectedIndex = num7 < 0 ? 0 : num7;
+            int giftIndex = this.GetNumber("giftSelected") - 1;
+            this.exComboBox5.SelectedIndex = giftIndex < 0 ? 0 : giftIndex;
+            this.checkBox19.Checked = this.dict.ContainsKey("salesContract") && object.Equals(this.dict["salesContract"], this.checkBox19.Tag);
+            int prefIndex = this.GetNumber("loc_cd");
+            this.exComboBox6.SelectedIndex = prefIndex < 0 ? 0 : prefIndex;
             this.textBox4.Text = !this.dict.ContainsKey("city") ? string.Empty : this.dict["city"];
             if (this.dict.ContainsKey("shipping"))
             {
                 string value = this.dict["shipping"];
-                this.radioButton9.Checked = object.Equals((object)value, this.radioButton9.Tag);
-                this.radioButton10.Checked = object.Equals((object)value, this.radioButton10.Tag);
+                this.radioButton9.Checked = object.Equals(value, this.radioButton9.Tag);
+                this.radioButton10.Checked = object.Equals(value, this.radioButton10.Tag);
             }
             if (!this.isBeta)
             {
                 // Outside beta, itemsize is used as a list index, while itemweight is a value that
-                // is looked up by position in indexes.
-                int num8 = this.GetNumber("itemsize");
-                this.exComboBox9.SelectedIndex = num8 < 0 ? 0 : num8;
-                // A weight that is not in indexes gives -1 and falls back to the first entry.
-                int num9 = Array.IndexOf<int>(this.indexes, this.GetNumber("itemweight"));
-                this.exComboBox10.SelectedIndex = num9 < 0 ? 0 : num9;
+                // is looked up by position in weights.
+                int sizeIndex = this.GetNumber("itemsize");
+                this.exComboBox9.SelectedIndex = sizeIndex < 0 ? 0 : sizeIndex;
+                // A weight that is not in weights gives -1 and falls back to the first entry.
+                int weightIndex = Array.IndexOf<int>(this.weights, this.GetNumber("itemweight"));
+                this.exComboBox10.SelectedIndex = weightIndex < 0 ? 0 : weightIndex;
             }
-            this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals((object)this.dict["ypkOK"], this.checkBox16.Tag);
-            this.checkBox17.Checked = this.dict.ContainsKey("intlOK") && object.Equals((object)this.dict["intlOK"], this.checkBox17.Tag);
+            this.checkBox16.Checked = this.dict.ContainsKey("ypkOK") && object.Equals(this.dict["ypkOK"], this.checkBox16.Tag);
+            this.checkBox17.Checked = this.dict.ContainsKey("intlOK") && object.Equals(this.dict["intlOK"], this.checkBox17.Tag);
             if (this.dict.ContainsKey("shippinginput"))
             {
                 string value = this.dict["shippinginput"];
-                this.radioButton18.Checked = object.Equals((object)value, this.radioButton18.Tag);
-                this.radioButton19.Checked = object.Equals((object)value, this.radioButton19.Tag);
-                this.radioButton20.Checked = object.Equals((object)value, this.radioButton20.Tag);
+                this.radioButton18.Checked = object.Equals(value, this.radioButton18.Tag);
+                this.radioButton19.Checked = object.Equals(value, this.radioButton19.Tag);
+                this.radioButton20.Checked = object.Equals(value, this.radioButton20.Tag);
             }
             // The fixed carrier entries are added before the custom shipname entries. GetValues
             // tells them apart by display name, so these strings must match the ones it compares
             // against.
             this.exComboBox11.Items.Clear();
             if (this.dict.ContainsKey("nekoposu") && !string.IsNullOrEmpty(this.dict["nekoposu"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (ネコポス)", 205));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (ネコポス)", 205));
             if (this.dict.ContainsKey("compact") && !string.IsNullOrEmpty(this.dict["compact"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)", -1));
             if (this.dict.ContainsKey("taqbin") && !string.IsNullOrEmpty(this.dict["taqbin"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ヤフネコ!パック (宅急便)", -1));
             if (this.dict.ContainsKey("yupacket") && !string.IsNullOrEmpty(this.dict["yupacket"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ゆうパケット (お手軽版)", 205));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ゆうパケット (お手軽版)", 205));
             if (this.dict.ContainsKey("yupack") && !string.IsNullOrEmpty(this.dict["yupack"]))
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("ゆうパック (お手軽版)", -1));
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("ゆうパック (お手軽版)", -1));
             if (this.isBeta)
             {
                 // In beta, delivery_size and delivery_weight override itemsize and itemweight when
-                // present. Size is looked up by value in items. Weight is used directly as an
+                // present. Size is looked up by value in sizes. Weight is used directly as an
                 // index, and out-of-range results become 0.
-                int num8 = this.GetNumber("itemsize");
-                int num9 = this.GetNumber("itemweight");
+                int size = this.GetNumber("itemsize");
+                int weightIndex = this.GetNumber("itemweight");
                 if (this.dict.ContainsKey("delivery_size"))
-                    num8 = this.GetNumber("delivery_size");
+                    size = this.GetNumber("delivery_size");
                 if (this.dict.ContainsKey("delivery_weight"))
-                    num9 = this.GetNumber("delivery_weight");
-                int num10 = Array.IndexOf<int>(this.items, num8);
-                this.exComboBox9.SelectedIndex = num10 < 0 || num10 >= this.exComboBox9.Items.Count ? 0 : num10;
-                this.exComboBox10.SelectedIndex = num9 < 0 || num9 >= this.exComboBox10.Items.Count ? 0 : num9;
+                    weightIndex = this.GetNumber("delivery_weight");
+                int sizeIndex = Array.IndexOf<int>(this.sizes, size);
+                this.exComboBox9.SelectedIndex = sizeIndex < 0 || sizeIndex >= this.exComboBox9.Items.Count ? 0 : sizeIndex;
+                this.exComboBox10.SelectedIndex = weightIndex < 0 || weightIndex >= this.exComboBox10.Items.Count ? 0 : weightIndex;
             }
             if (this.dict.ContainsKey("hbmini") && !string.IsNullOrEmpty(this.dict["hbmini"]))
             {
                 // The prefecture index defaults to 0 when hbminipref is missing or does not parse.
-                int num8 = 0;
+                int miniPrefIndex = 0;
                 if (this.dict.ContainsKey("hbminipref"))
-                    int.TryParse(this.dict["hbminipref"], out num8);
-                this.exComboBox13.SelectedIndex = num8;
-                this.exComboBox11.Items.Add((object)new ReSubmitForm.ShipItem("はこBOON mini", -1));
+                    int.TryParse(this.dict["hbminipref"], out miniPrefIndex);
+                this.exComboBox13.SelectedIndex = miniPrefIndex;
+                this.exComboBox11.Items.Add(new ReSubmitForm.ShipItem("はこBOON mini", -1));
             }
             // Up to ten custom shipping slots are read. Slots with an empty name are skipped, so
             // the list closes up gaps. GetValues then renumbers the entries from 1.
             for (int index = 1; index <= 10; ++index)
             {
-                string key1 = string.Format("shipname{0}", (object)index);
-                string str1 = !this.dict.ContainsKey(key1) ? string.Empty : this.dict[key1];
-                if (!string.IsNullOrEmpty(str1))
+                string key1 = string.Format("shipname{0}", index);
+                string name = !this.dict.ContainsKey(key1) ? string.Empty : this.dict[key1];
+                if (!string.IsNullOrEmpty(name))
                 {
-                    string key2 = string.Format("shipratelink{0}", (object)index);
-                    string str2 = !this.dict.ContainsKey(key2) ? string.Empty : this.dict[key2];
-                    string key3 = string.Format("shipfee{0}", (object)index);
-                    string str3 = !this.dict.ContainsKey(key3) ? string.Empty : this.dict[key3];
+                    string key2 = string.Format("shipratelink{0}", index);
+                    string url = !this.dict.ContainsKey(key2) ? string.Empty : this.dict[key2];
+                    string key3 = string.Format("shipfee{0}", index);
+                    string fee = !this.dict.ContainsKey(key3) ? string.Empty : this.dict[key3];
                     // A missing fee stays -1. A fee that is present but not numeric becomes 0,
                     // because TryParse sets its output to 0 on failure.
-                    int result = -1;
-                    if (!string.IsNullOrEmpty(str3))
-                        int.TryParse(str3, out result);
-                    ReSubmitForm.ShipItem shipItem = new ReSubmitForm.ShipItem(str1, str2, result);
-                    string key4 = string.Format("longdistshipping{0}", (object)index);
+                    int price = -1;
+                    if (!string.IsNullOrEmpty(fee))
+                        int.TryParse(fee, out price);
+                    ReSubmitForm.ShipItem shipItem = new ReSubmitForm.ShipItem(name, url, price);
+                    string key4 = string.Format("longdistshipping{0}", index);
                     // The regional fees are only read when longdistshipping is exactly "1".
                     // Otherwise the item keeps no regional prices.
                     if (string.Equals(!this.dict.ContainsKey(key4) ? string.Empty : this.dict[key4], "1"))
                     {
-                        string key5 = string.Format("hokkaidoshipping{0}", (object)index);
+                        string key5 = string.Format("hokkaidoshipping{0}", index);
                         string str4 = !this.dict.ContainsKey(key5) ? string.Empty : this.dict[key5];
                         int hokkaido = -1;
                         if (!string.IsNullOrEmpty(str4))
                             int.TryParse(str4, out hokkaido);
-                        string key6 = string.Format("okinawashipping{0}", (object)index);
+                        string key6 = string.Format("okinawashipping{0}", index);
                         string str5 = !this.dict.ContainsKey(key6) ? string.Empty : this.dict[key6];
                         int okinawa = -1;
                         if (!string.IsNullOrEmpty(str5))
                             int.TryParse(str5, out okinawa);
-                        string key7 = string.Format("isolatedislandshipping{0}", (object)index);
+                        string key7 = string.Format("isolatedislandshipping{0}", index);
                         string str6 = !this.dict.ContainsKey(key7) ? string.Empty : this.dict[key7];
                         int isolated = -1;
                         if (!string.IsNullOrEmpty(str6))
                             int.TryParse(str6, out isolated);
                         shipItem.SetPrice(hokkaido, okinawa, isolated);
                     }
-                    this.exComboBox11.Items.Add((object)shipItem);
+                    this.exComboBox11.Items.Add(shipItem);
                 }
             }
             // The first shipping entry is selected so the fee controls show a value. An empty list
@@ -233,40 +230,40 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("shiptime"))
             {
                 string value = this.dict["shiptime"];
-                this.radioButton11.Checked = object.Equals((object)value, this.radioButton11.Tag);
-                this.radioButton12.Checked = object.Equals((object)value, this.radioButton12.Tag);
+                this.radioButton11.Checked = object.Equals(value, this.radioButton11.Tag);
+                this.radioButton12.Checked = object.Equals(value, this.radioButton12.Tag);
             }
             this.exComboBox7.Items.Clear();
             for (int index = 1; index <= 10; ++index)
             {
-                string key = string.Format("bkname{0}", (object)index);
+                string key = string.Format("bkname{0}", index);
                 string str = !this.dict.ContainsKey(key) ? string.Empty : this.dict[key];
                 if (!string.IsNullOrEmpty(str))
-                    this.exComboBox7.Items.Add((object)str);
+                    this.exComboBox7.Items.Add(str);
             }
             if (this.exComboBox7.Items.Count != 0)
                 this.exComboBox7.SelectedIndex = 0;
             this.exComboBox8.Items.Clear();
             for (int index = 1; index <= 10; ++index)
             {
-                string key = string.Format("paymethod{0}", (object)index);
+                string key = string.Format("paymethod{0}", index);
                 string str = !this.dict.ContainsKey(key) ? string.Empty : this.dict[key];
                 if (!string.IsNullOrEmpty(str))
-                    this.exComboBox8.Items.Add((object)str);
+                    this.exComboBox8.Items.Add(str);
             }
             if (this.exComboBox8.Items.Count != 0)
                 this.exComboBox8.SelectedIndex = 0;
             this.checkBox11.Checked = this.dict.ContainsKey("auc_payment_ypmOK") && this.dict["auc_payment_ypmOK"] == "ypmOK";
-            this.checkBox12.Checked = this.dict.ContainsKey("aspj1") && object.Equals((object)this.dict["aspj1"], this.checkBox12.Tag);
-            this.checkBox13.Checked = this.dict.ContainsKey("aspj3") && object.Equals((object)this.dict["aspj3"], this.checkBox13.Tag);
-            this.checkBox14.Checked = this.dict.ContainsKey("aspj4") && object.Equals((object)this.dict["aspj4"], this.checkBox14.Tag);
+            this.checkBox12.Checked = this.dict.ContainsKey("aspj1") && object.Equals(this.dict["aspj1"], this.checkBox12.Tag);
+            this.checkBox13.Checked = this.dict.ContainsKey("aspj3") && object.Equals(this.dict["aspj3"], this.checkBox13.Tag);
+            this.checkBox14.Checked = this.dict.ContainsKey("aspj4") && object.Equals(this.dict["aspj4"], this.checkBox14.Tag);
             // This box is ticked whenever at least one payment method was loaded.
             this.checkBox15.Checked = this.exComboBox8.Items.Count != 0;
             if (this.dict.ContainsKey("retpolicy"))
             {
                 string value = this.dict["retpolicy"];
-                this.radioButton16.Checked = object.Equals((object)value, this.radioButton16.Tag);
-                this.radioButton17.Checked = object.Equals((object)value, this.radioButton17.Tag);
+                this.radioButton16.Checked = object.Equals(value, this.radioButton16.Tag);
+                this.radioButton17.Checked = object.Equals(value, this.radioButton17.Tag);
             }
             this.textBox6.Text = !this.dict.ContainsKey("retpolicy_comment") ? string.Empty : this.dict["retpolicy_comment"];
             // A missing shipschedule selects radioButton24. GetValues removes the key again when
@@ -274,10 +271,10 @@ namespace ヤフオク_取引管理アプリ
             if (this.dict.ContainsKey("shipschedule"))
             {
                 string value = this.dict["shipschedule"];
-                this.radioButton21.Checked = object.Equals((object)value, this.radioButton21.Tag);
-                this.radioButton22.Checked = object.Equals((object)value, this.radioButton22.Tag);
-                this.radioButton23.Checked = object.Equals((object)value, this.radioButton23.Tag);
-                this.radioButton25.Checked = object.Equals((object)value, this.radioButton25.Tag);
+                this.radioButton21.Checked = object.Equals(value, this.radioButton21.Tag);
+                this.radioButton22.Checked = object.Equals(value, this.radioButton22.Tag);
+                this.radioButton23.Checked = object.Equals(value, this.radioButton23.Tag);
+                this.radioButton25.Checked = object.Equals(value, this.radioButton25.Tag);
             }
             else
                 this.radioButton24.Checked = true;
@@ -289,13 +286,11 @@ namespace ヤフオク_取引管理アプリ
         /// </summary>
         private void GetValues()
         {
-            ReSubmitForm.voidDelegate voidDelegate;
             if (this.InvokeRequired)
             {
                 // Invoke blocks until the UI-thread call finishes, so dict is fully written when
                 // the calling thread continues.
-                voidDelegate = new ReSubmitForm.voidDelegate(this.GetValues);
-                this.Invoke((Delegate)voidDelegate);
+                this.Invoke(new ReSubmitForm.voidDelegate(this.GetValues));
             }
             else
             {
@@ -427,13 +422,13 @@ namespace ヤフオク_取引管理アプリ
                 if (this.radioButton10.Checked)
                     this.dict["shipping"] = this.radioButton10.Tag.ToString();
                 // Index 0 means no size or weight, so the key is removed. Weight is written as the
-                // value from indexes, not as the index.
+                // value from weights, not as the index.
                 if (this.exComboBox9.SelectedIndex > 0)
                     this.dict["itemsize"] = this.exComboBox9.SelectedIndex.ToString();
                 else
                     this.dict.Remove("itemsize");
                 if (this.exComboBox10.SelectedIndex > 0)
-                    this.dict["itemweight"] = this.indexes[this.exComboBox10.SelectedIndex].ToString();
+                    this.dict["itemweight"] = this.weights[this.exComboBox10.SelectedIndex].ToString();
                 else
                     this.dict.Remove("itemweight");
                 this.dict["ypkOK"] = this.checkBox16.Checked ? "1" : "0";
@@ -444,16 +439,16 @@ namespace ヤフオク_取引管理アプリ
                     this.dict["shippinginput"] = this.radioButton19.Tag.ToString();
                 if (this.radioButton20.Checked)
                     this.dict["shippinginput"] = this.radioButton20.Tag.ToString();
-                // items is read at the size combo's index, so items must have at least as many
+                // sizes is read at the size combo's index, so sizes must have at least as many
                 // entries as exComboBox9.
-                int num1 = this.items[this.exComboBox9.SelectedIndex];
-                int selectedIndex = this.exComboBox10.SelectedIndex;
-                if (this.isBeta && (this.exComboBox11.Items.Contains((object)"ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains((object)"はこBOON") || this.exComboBox11.Items.Contains((object)"ゆうパック (お手軽版)")))
+                int size = this.sizes[this.exComboBox9.SelectedIndex];
+                int weightIndex = this.exComboBox10.SelectedIndex;
+                if (this.isBeta && (this.exComboBox11.Items.Contains("ヤフネコ!パック (宅急便)") || this.exComboBox11.Items.Contains("はこBOON") || this.exComboBox11.Items.Contains("ゆうパック (お手軽版)")))
                 {
                     // In beta, size and weight are written under both key pairs. A value of 0
                     // becomes empty.
-                    this.dict["delivery_size"] = this.dict["itemsize"] = num1 == 0 ? string.Empty : num1.ToString();
-                    this.dict["delivery_weight"] = this.dict["itemweight"] = selectedIndex == 0 ? string.Empty : selectedIndex.ToString();
+                    this.dict["delivery_size"] = this.dict["itemsize"] = size == 0 ? string.Empty : size.ToString();
+                    this.dict["delivery_weight"] = this.dict["itemweight"] = weightIndex == 0 ? string.Empty : weightIndex.ToString();
                 }
                 // All carrier flags are cleared before the list is rebuilt, so a carrier dropped
                 // from the list does not stay set.
@@ -473,48 +468,42 @@ namespace ヤフオク_取引管理アプリ
                 this.dict.Remove("selectedHacoboonMiniCvsPref");
                 // Custom slot numbering starts at 1 and only advances for custom entries. For
                 // example, the list [ネコポス, A, B] stores A as shipname1 and B as shipname2.
-                int num2 = 1;
+                int slot = 1;
                 foreach (ReSubmitForm.ShipItem shipItem in this.exComboBox11.Items)
                 {
                     // A null entry ends the scan. Later entries are not written.
                     if (shipItem == null)
                         break;
-                    int selectedIndex1;
                     // Fixed carriers are recognised by comparing the ShipItem with its display
                     // name. The names must match those used in SetValues.
-                    if (shipItem.Equals((object)"ヤフネコ!パック (ネコポス)"))
+                    if (shipItem.Equals("ヤフネコ!パック (ネコポス)"))
                         this.dict["is_yahuneko_nekoposu_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)"))
+                    else if (shipItem.Equals("ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)"))
                         this.dict["is_yahuneko_taqbin_compact_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ヤフネコ!パック (宅急便)"))
+                    else if (shipItem.Equals("ヤフネコ!パック (宅急便)"))
                         this.dict["is_yahuneko_taqbin_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ゆうパケット (お手軽版)"))
+                    else if (shipItem.Equals("ゆうパケット (お手軽版)"))
                         this.dict["is_jp_yupacket_official_ship"] = "yes";
-                    else if (shipItem.Equals((object)"ゆうパック (お手軽版)"))
+                    else if (shipItem.Equals("ゆうパック (お手軽版)"))
                         this.dict["is_jp_yupack_official_ship"] = "yes";
-                    else if (!shipItem.Equals((object)"はこBOON"))
+                    else if (!shipItem.Equals("はこBOON"))
                     {
-                        if (shipItem.Equals((object)"はこBOON mini"))
+                        if (shipItem.Equals("はこBOON mini"))
                         {
                             this.dict["is_hbmini_ship"] = "yes";
-                            Dictionary<string, string> dict = this.dict;
-                            string key = "selectedHacoboonMiniCvsPref";
-                            int num3;
                             // The chosen prefecture index is also kept in miniPref.
-                            this.miniPref = num3 = this.exComboBox13.SelectedIndex;
-                            int num4 = num3;
-                            string str = num4.ToString();
-                            dict[key] = str;
+                            this.miniPref = this.exComboBox13.SelectedIndex;
+                            this.dict["selectedHacoboonMiniCvsPref"] = this.miniPref.ToString();
                         }
                         else
                         {
-                            string key1 = string.Format("shipname{0}", (object)num2);
-                            string key2 = string.Format("shipratelink{0}", (object)num2);
-                            string key3 = string.Format("shipfee{0}", (object)num2);
-                            string key4 = string.Format("longdistshipping{0}", (object)num2);
-                            string key5 = string.Format("hokkaidoshipping{0}", (object)num2);
-                            string key6 = string.Format("okinawashipping{0}", (object)num2);
-                            string key7 = string.Format("isolatedislandshipping{0}", (object)num2);
+                            string key1 = string.Format("shipname{0}", slot);
+                            string key2 = string.Format("shipratelink{0}", slot);
+                            string key3 = string.Format("shipfee{0}", slot);
+                            string key4 = string.Format("longdistshipping{0}", slot);
+                            string key5 = string.Format("hokkaidoshipping{0}", slot);
+                            string key6 = string.Format("okinawashipping{0}", slot);
+                            string key7 = string.Format("isolatedislandshipping{0}", slot);
                             this.dict["is_other_ship"] = "yes";
                             this.dict[key1] = shipItem.Name;
                             // A rate link is kept only outside beta, when a URL exists and the
@@ -523,19 +512,16 @@ namespace ヤフオク_取引管理アプリ
                                 this.dict[key2] = shipItem.URL;
                             else
                                 this.dict.Remove(key2);
-                            Dictionary<string, string> dictionary1 = this.dict;
-                            string key8 = key3;
-                            string str1;
+                            string fee;
                             // A fixed fee is stored only when radioButton9 is checked, the item
                             // has no URL and the price is 0 or more. Otherwise the fee is empty.
                             if (this.radioButton9.Checked && string.IsNullOrEmpty(shipItem.URL) && shipItem.Price >= 0)
                             {
-                                selectedIndex1 = shipItem.Price;
-                                str1 = selectedIndex1.ToString();
+                                fee = shipItem.Price.ToString();
                             }
                             else
-                                str1 = string.Empty;
-                            dictionary1[key8] = str1;
+                                fee = string.Empty;
+                            this.dict[key3] = fee;
                             // The long-distance flag requires checkBox18 to be enabled. A disabled
                             // checkBox18 removes the flag for every entry.
                             if (this.checkBox18.Enabled && shipItem.LongFlag)
@@ -550,21 +536,21 @@ namespace ヤフオク_取引管理アプリ
                                 this.dict[key6] = this.checkBox18.Enabled && shipItem.LongFlag && shipItem.Okinawa != -1 ? shipItem.Okinawa.ToString() : string.Empty;
                                 this.dict[key7] = this.checkBox18.Enabled && shipItem.LongFlag && shipItem.Isolated != -1 ? shipItem.Isolated.ToString() : string.Empty;
                             }
-                            ++num2;
+                            ++slot;
                         }
                     }
                 }
                 // Slots after the last custom entry, up to 10, are cleared so entries from earlier
                 // saves do not remain.
-                for (; num2 <= 10; ++num2)
+                for (; slot <= 10; ++slot)
                 {
-                    string key1 = string.Format("shipname{0}", (object)num2);
-                    string key2 = string.Format("shipratelink{0}", (object)num2);
-                    string key3 = string.Format("shipfee{0}", (object)num2);
-                    string key4 = string.Format("longdistshipping{0}", (object)num2);
-                    string key5 = string.Format("hokkaidoshipping{0}", (object)num2);
-                    string key6 = string.Format("okinawashipping{0}", (object)num2);
-                    string key7 = string.Format("isolatedislandshipping{0}", (object)num2);
+                    string key1 = string.Format("shipname{0}", slot);
+                    string key2 = string.Format("shipratelink{0}", slot);
+                    string key3 = string.Format("shipfee{0}", slot);
+                    string key4 = string.Format("longdistshipping{0}", slot);
+                    string key5 = string.Format("hokkaidoshipping{0}", slot);
+                    string key6 = string.Format("okinawashipping{0}", slot);
+                    string key7 = string.Format("isolatedislandshipping{0}", slot);
                     this.dict[key3] = string.Empty;
                     this.dict.Remove(key4);
                     if (this.isBeta)
@@ -593,7 +579,7 @@ namespace ヤフオク_取引管理アプリ
                     this.dict["shiptime"] = this.radioButton12.Tag.ToString();
                 for (int index = 0; index < 10; ++index)
                 {
-                    string key = string.Format("bkname{0}", (object)(index + 1));
+                    string key = string.Format("bkname{0}", index + 1);
                     // Bank names are kept only while the combo box is enabled. Otherwise all ten
                     // keys are removed.
                     if (index < this.exComboBox7.Items.Count && this.exComboBox7.Enabled)
@@ -603,7 +589,7 @@ namespace ヤフオク_取引管理アプリ
                 }
                 for (int index = 0; index < 10; ++index)
                 {
-                    string key = string.Format("paymethod{0}", (object)(index + 1));
+                    string key = string.Format("paymethod{0}", index + 1);
                     // Payment methods follow the same rule: they are kept only while exComboBox8
                     // is enabled.
                     if (index < this.exComboBox8.Items.Count && this.exComboBox8.Enabled)
@@ -674,7 +660,7 @@ namespace ヤフオク_取引管理アプリ
                         return;
                     // The worker is started before ShowDialog, because ShowDialog blocks until the
                     // dialog closes.
-                    this.backgroundWorker1.RunWorkerAsync((object)1);
+                    this.backgroundWorker1.RunWorkerAsync(1);
                     if (this.exForm == null || this.exForm.IsDisposed)
                         this.exForm = new Utilities.ExForm(new EventHandler(this.exForm_CancelEvent));
                     // The dialog button starts disabled. Code elsewhere is expected to enable it.
@@ -683,7 +669,7 @@ namespace ヤフオク_取引管理アプリ
                     // returns instead.
                     if (this.exForm.Visible)
                         return;
-                    this.exForm.ShowDialog((IWin32Window)this);
+                    this.exForm.ShowDialog(this);
                 }
             }
             catch (Exception ex)
@@ -704,11 +690,10 @@ namespace ヤフオク_取引管理アプリ
                 if (!Clipboard.ContainsText())
                     return;
                 string input = Clipboard.GetText();
-                string str = string.Empty;
+                string tags = string.Empty;
                 foreach (Match match in Regex.Matches(input, "<(img|IMG).+?>"))
-                    str = str + match.Value + "<br />\r\n";
-                TextBox textBox = this.textBox2;
-                textBox.Text = textBox.Text.Substring(0, this.textBox2.SelectionStart) + str + this.textBox2.Text.Substring(this.textBox2.SelectionStart + this.textBox2.SelectionLength);
+                    tags = tags + match.Value + "<br />\r\n";
+                this.textBox2.Text = this.textBox2.Text.Substring(0, this.textBox2.SelectionStart) + tags + this.textBox2.Text.Substring(this.textBox2.SelectionStart + this.textBox2.SelectionLength);
             }
             catch (Exception ex)
             {
@@ -724,8 +709,7 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                bool flag = this.LoadValue();
-                if (flag)
+                if (this.LoadValue())
                     this.ShowError(("タイトルと商品説明の差し替えに成功しました。").PadRight(Program.MsgPad), MessageBoxIcon.Asterisk);
                 else
                     this.ShowError(("タイトルと商品説明の差し替えに失敗しました。").PadRight(Program.MsgPad), MessageBoxIcon.Exclamation);
