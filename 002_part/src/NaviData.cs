@@ -156,25 +156,25 @@ namespace ヤフオク_取引管理アプリ
 			// A line may grow to 54 characters plus half the number of ASCII characters on it,
 			// since those count as half width. A line holding 20 ASCII characters breaks after
 			// about 64 characters.
-			int header_length = MAX_DISPLAY_LINE_LENGTH;
-			int before = 0;
-			int _around = 0;
+			int maxLength = MAX_DISPLAY_LINE_LENGTH;
+			int lineStart = 0;
+			int asciiCount = 0;
 			for (int i = 0; i < message.Length; i++)
 			{
-				if (message[i] <= 127) _around++;
+				if (message[i] <= 127) asciiCount++;
 				if ((message[i] == '\r') ||
 					(message[i] == '\n'))
 				{
-					before = i;
-					_around = 0;
+					lineStart = i;
+					asciiCount = 0;
 				}
-				else if ((i - before) > (header_length + (_around / 2)))
+				else if ((i - lineStart) > (maxLength + (asciiCount / 2)))
 				{
 					// After the inserted CRLF, the line start moves past it and the ASCII count
 					// restarts for the new line.
 					message = message.Insert(i, "\r\n");
-					before = i = i + 2;
-					_around = 0;
+					lineStart = i = i + 2;
+					asciiCount = 0;
 				}
 			}
 			// 文字列に含まれる特殊文字を変換する
