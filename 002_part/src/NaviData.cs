@@ -204,7 +204,7 @@ namespace ヤフオク_取引管理アプリ
 			// of NaviBeta supply their own text.
 			if (GetType().Equals(typeof(NaviBeta)))
 			{
-				NaviBeta n = (NaviBeta)(object)this;
+				NaviBeta n = (NaviBeta)this;
 				if (n.IsInfo) return n.GetText();
 			}
 			// x picks the sender's role mark and y picks which name is the sender. When IsPartner
@@ -224,7 +224,7 @@ namespace ヤフオク_取引管理アプリ
 			if (prt.Length > max) prt = prt.Substring(0, max) + "...";
 			usr = HttpUtility.HtmlEncode(usr);
 			prt = HttpUtility.HtmlEncode(prt);
-			string title = GetType().Equals(typeof(NaviBeta)) ? ((NaviBeta)(object)this).Title : Title;
+			string title = GetType().Equals(typeof(NaviBeta)) ? ((NaviBeta)this).Title : Title;
 			title = HttpUtility.HtmlEncode(title);
 			string text = "\r\n" +
 				"<item>\r\n" +
