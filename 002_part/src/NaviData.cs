@@ -25,8 +25,8 @@ namespace ヤフオク_取引管理アプリ
 			"その他",
 			"その他"
 		};
-		private static string[] marks1 = new string[] { "連絡", "住所", "入金", "支払", "発送", "受取", "其他", "其他", "未定" };
-		internal static string[] marks2 = new string[] { "出", "落" };
+		private static string[] kindMarks = new string[] { "連絡", "住所", "入金", "支払", "発送", "受取", "其他", "其他", "未定" };
+		internal static string[] roleMarks = new string[] { "出", "落" };
 
 		private static Regex regex = new Regex(
 			"<div class=\"ptsMsgPopTtl\\s(?<type1>.*?)\">\n" +
@@ -69,7 +69,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			// Bit 0 picks the role mark (出/落). When bit 0x08 is set, the kind mark is forced to
 			// slot 7; otherwise it comes from the low 3 bits, so it stays within 0..7.
-			get { return string.Format("[{0}]{1}", marks2[(Type >> 0) & 1], marks1[((Type & 0x08) != 0) ? 7 : Type & 7]); }
+			get { return string.Format("[{0}]{1}", roleMarks[(Type >> 0) & 1], kindMarks[((Type & 0x08) != 0) ? 7 : Type & 7]); }
 		}
 
 		/// <summary>
@@ -229,7 +229,7 @@ namespace ヤフオク_取引管理アプリ
 			string text = "\r\n" +
 				"<item>\r\n" +
 				string.Format("<title>{0}</title>\r\n", title) +
-				string.Format("<from_to>({0}){1} → ({2}){3}</from_to>\r\n", marks2[x1], usr, marks2[x2], prt) +
+				string.Format("<from_to>({0}){1} → ({2}){3}</from_to>\r\n", roleMarks[x1], usr, roleMarks[x2], prt) +
 				string.Format("<date>{0}</date>\r\n", Date.Equals(DateTime.MinValue) ? string.Empty : Date.ToString("g")) +
 				string.Format("<type>{0:D4}</type>\r\n", Type) +
 				string.Format("<message>\r\n{0}\r\n</message>\r\n", HttpUtility.HtmlEncode(Message)) +
