@@ -56,7 +56,7 @@ namespace ヤフオク_取引管理アプリ
 
     public string GetToolTip()
     {
-      return this.IsEmpty ? string.Empty : string.Format("【コメント】\n{0}\n({1:g})", (object) this.MultiText, (object) this.Date);
+      return this.IsEmpty ? string.Empty : string.Format("【コメント】\n{0}\n({1:g})", this.MultiText, this.Date);
     }
 
     public override bool Equals(object obj)
@@ -72,7 +72,7 @@ namespace ヤフオク_取引管理アプリ
 
     public override string ToString()
     {
-      return this.IsEmpty ? string.Empty : string.Format("{0} ({1:g})", (object) this.SingleText, (object) this.Date);
+      return this.IsEmpty ? string.Empty : string.Format("{0} ({1:g})", this.SingleText, this.Date);
     }
 
     public static void Serialize(string file, List<CommentData> list)
@@ -82,7 +82,7 @@ namespace ヤフオク_取引管理アプリ
       // Japanese text comes back garbled.
       using (StreamWriter streamWriter = new StreamWriter(file, false, CommentData.enc))
       {
-        xmlSerializer.Serialize((TextWriter) streamWriter, (object) list);
+        xmlSerializer.Serialize(streamWriter, list);
       }
     }
 
@@ -90,7 +90,7 @@ namespace ヤフオク_取引管理アプリ
     {
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (List<CommentData>));
       using (StreamReader streamReader = new StreamReader(path, CommentData.enc))
-        return (List<CommentData>) xmlSerializer.Deserialize((TextReader) streamReader);
+        return (List<CommentData>) xmlSerializer.Deserialize(streamReader);
     }
   }
 }
