@@ -28,8 +28,7 @@ namespace ヤフオク_取引管理アプリ
             get
             {
                 // A trade counts as confirmed as soon as Body contains a 取引番号 heading.
-                Match match = Regex.Match(Body, @"<dt.*?>取引番号</dt>");
-                return match.Success;
+                return Regex.Match(Body, @"<dt.*?>取引番号</dt>").Success;
             }
         }
 
