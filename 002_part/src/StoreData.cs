@@ -115,13 +115,13 @@ namespace ヤフオク_取引管理アプリ
             // Each table row adds one line to Message. The first non-empty cell becomes a label
             // and the others follow it, so the cells "所在地" and "東京都" give "所在地 : 東京都\r\n".
             MatchCollection sellerInfoTR = Regex.Matches(sellerInfoGroup.Groups["info"].Value, @"<TR.*?>(?<tr>(?:.|\n)+?)</TR>");
-            foreach (Match mSI in sellerInfoTR)
+            foreach (Match row in sellerInfoTR)
             {
-                MatchCollection sellerInfoTD = Regex.Matches(mSI.Groups["tr"].Value, @"<SMALL>[(\r)?\n]*(<A.*?>)?(<B>)?(?<td>.*?)</(B|SMALL)>");
+                MatchCollection sellerInfoTD = Regex.Matches(row.Groups["tr"].Value, @"<SMALL>[(\r)?\n]*(<A.*?>)?(<B>)?(?<td>.*?)</(B|SMALL)>");
                 bool start = true;
-                foreach (Match mSIT in sellerInfoTD)
+                foreach (Match cell in sellerInfoTD)
                 {
-                    string value = mSIT.Groups["td"].Value;
+                    string value = cell.Groups["td"].Value;
                     if (!string.IsNullOrEmpty(value))
                     {
                         if (start)
