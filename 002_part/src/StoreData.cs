@@ -33,7 +33,7 @@ namespace ヤフオク_取引管理アプリ
         }
 
         /// <summary>
-        /// The decided flag lives in bit 8 of Type. The setter changes only that bit and keeps the
+        /// The decided flag is bit 3 (value 8) of Type. The setter changes only that bit and keeps the
         /// other bits of Type as they were.
         /// </summary>
         public bool IsDecided
