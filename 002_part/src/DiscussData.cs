@@ -13,8 +13,8 @@ namespace ヤフオク_取引管理アプリ
 	{
 		public string PostedBy = string.Empty;
 
-		private static string[] titles1 = new string[] { "投稿", "答え" };
-		private static string[] titles2 = new string[] { "公開", "非公開" };
+		private static string[] answerTitles = new string[] { "投稿", "答え" };
+		private static string[] secretTitles = new string[] { "公開", "非公開" };
 		private static string[] marks = new string[] { "投", "答" };
 
 		public int Number
@@ -28,7 +28,7 @@ namespace ヤフオク_取引管理アプリ
 
 		public string Title
 		{
-			get { return string.Format("{0} {1}({2})", titles1[this.IsAnswer ? 1 : 0], this.Number, titles2[this.IsSecret ? 1 : 0]); }
+			get { return string.Format("{0} {1}({2})", answerTitles[this.IsAnswer ? 1 : 0], this.Number, secretTitles[this.IsSecret ? 1 : 0]); }
 		}
 
 		public bool IsSecret
