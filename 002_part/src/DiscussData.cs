@@ -116,8 +116,7 @@ namespace ヤフオク_取引管理アプリ
 		public string GetText()
 		{
 			string type = (this.IsBidder) ? "落" : "出";
-			string by = this.PostedBy;
-			by = HttpUtility.HtmlEncode(by);
+			string by = HttpUtility.HtmlEncode(this.PostedBy);
 			return "\r\n<item>\r\n"
 				+ string.Format("<title>{0}</title>\r\n", this.Title)
 				+ string.Format("<from_to>({0}){1} →</from_to>\r\n", type, by)
