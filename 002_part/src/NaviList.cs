@@ -493,21 +493,21 @@ namespace ヤフオク_取引管理アプリ
 						}
 						if (j == 2)
 						{
-							int[] num4 = new int[3];
+							int[] amounts = new int[3];
 							// Postage comes from the trade-info block, not the item block.
 							val[2] = Regex.Match(match0.Groups["info"].Value, @"（送料：.+?円）\s*</div>").Value;
 							for (int k = 0; k < 3; k++)
 							{
 								// Failed parses leave 0. Example: @1,500 x 2 with postage 800
 								// gives 1,500*2+800 = 3,800.
-								int.TryParse(Regex.Match(val[k], @"：(?<value>.+?)[円個]").Groups["value"].Value.Trim().Replace(@",", string.Empty), out num4[k]);
+								int.TryParse(Regex.Match(val[k], @"：(?<value>.+?)[円個]").Groups["value"].Value.Trim().Replace(@",", string.Empty), out amounts[k]);
 							}
-							int num5 = num4[0] * num4[1] + num4[2];
-							mc = (num4[2] <= 0) ?
-								string.Format("合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0}）", num5, num4[0], num4[1]) :
-								string.Format(@"合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0} + \{3:#,0}）", num5, num4[0], num4[1], num4[2]);
+							int total = amounts[0] * amounts[1] + amounts[2];
+							mc = (amounts[2] <= 0) ?
+								string.Format("合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0}）", total, amounts[0], amounts[1]) :
+								string.Format(@"合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0} + \{3:#,0}）", total, amounts[0], amounts[1], amounts[2]);
 							// The parsed quantity is written back to the item.
-							Item.Num = num4[1];
+							Item.Num = amounts[1];
 						}
 					}
 					Match matchE = Regex.Match(Regex.Replace(mc, @"<[^<^>]*>", string.Empty), @"^[" + "\n" + @"\s]*(?<name>.+?)\s*(：\s*(?<value>.+?))?[" + "\n" + @"\s]*$");
