@@ -539,13 +539,13 @@ namespace ヤフオク_取引管理アプリ
 				// tab-separated lines from the respective tooltip.
 				if (IsBidder && Item.Paym != null || !IsBidder && Item.Recv != null)
 				{
-					string[] ss1 = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
+					string[] lines = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
 						.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-					for (int i = 0; i < ss1.Length; i++)
+					for (int i = 0; i < lines.Length; i++)
 					{
-						string[] ss2 = ss1[i].Split(new char[] { '\t' });
-						string name = GetTitleName(ss2[0], 8);
-						string value2 = (ss2.Length <= 1) ? string.Empty : ss2[1];
+						string[] fields = lines[i].Split(new char[] { '\t' });
+						string name = GetTitleName(fields[0], 8);
+						string value2 = (fields.Length <= 1) ? string.Empty : fields[1];
 						if (i == 0) value += "\r\n";
 						value += string.Format("{0}\t: {1}\r\n", name, value2);
 					}
@@ -612,9 +612,9 @@ namespace ヤフオク_取引管理アプリ
 						x = Regex.Replace(x, @"<p class=""TradeSubTotal__price"">(?<price>.*?)</p>", @"　（${price}）");
 						x = Regex.Replace(x, "<.*?>", string.Empty);
 						x = Regex.Replace(x, @"&r&n", "\r\n");
-						string[] sss = x.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-						for (int j = 0; j < sss.Length; j++) sss[j] = sss[j].Trim();
-						x = string.Join("\r\n", sss);
+						string[] lines = x.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+						for (int j = 0; j < lines.Length; j++) lines[j] = lines[j].Trim();
+						x = string.Join("\r\n", lines);
 						// URLs are left raw; other text is HTML-encoded.
 						if (!Regex.Match(x, @"^https?://", RegexOptions.IgnoreCase).Success)
 							x = HttpUtility.HtmlEncode(x);
@@ -760,11 +760,11 @@ namespace ヤフオク_取引管理アプリ
 			if (!string.IsNullOrEmpty(w1) && !string.IsNullOrEmpty(w2))
 			{
 				w1 = Regex.Replace(w1, "<!--(?:.|\n)+?-->", string.Empty);
-				string[] ss = w1.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w1 = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", ss) + "\n            </dd>\n        </dl>\n    </li>\n";
+				string[] lines = w1.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				w1 = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", lines) + "\n            </dd>\n        </dl>\n    </li>\n";
 				w2 = Regex.Replace(w2, "<!--(?:.|\n)+?-->", string.Empty);
-				ss = w2.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w2 = string.Join("\r\n", ss);
+				lines = w2.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				w2 = string.Join("\r\n", lines);
 			}
 			body = w1 + w2;
 			body = Regex.Replace(body, @"(?<!\r)\n", "\r\n").Trim('\r', '\n', '\t');
@@ -912,13 +912,13 @@ namespace ヤフオク_取引管理アプリ
 				{
 					if (IsBidder && Item.Paym != null || !IsBidder && Item.Recv != null)
 					{
-						string[] ss1 = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
+						string[] lines = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
 							.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-						for (int k = 0; k < ss1.Length; k++)
+						for (int k = 0; k < lines.Length; k++)
 						{
-							string[] ss2 = ss1[k].Split(new char[] { '\t' });
-							string name = GetTitleName(ss2[0], 8);
-							string value2 = (ss2.Length <= 1) ? string.Empty : ss2[1];
+							string[] fields = lines[k].Split(new char[] { '\t' });
+							string name = GetTitleName(fields[0], 8);
+							string value2 = (fields.Length <= 1) ? string.Empty : fields[1];
 							if (k == 0) message1 += "\r\n";
 							message1 += string.Format("{0}\t: {1}\r\n", name, value2);
 						}
