@@ -751,22 +751,22 @@ namespace ヤフオク_取引管理アプリ
 			StoreData data = Data as StoreData;
 			string body, info, policy;
 			#region 取引情報の取得
-			string w1 = Regex.Match(html,
+			string summary = Regex.Match(html,
 				"<div class=\"TradeSummary__table TradeSummary__table--inset\">(?<body>(?:.|\n)+?)\\s*</div>").Groups["body"].Value;
-			string w2 = Regex.Match(html,
+			string detail = Regex.Match(html,
 				"<div class=\"TradeDetail__inner js-expandContent\">\n[\\s\t\\r\\n]*<ul.*?>(?<body>(?:.|\n)+?)\\s*</div>[\\s\t\\r\\n]*<!-- 取引情報エクスパンドの中身はここまで-->").Groups["body"].Value;
 			// The two fragments are reshaped into one list only when both are found; otherwise
 			// they are joined as found.
-			if (!string.IsNullOrEmpty(w1) && !string.IsNullOrEmpty(w2))
+			if (!string.IsNullOrEmpty(summary) && !string.IsNullOrEmpty(detail))
 			{
-				w1 = Regex.Replace(w1, "<!--(?:.|\n)+?-->", string.Empty);
-				string[] lines = w1.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w1 = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", lines) + "\n            </dd>\n        </dl>\n    </li>\n";
-				w2 = Regex.Replace(w2, "<!--(?:.|\n)+?-->", string.Empty);
-				lines = w2.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w2 = string.Join("\r\n", lines);
+				summary = Regex.Replace(summary, "<!--(?:.|\n)+?-->", string.Empty);
+				string[] lines = summary.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				summary = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", lines) + "\n            </dd>\n        </dl>\n    </li>\n";
+				detail = Regex.Replace(detail, "<!--(?:.|\n)+?-->", string.Empty);
+				lines = detail.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				detail = string.Join("\r\n", lines);
 			}
-			body = w1 + w2;
+			body = summary + detail;
 			body = Regex.Replace(body, @"(?<!\r)\n", "\r\n").Trim('\r', '\n', '\t');
 			body = Regex.Replace(body, @"<(?<tag>(p|div|ul|li|dl|dt|dd)).*?>", @"<${tag}>");
 			body = Regex.Replace(body, @"</?div.*?>", string.Empty);
