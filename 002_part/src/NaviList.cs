@@ -867,8 +867,8 @@ namespace ヤフオク_取引管理アプリ
 					beta.Message = message;
 				}
 				MatchCollection mc1 = Regex.Matches(Regex.Match(html, @"<div class=""ProductInfo__body"">(?<value>(?:.|\n)+?)</div>").Groups["value"].Value, @"<dd.*?>(?<value>(?:.|\n)+?)</dd>");
-				NaviBeta value = new NaviBeta(@"取引の概要");
-				Item.Navi2.Add(value);
+				NaviBeta summary = new NaviBeta(@"取引の概要");
+				Item.Navi2.Add(summary);
 				string message1 = string.Empty;
 				for (int m = 0; m < mc1.Count; m++)
 				{
@@ -900,7 +900,7 @@ namespace ヤフオク_取引管理アプリ
 				}
 				// Assigned early and overwritten below, after the count and payment lines are
 				// added.
-				value.Message = message1;
+				summary.Message = message1;
 				if (Item != null)
 				{
 					string name = @"取引回数";
@@ -924,10 +924,10 @@ namespace ヤフオク_取引管理アプリ
 						}
 					}
 				}
-				value.Message = message1.TrimEnd('\r', '\n');
-				value.Message = Regex.Replace(value.Message, @"<.*?>", string.Empty);
-				value.IsBidder = ((value.Type >> 8) & 1) == 1;
-				value.IsPartner = !IsBidder == value.IsBidder;
+				summary.Message = message1.TrimEnd('\r', '\n');
+				summary.Message = Regex.Replace(summary.Message, @"<.*?>", string.Empty);
+				summary.IsBidder = ((summary.Type >> 8) & 1) == 1;
+				summary.IsPartner = !IsBidder == summary.IsBidder;
 				#endregion
 				#region その他の情報
 				MatchCollection mc2 = Regex.Matches(Regex.Match(html, "<div class=\"TradeDetail__body is-expandClose js-expand\">(?<value>(?:.|\n)+?)</ul>").Groups["value"].Value, "<li class=\"TradeDetail__item\">(?<value>(?:.|\n)+?)</li>");
