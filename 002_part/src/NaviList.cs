@@ -877,15 +877,15 @@ namespace ヤフオク_取引管理アプリ
 					// tags.
 					for (int n = (m == 1) ? 2 : 1, j = 0; j < n; j++)
 					{
-						string z = Regex.Replace(mc, "<.+?>", string.Empty);
+						string text = Regex.Replace(mc, "<.+?>", string.Empty);
 						if (m == 1)
 						{
-							MatchCollection x = Regex.Matches(mc, "<.+?>(?<value>.+?)</.+?>");
-							if (j < x.Count) z = x[j].Groups["value"].Value;
+							MatchCollection tags = Regex.Matches(mc, "<.+?>(?<value>.+?)</.+?>");
+							if (j < tags.Count) text = tags[j].Groups["value"].Value;
 						}
-						int y = z.IndexOf(@"：");
-						string name = (y == -1) ? z : z.Substring(0, y);
-						string value2 = (y == -1) ? z : z.Substring(y + 1, z.Length - (y + 1));
+						int colon = text.IndexOf(@"：");
+						string name = (colon == -1) ? text : text.Substring(0, colon);
+						string value2 = (colon == -1) ? text : text.Substring(colon + 1, text.Length - (colon + 1));
 						name = GetTitleName(name, 8);
 						if (m == 1 && j == 0) value2 += @" 個";
 						if (m == 2 || j == 1)
