@@ -994,12 +994,12 @@ namespace ヤフオク_取引管理アプリ
 					string value2 = HttpUtility.HtmlDecode(Regex.Match(value1, @"<dd.+?>(?<value>.+?)</dd>").Groups["value"].Value);
 					value2 = Regex.Replace(value2, @"<BR>", "\r\n", RegexOptions.IgnoreCase);
 					value2 = Regex.Replace(value2, @"<.+?>$", string.Empty);
-					NaviBeta b1 = new NaviBeta();
-					Item.Navi2.Add(b1);
-					Utilities.NtpDateTime.TryParseEx(date, out b1.Date);
+					NaviBeta beta = new NaviBeta();
+					Item.Navi2.Add(beta);
+					Utilities.NtpDateTime.TryParseEx(date, out beta.Date);
 					// Messages whose class does not start with "own" are the partner's.
-					b1.IsPartner = !name.StartsWith(@"own");
-					b1.Message = value2;
+					beta.IsPartner = !name.StartsWith(@"own");
+					beta.Message = value2;
 				}
 				#endregion
 			}
