@@ -1052,15 +1052,15 @@ namespace ヤフオク_取引管理アプリ
 				Type type = Data.GetType();
 				if (type.Equals(typeof(StoreData)))
 				{
-					return ((StoreData)Data).ToString();
+					return Data.ToString();
 				}
 				if (type.Equals(typeof(NaviData)))
 				{
-					return string.Format(@"{0} 件 {1}", Msg, (NaviData)Data);
+					return string.Format(@"{0} 件 {1}", Msg, Data);
 				}
 				if (type.Equals(typeof(NaviBeta)))
 				{
-					return string.Format(@"{0} 件 {1}", Msg, (NaviBeta)Data);
+					return string.Format(@"{0} 件 {1}", Msg, Data);
 				}
 			}
 			return string.Empty;
