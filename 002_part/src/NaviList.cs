@@ -850,11 +850,11 @@ namespace ヤフオク_取引管理アプリ
 				Item.Navi2 = new NaviList();
 				Item.Navi2.Item = Item;
 				#region 取引の概要
-				MatchCollection d = Regex.Matches(html, @"<div class=""TradeSummary"">(?<value>(?:.|\n)+?)<!-- /.TradeSummary__table -->");
+				MatchCollection summaries = Regex.Matches(html, @"<div class=""TradeSummary"">(?<value>(?:.|\n)+?)<!-- /.TradeSummary__table -->");
 				// Only the first summary block is used.
-				for (int i = 0; i < 1 && i < d.Count; i++)
+				for (int i = 0; i < 1 && i < summaries.Count; i++)
 				{
-					string value1 = d[i].Groups["value"].Value;
+					string value1 = summaries[i].Groups["value"].Value;
 					string title1 = Regex.Match(value1, @"<h2 class="".+__title"">(?<value>.+?)</h2>").Groups["value"].Value;
 					string name1 = Regex.Match(value1, @"<dt class="".+__name"">(?<value>.+?)</dt>").Groups["value"].Value;
 					string value2 = Regex.Match(value1, @"<dd class="".+__description"">(?<value>.+?)</dd>").Groups["value"].Value;
@@ -863,7 +863,7 @@ namespace ヤフオク_取引管理アプリ
 					string message = string.Empty;
 					name1 = GetTitleName(name1, 8);
 					message += string.Format(@"{0}" + "\t" + @": {1}", name1, value2);
-					if (i != d.Count - 1) message += "\r\n";
+					if (i != summaries.Count - 1) message += "\r\n";
 					beta.Message = message;
 				}
 				MatchCollection mc1 = Regex.Matches(Regex.Match(html, @"<div class=""ProductInfo__body"">(?<value>(?:.|\n)+?)</div>").Groups["value"].Value, @"<dd.*?>(?<value>(?:.|\n)+?)</dd>");
