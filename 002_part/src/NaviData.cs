@@ -226,7 +226,7 @@ namespace ヤフオク_取引管理アプリ
 			prt = HttpUtility.HtmlEncode(prt);
 			string title = GetType().Equals(typeof(NaviBeta)) ? ((NaviBeta)this).Title : Title;
 			title = HttpUtility.HtmlEncode(title);
-			string text = "\r\n" +
+			return "\r\n" +
 				"<item>\r\n" +
 				string.Format("<title>{0}</title>\r\n", title) +
 				string.Format("<from_to>({0}){1} → ({2}){3}</from_to>\r\n", roleMarks[x1], usr, roleMarks[x2], prt) +
@@ -234,7 +234,6 @@ namespace ヤフオク_取引管理アプリ
 				string.Format("<type>{0:D4}</type>\r\n", Type) +
 				string.Format("<message>\r\n{0}\r\n</message>\r\n", HttpUtility.HtmlEncode(Message)) +
 				"</item>\r\n\r\n";
-			return text;
 		}
 
 		#region IComparable メンバ
@@ -246,8 +245,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			NaviData r = (NaviData)obj;
 			// The comparison is negated so sorting puts the newest date first.
-			int result = -Date.CompareTo(r.Date);
-			return result;
+			return -Date.CompareTo(r.Date);
 		}
 
 		#endregion
