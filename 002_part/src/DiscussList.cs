@@ -229,8 +229,7 @@ namespace ヤフオク_取引管理アプリ {
         }
 
         public override string ToString() {
-            string		str = string.Format( "{0} 件", Msg ) ;
-            return ( Msg >= 0 ) ? str : string.Empty ;
+            return ( Msg >= 0 ) ? string.Format( "{0} 件", Msg ) : string.Empty ;
         }
     }
 }
