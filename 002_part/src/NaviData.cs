@@ -25,8 +25,8 @@ namespace ヤフオク_取引管理アプリ
 			"その他",
 			"その他"
 		};
-		private static string[] marks1 = new string[] { "連絡", "住所", "入金", "支払", "発送", "受取", "其他", "其他", "未定" };
-		internal static string[] marks2 = new string[] { "出", "落" };
+		private static string[] kindMarks = new string[] { "連絡", "住所", "入金", "支払", "発送", "受取", "其他", "其他", "未定" };
+		internal static string[] roleMarks = new string[] { "出", "落" };
 
 		private static Regex regex = new Regex(
 			"<div class=\"ptsMsgPopTtl\\s(?<type1>.*?)\">\n" +
@@ -69,7 +69,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			// Bit 0 picks the role mark (出/落). When bit 0x08 is set, the kind mark is forced to
 			// slot 7; otherwise it comes from the low 3 bits, so it stays within 0..7.
-			get { return string.Format("[{0}]{1}", marks2[(Type >> 0) & 1], marks1[((Type & 0x08) != 0) ? 7 : Type & 7]); }
+			get { return string.Format("[{0}]{1}", roleMarks[(Type >> 0) & 1], kindMarks[((Type & 0x08) != 0) ? 7 : Type & 7]); }
 		}
 
 		/// <summary>
@@ -156,25 +156,25 @@ namespace ヤフオク_取引管理アプリ
 			// A line may grow to 54 characters plus half the number of ASCII characters on it,
 			// since those count as half width. A line holding 20 ASCII characters breaks after
 			// about 64 characters.
-			int header_length = MAX_DISPLAY_LINE_LENGTH;
-			int before = 0;
-			int _around = 0;
+			int maxLength = MAX_DISPLAY_LINE_LENGTH;
+			int lineStart = 0;
+			int asciiCount = 0;
 			for (int i = 0; i < message.Length; i++)
 			{
-				if (message[i] <= 127) _around++;
+				if (message[i] <= 127) asciiCount++;
 				if ((message[i] == '\r') ||
 					(message[i] == '\n'))
 				{
-					before = i;
-					_around = 0;
+					lineStart = i;
+					asciiCount = 0;
 				}
-				else if ((i - before) > (header_length + (_around / 2)))
+				else if ((i - lineStart) > (maxLength + (asciiCount / 2)))
 				{
 					// After the inserted CRLF, the line start moves past it and the ASCII count
 					// restarts for the new line.
 					message = message.Insert(i, "\r\n");
-					before = i = i + 2;
-					_around = 0;
+					lineStart = i = i + 2;
+					asciiCount = 0;
 				}
 			}
 			// 文字列に含まれる特殊文字を変換する
@@ -204,7 +204,7 @@ namespace ヤフオク_取引管理アプリ
 			// of NaviBeta supply their own text.
 			if (GetType().Equals(typeof(NaviBeta)))
 			{
-				NaviBeta n = (NaviBeta)(object)this;
+				NaviBeta n = (NaviBeta)this;
 				if (n.IsInfo) return n.GetText();
 			}
 			// x picks the sender's role mark and y picks which name is the sender. When IsPartner
@@ -224,17 +224,16 @@ namespace ヤフオク_取引管理アプリ
 			if (prt.Length > max) prt = prt.Substring(0, max) + "...";
 			usr = HttpUtility.HtmlEncode(usr);
 			prt = HttpUtility.HtmlEncode(prt);
-			string title = GetType().Equals(typeof(NaviBeta)) ? ((NaviBeta)(object)this).Title : Title;
+			string title = GetType().Equals(typeof(NaviBeta)) ? ((NaviBeta)this).Title : Title;
 			title = HttpUtility.HtmlEncode(title);
-			string text = "\r\n" +
+			return "\r\n" +
 				"<item>\r\n" +
 				string.Format("<title>{0}</title>\r\n", title) +
-				string.Format("<from_to>({0}){1} → ({2}){3}</from_to>\r\n", marks2[x1], usr, marks2[x2], prt) +
+				string.Format("<from_to>({0}){1} → ({2}){3}</from_to>\r\n", roleMarks[x1], usr, roleMarks[x2], prt) +
 				string.Format("<date>{0}</date>\r\n", Date.Equals(DateTime.MinValue) ? string.Empty : Date.ToString("g")) +
 				string.Format("<type>{0:D4}</type>\r\n", Type) +
 				string.Format("<message>\r\n{0}\r\n</message>\r\n", HttpUtility.HtmlEncode(Message)) +
 				"</item>\r\n\r\n";
-			return text;
 		}
 
 		#region IComparable メンバ
@@ -246,8 +245,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			NaviData r = (NaviData)obj;
 			// The comparison is negated so sorting puts the newest date first.
-			int result = -Date.CompareTo(r.Date);
-			return result;
+			return -Date.CompareTo(r.Date);
 		}
 
 		#endregion

@@ -493,21 +493,21 @@ namespace ヤフオク_取引管理アプリ
 						}
 						if (j == 2)
 						{
-							int[] num4 = new int[3];
+							int[] amounts = new int[3];
 							// Postage comes from the trade-info block, not the item block.
 							val[2] = Regex.Match(match0.Groups["info"].Value, @"（送料：.+?円）\s*</div>").Value;
 							for (int k = 0; k < 3; k++)
 							{
 								// Failed parses leave 0. Example: @1,500 x 2 with postage 800
 								// gives 1,500*2+800 = 3,800.
-								int.TryParse(Regex.Match(val[k], @"：(?<value>.+?)[円個]").Groups["value"].Value.Trim().Replace(@",", string.Empty), out num4[k]);
+								int.TryParse(Regex.Match(val[k], @"：(?<value>.+?)[円個]").Groups["value"].Value.Trim().Replace(@",", string.Empty), out amounts[k]);
 							}
-							int num5 = num4[0] * num4[1] + num4[2];
-							mc = (num4[2] <= 0) ?
-								string.Format("合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0}）", num5, num4[0], num4[1]) :
-								string.Format(@"合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0} + \{3:#,0}）", num5, num4[0], num4[1], num4[2]);
+							int total = amounts[0] * amounts[1] + amounts[2];
+							mc = (amounts[2] <= 0) ?
+								string.Format("合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0}）", total, amounts[0], amounts[1]) :
+								string.Format(@"合計金額：{0:#,0} 円（@{1:#,0} x {2:#,0} + \{3:#,0}）", total, amounts[0], amounts[1], amounts[2]);
 							// The parsed quantity is written back to the item.
-							Item.Num = num4[1];
+							Item.Num = amounts[1];
 						}
 					}
 					Match matchE = Regex.Match(Regex.Replace(mc, @"<[^<^>]*>", string.Empty), @"^[" + "\n" + @"\s]*(?<name>.+?)\s*(：\s*(?<value>.+?))?[" + "\n" + @"\s]*$");
@@ -539,13 +539,13 @@ namespace ヤフオク_取引管理アプリ
 				// tab-separated lines from the respective tooltip.
 				if (IsBidder && Item.Paym != null || !IsBidder && Item.Recv != null)
 				{
-					string[] ss1 = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
+					string[] lines = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
 						.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-					for (int i = 0; i < ss1.Length; i++)
+					for (int i = 0; i < lines.Length; i++)
 					{
-						string[] ss2 = ss1[i].Split(new char[] { '\t' });
-						string name = GetTitleName(ss2[0], 8);
-						string value2 = (ss2.Length <= 1) ? string.Empty : ss2[1];
+						string[] fields = lines[i].Split(new char[] { '\t' });
+						string name = GetTitleName(fields[0], 8);
+						string value2 = (fields.Length <= 1) ? string.Empty : fields[1];
 						if (i == 0) value += "\r\n";
 						value += string.Format("{0}\t: {1}\r\n", name, value2);
 					}
@@ -612,9 +612,9 @@ namespace ヤフオク_取引管理アプリ
 						x = Regex.Replace(x, @"<p class=""TradeSubTotal__price"">(?<price>.*?)</p>", @"　（${price}）");
 						x = Regex.Replace(x, "<.*?>", string.Empty);
 						x = Regex.Replace(x, @"&r&n", "\r\n");
-						string[] sss = x.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-						for (int j = 0; j < sss.Length; j++) sss[j] = sss[j].Trim();
-						x = string.Join("\r\n", sss);
+						string[] lines = x.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+						for (int j = 0; j < lines.Length; j++) lines[j] = lines[j].Trim();
+						x = string.Join("\r\n", lines);
 						// URLs are left raw; other text is HTML-encoded.
 						if (!Regex.Match(x, @"^https?://", RegexOptions.IgnoreCase).Success)
 							x = HttpUtility.HtmlEncode(x);
@@ -751,22 +751,22 @@ namespace ヤフオク_取引管理アプリ
 			StoreData data = Data as StoreData;
 			string body, info, policy;
 			#region 取引情報の取得
-			string w1 = Regex.Match(html,
+			string summary = Regex.Match(html,
 				"<div class=\"TradeSummary__table TradeSummary__table--inset\">(?<body>(?:.|\n)+?)\\s*</div>").Groups["body"].Value;
-			string w2 = Regex.Match(html,
+			string detail = Regex.Match(html,
 				"<div class=\"TradeDetail__inner js-expandContent\">\n[\\s\t\\r\\n]*<ul.*?>(?<body>(?:.|\n)+?)\\s*</div>[\\s\t\\r\\n]*<!-- 取引情報エクスパンドの中身はここまで-->").Groups["body"].Value;
 			// The two fragments are reshaped into one list only when both are found; otherwise
 			// they are joined as found.
-			if (!string.IsNullOrEmpty(w1) && !string.IsNullOrEmpty(w2))
+			if (!string.IsNullOrEmpty(summary) && !string.IsNullOrEmpty(detail))
 			{
-				w1 = Regex.Replace(w1, "<!--(?:.|\n)+?-->", string.Empty);
-				string[] ss = w1.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w1 = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", ss) + "\n            </dd>\n        </dl>\n    </li>\n";
-				w2 = Regex.Replace(w2, "<!--(?:.|\n)+?-->", string.Empty);
-				ss = w2.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-				w2 = string.Join("\r\n", ss);
+				summary = Regex.Replace(summary, "<!--(?:.|\n)+?-->", string.Empty);
+				string[] lines = summary.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				summary = "<ul>\n    <li>\n        <dl>\n            <dt>取引情報</dt>\n            <dd>\n" + string.Join("\r\n", lines) + "\n            </dd>\n        </dl>\n    </li>\n";
+				detail = Regex.Replace(detail, "<!--(?:.|\n)+?-->", string.Empty);
+				lines = detail.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				detail = string.Join("\r\n", lines);
 			}
-			body = w1 + w2;
+			body = summary + detail;
 			body = Regex.Replace(body, @"(?<!\r)\n", "\r\n").Trim('\r', '\n', '\t');
 			body = Regex.Replace(body, @"<(?<tag>(p|div|ul|li|dl|dt|dd)).*?>", @"<${tag}>");
 			body = Regex.Replace(body, @"</?div.*?>", string.Empty);
@@ -850,11 +850,11 @@ namespace ヤフオク_取引管理アプリ
 				Item.Navi2 = new NaviList();
 				Item.Navi2.Item = Item;
 				#region 取引の概要
-				MatchCollection d = Regex.Matches(html, @"<div class=""TradeSummary"">(?<value>(?:.|\n)+?)<!-- /.TradeSummary__table -->");
+				MatchCollection summaries = Regex.Matches(html, @"<div class=""TradeSummary"">(?<value>(?:.|\n)+?)<!-- /.TradeSummary__table -->");
 				// Only the first summary block is used.
-				for (int i = 0; i < 1 && i < d.Count; i++)
+				for (int i = 0; i < 1 && i < summaries.Count; i++)
 				{
-					string value1 = d[i].Groups["value"].Value;
+					string value1 = summaries[i].Groups["value"].Value;
 					string title1 = Regex.Match(value1, @"<h2 class="".+__title"">(?<value>.+?)</h2>").Groups["value"].Value;
 					string name1 = Regex.Match(value1, @"<dt class="".+__name"">(?<value>.+?)</dt>").Groups["value"].Value;
 					string value2 = Regex.Match(value1, @"<dd class="".+__description"">(?<value>.+?)</dd>").Groups["value"].Value;
@@ -863,12 +863,12 @@ namespace ヤフオク_取引管理アプリ
 					string message = string.Empty;
 					name1 = GetTitleName(name1, 8);
 					message += string.Format(@"{0}" + "\t" + @": {1}", name1, value2);
-					if (i != d.Count - 1) message += "\r\n";
+					if (i != summaries.Count - 1) message += "\r\n";
 					beta.Message = message;
 				}
 				MatchCollection mc1 = Regex.Matches(Regex.Match(html, @"<div class=""ProductInfo__body"">(?<value>(?:.|\n)+?)</div>").Groups["value"].Value, @"<dd.*?>(?<value>(?:.|\n)+?)</dd>");
-				NaviBeta value = new NaviBeta(@"取引の概要");
-				Item.Navi2.Add(value);
+				NaviBeta summary = new NaviBeta(@"取引の概要");
+				Item.Navi2.Add(summary);
 				string message1 = string.Empty;
 				for (int m = 0; m < mc1.Count; m++)
 				{
@@ -877,15 +877,15 @@ namespace ヤフオク_取引管理アプリ
 					// tags.
 					for (int n = (m == 1) ? 2 : 1, j = 0; j < n; j++)
 					{
-						string z = Regex.Replace(mc, "<.+?>", string.Empty);
+						string text = Regex.Replace(mc, "<.+?>", string.Empty);
 						if (m == 1)
 						{
-							MatchCollection x = Regex.Matches(mc, "<.+?>(?<value>.+?)</.+?>");
-							if (j < x.Count) z = x[j].Groups["value"].Value;
+							MatchCollection tags = Regex.Matches(mc, "<.+?>(?<value>.+?)</.+?>");
+							if (j < tags.Count) text = tags[j].Groups["value"].Value;
 						}
-						int y = z.IndexOf(@"：");
-						string name = (y == -1) ? z : z.Substring(0, y);
-						string value2 = (y == -1) ? z : z.Substring(y + 1, z.Length - (y + 1));
+						int colon = text.IndexOf(@"：");
+						string name = (colon == -1) ? text : text.Substring(0, colon);
+						string value2 = (colon == -1) ? text : text.Substring(colon + 1, text.Length - (colon + 1));
 						name = GetTitleName(name, 8);
 						if (m == 1 && j == 0) value2 += @" 個";
 						if (m == 2 || j == 1)
@@ -900,7 +900,7 @@ namespace ヤフオク_取引管理アプリ
 				}
 				// Assigned early and overwritten below, after the count and payment lines are
 				// added.
-				value.Message = message1;
+				summary.Message = message1;
 				if (Item != null)
 				{
 					string name = @"取引回数";
@@ -912,22 +912,22 @@ namespace ヤフオク_取引管理アプリ
 				{
 					if (IsBidder && Item.Paym != null || !IsBidder && Item.Recv != null)
 					{
-						string[] ss1 = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
+						string[] lines = (IsBidder ? Item.Paym.GetToolTip() : Item.Recv.GetToolTip())
 							.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-						for (int k = 0; k < ss1.Length; k++)
+						for (int k = 0; k < lines.Length; k++)
 						{
-							string[] ss2 = ss1[k].Split(new char[] { '\t' });
-							string name = GetTitleName(ss2[0], 8);
-							string value2 = (ss2.Length <= 1) ? string.Empty : ss2[1];
+							string[] fields = lines[k].Split(new char[] { '\t' });
+							string name = GetTitleName(fields[0], 8);
+							string value2 = (fields.Length <= 1) ? string.Empty : fields[1];
 							if (k == 0) message1 += "\r\n";
 							message1 += string.Format("{0}\t: {1}\r\n", name, value2);
 						}
 					}
 				}
-				value.Message = message1.TrimEnd('\r', '\n');
-				value.Message = Regex.Replace(value.Message, @"<.*?>", string.Empty);
-				value.IsBidder = ((value.Type >> 8) & 1) == 1;
-				value.IsPartner = !IsBidder == value.IsBidder;
+				summary.Message = message1.TrimEnd('\r', '\n');
+				summary.Message = Regex.Replace(summary.Message, @"<.*?>", string.Empty);
+				summary.IsBidder = ((summary.Type >> 8) & 1) == 1;
+				summary.IsPartner = !IsBidder == summary.IsBidder;
 				#endregion
 				#region その他の情報
 				MatchCollection mc2 = Regex.Matches(Regex.Match(html, "<div class=\"TradeDetail__body is-expandClose js-expand\">(?<value>(?:.|\n)+?)</ul>").Groups["value"].Value, "<li class=\"TradeDetail__item\">(?<value>(?:.|\n)+?)</li>");
@@ -994,12 +994,12 @@ namespace ヤフオク_取引管理アプリ
 					string value2 = HttpUtility.HtmlDecode(Regex.Match(value1, @"<dd.+?>(?<value>.+?)</dd>").Groups["value"].Value);
 					value2 = Regex.Replace(value2, @"<BR>", "\r\n", RegexOptions.IgnoreCase);
 					value2 = Regex.Replace(value2, @"<.+?>$", string.Empty);
-					NaviBeta b1 = new NaviBeta();
-					Item.Navi2.Add(b1);
-					Utilities.NtpDateTime.TryParseEx(date, out b1.Date);
+					NaviBeta beta = new NaviBeta();
+					Item.Navi2.Add(beta);
+					Utilities.NtpDateTime.TryParseEx(date, out beta.Date);
 					// Messages whose class does not start with "own" are the partner's.
-					b1.IsPartner = !name.StartsWith(@"own");
-					b1.Message = value2;
+					beta.IsPartner = !name.StartsWith(@"own");
+					beta.Message = value2;
 				}
 				#endregion
 			}
@@ -1052,15 +1052,15 @@ namespace ヤフオク_取引管理アプリ
 				Type type = Data.GetType();
 				if (type.Equals(typeof(StoreData)))
 				{
-					return ((StoreData)Data).ToString();
+					return Data.ToString();
 				}
 				if (type.Equals(typeof(NaviData)))
 				{
-					return string.Format(@"{0} 件 {1}", Msg, (NaviData)Data);
+					return string.Format(@"{0} 件 {1}", Msg, Data);
 				}
 				if (type.Equals(typeof(NaviBeta)))
 				{
-					return string.Format(@"{0} 件 {1}", Msg, (NaviBeta)Data);
+					return string.Format(@"{0} 件 {1}", Msg, Data);
 				}
 			}
 			return string.Empty;
