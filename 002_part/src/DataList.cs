@@ -46,8 +46,8 @@ namespace ヤフオク_取引管理アプリ
 
 		public void Insert(int index, object obj)
 		{
-			DataClass obj2 = obj as DataClass;
-			if (obj2 != null) obj2.OwnerList = this;
+			DataClass data = obj as DataClass;
+			if (data != null) data.OwnerList = this;
 			base.Insert(index, obj);
 		}
 
