@@ -312,12 +312,12 @@ namespace ヤフオク_取引管理アプリ
 				using (var orgImg = ExImage.FromFile(file))
 				{
 					// The thumbnail width is clamped to 180..600, with a 4:3 target box.
-					double ratio = Math.Min(600, Math.Max(180, MainForm.ThumbWidth));
-					double ratioY = ratio * 3.0 / 4.0;
+					double boxWidth = Math.Min(600, Math.Max(180, MainForm.ThumbWidth));
+					double boxHeight = boxWidth * 3.0 / 4.0;
 					// The smaller scale factor is used, so the image fills the box on one side and
 					// overflows on the other. At width 200 the box is 200x150, so 800x600 becomes
 					// 200x150 and 1000x500 becomes 300x150.
-					double resizeRatio = Math.Min(orgImg.Width / ratio, orgImg.Height / ratioY);
+					double resizeRatio = Math.Min(orgImg.Width / boxWidth, orgImg.Height / boxHeight);
 					var newWidth = (Int32)(orgImg.Width / resizeRatio);
 					var newHeight = (Int32)(orgImg.Height / resizeRatio);
 
@@ -669,17 +669,17 @@ namespace ヤフオク_取引管理アプリ
 			Oid = items[17 - offset];
 			Seller = items[18 - offset];
 			Buyer = items[19 - offset];
-			var text1 = items[20 - offset];
+			var flagText = items[20 - offset];
 			// GetText writes Flag as "0x" plus six hex digits. For example "0x000802" parses to
 			// 2050, which is Type 2 with the IsStore bit set. A plain decimal value is still
 			// accepted.
-			if (!text1.StartsWith("0x", IgnoreCase))
+			if (!flagText.StartsWith("0x", IgnoreCase))
 			{
-				int.TryParse(text1, out Flag);
+				int.TryParse(flagText, out Flag);
 			}
 			else
 			{
-				int.TryParse(text1.Substring(2), HexStyle, null, out Flag);
+				int.TryParse(flagText.Substring(2), HexStyle, null, out Flag);
 			}
 		}
 
@@ -784,8 +784,8 @@ namespace ヤフオク_取引管理アプリ
 			// ignoring case. Any other object is compared by its ToString against ID.
 			if (obj.GetType().Equals(typeof(ItemData)))
 			{
-				ItemData obj2 = (ItemData)obj;
-				return string.Equals(ID, obj2.ID) && string.Equals(Partner, obj2.Partner, IgnoreCase);
+				ItemData item = (ItemData)obj;
+				return string.Equals(ID, item.ID) && string.Equals(Partner, item.Partner, IgnoreCase);
 			}
 			return ID.Equals(obj.ToString());
 		}
@@ -829,8 +829,8 @@ namespace ヤフオク_取引管理アプリ
 			IsBeta = true;
 			// Category becomes the names from the page's category path joined as "A > B > C". It
 			// is empty when no path is found.
-			var updata = Regex.Match(html, "\"category\":\\{\"path\":(?:.|\n)+?\\}\\]").Value;
-			var cates = Regex.Matches(updata, @"\{(.*?)\}");
+			var path = Regex.Match(html, "\"category\":\\{\"path\":(?:.|\n)+?\\}\\]").Value;
+			var cates = Regex.Matches(path, @"\{(.*?)\}");
 			var list = new List<string>();
 			foreach (Match cate in cates)
 			{
@@ -842,8 +842,8 @@ namespace ヤフオク_取引管理アプリ
 
 		public bool PreWork(Form form, string file, bool local)
 		{
-			var specialname = Path.GetFileNameWithoutExtension(file);
-			var specialdir = Path.Combine(Path.GetDirectoryName(file), specialname);
+			var name = Path.GetFileNameWithoutExtension(file);
+			var dir = Path.Combine(Path.GetDirectoryName(file), name);
 			var caption = "ヤフオク!取引管理アプリ  - [Webページの保存]";
 			// A local copy onto the item's own saved page is refused.
 			if (local && FileHtml == file)
@@ -855,19 +855,19 @@ namespace ヤフオク_取引管理アプリ
 			// An existing target folder is only offered for deletion when it is not the item's own
 			// folder. Yes deletes it permanently, No sends it to the recycle bin, and Cancel
 			// aborts the save.
-			if (DirHtml != specialdir)
+			if (DirHtml != dir)
 			{
-				if (Directory.Exists(specialdir))
+				if (Directory.Exists(dir))
 				{
 					var text = "フォルダが既に存在します。削除しますか？\n\n　・「はい」　　　\t: 直接捨てる\n　・「いいえ」　　\t: ごみ箱に入れる\n　・「キャンセル」\t:処理を中止する\n";
 					switch (MessageBox.Show(form, text.PadRight(20, '　'), caption,
 						MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
 					{
 						case DialogResult.Yes:
-							Directory.Delete(specialdir, recursive: true);
+							Directory.Delete(dir, recursive: true);
 							break;
 						case DialogResult.No:
-							FileSystem.DeleteDirectory(specialdir, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
+							FileSystem.DeleteDirectory(dir, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
 							break;
 						default:
 							return false;
@@ -970,7 +970,7 @@ namespace ヤフオク_取引管理アプリ
 
 			// 商品画像の保存
 			var matchesA = Regex.Matches(html1, "<img src=\"(?<img>[^>]+?)\"[^>]*?_画像\\d[^>]*?/>");
-			var list1 = new List<string>();
+			var urls = new List<string>();
 			int k = 1;
 			foreach (Match matchA in matchesA)
 			{
@@ -982,10 +982,10 @@ namespace ヤフオク_取引管理アプリ
 				var file2 = $"{dir}\\img{k:D2}{ext}";
 				// A repeated URL is saved only once, and k counts only new images, so the files
 				// are named img01, img02 and so on with no gaps.
-				if (!list1.Contains(url))
+				if (!urls.Contains(url))
 				{
 					var image = client.GetImage(url);
-					list1.Add(url);
+					urls.Add(url);
 
 					try
 					{
@@ -1414,13 +1414,13 @@ namespace ヤフオク_取引管理アプリ
 		public int SendReceive(ExWebClient client)
 		{
 			var resp = string.Empty;
-			var flag = 0;
+			var result = 0;
 			var html = client.DownloadText(UrlNavi);
 			var match = Regex.Match(html, "<input.*?class=\"libBtnRedL jsOnReceiveButton\".*?location.href='(?<url>.+?)';");
 			if (!match.Success)
 			{
 				resp = html;
-				flag = 1;
+				result = 1;
 			}
 			else
 			{
@@ -1430,12 +1430,12 @@ namespace ヤフオク_取引管理アプリ
 				if (match.Success)
 				{
 					resp = html2;
-					flag = 3;
+					result = 3;
 				}
 			}
 			Navi.DoWork1b(resp);
 			Navi.WriteFile();
-			return flag;
+			return result;
 		}
 
 		/// <summary>
@@ -1449,11 +1449,11 @@ namespace ヤフオク_取引管理アプリ
 
 			// 取引ナビを取得
 			var html = client.DownloadText(UrlNavi);
-			int flag = 0;
+			int result = 0;
 			var match0 = Regex.Match(html, @"<a.*?><span>落札者を評価する</span></a>");
 			if (match0.Success)
 			{
-				flag = 1;
+				result = 1;
 			}
 			else
 			{
@@ -1491,9 +1491,9 @@ namespace ヤフオク_取引管理アプリ
 
 				// コレクションに詰める
 				var post1 = new NameValueCollection();
-				foreach (Match match4 in matches3)
+				foreach (Match hidden in matches3)
 				{
-					post1.Add(match4.Groups["name"].Value, match4.Groups["value"].Value);
+					post1.Add(hidden.Groups["name"].Value, hidden.Groups["value"].Value);
 				}
 
 				// APIにポストしてレスポンスの取得
@@ -1506,13 +1506,13 @@ namespace ヤフオク_取引管理アプリ
 				if (match0.Success)
 				{
 					html = html1;
-					flag = 3;
+					result = 3;
 				}
 			}
 
 			Navi.DoWork1b(html);
 			Navi.WriteFile();
-			return flag;
+			return result;
 		}
 
 		public ShipmentData GetShipmentData()
