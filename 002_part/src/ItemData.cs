@@ -27,8 +27,8 @@ namespace ヤフオク_取引管理アプリ
 		/// be used in paths.
 		/// </summary>
 		private static Regex regex = new Regex(@"[\\\s/:*\?""<>\|]");
-		private static Regex regex1 = new Regex(@"<!--\nAUCTION-INFO\n-->(?<block1>(?:.|\n)+?)<!--\n/AUCTION-INFO\n-->\n\n<!--\nRATION-INFO\n-->(?<block2>(?:.|\n)+?)<!--\n/RATION-INFO\n-->");
-		private static Regex regex2 = new Regex("<TD VALIGN=\"top\".*?><SMALL>(<B>)?((?:.|\n)+?)(</B>)?</SMALL></TD>");
+		private static Regex regexEva = new Regex(@"<!--\nAUCTION-INFO\n-->(?<block1>(?:.|\n)+?)<!--\n/AUCTION-INFO\n-->\n\n<!--\nRATION-INFO\n-->(?<block2>(?:.|\n)+?)<!--\n/RATION-INFO\n-->");
+		private static Regex regexEvaCell = new Regex("<TD VALIGN=\"top\".*?><SMALL>(<B>)?((?:.|\n)+?)(</B>)?</SMALL></TD>");
 		private static Regex regex3 = new Regex("<td class=\"decTabHead01Off\"><p><a href=.*?>連絡掲示板（(?<msg>[\\d,]+)）</a></p></td>");
 		private static Regex regexA2 = new Regex("<img\\ssrc=\"(?<img>.*?)\"");
 		private Regex regexB1b = new Regex("<div.*?class=\"ProductExplanation__commentBody.*?\".*?>(\r?\n)*(?<text>(?:.|\n)+?)(\r?\n)*\\s*</div>\\s*\r?\n\\s*</div>\\s*\r?\n\\s*</div>\\s*\r?\n\\s*</div>\\s*<!-- /adoc -->\\s*\r?\n");
@@ -1341,7 +1341,7 @@ namespace ヤフオク_取引管理アプリ
 			data.Partner = IsSeller ? Buyer : Seller;
 
 			var html = client.DownloadText(UrlEva);
-			var match = regex1.Match(html);
+			var match = regexEva.Match(html);
 			if (!match.Success)
 				return null;
 
@@ -1351,7 +1351,7 @@ namespace ヤフオク_取引管理アプリ
 				if (string.IsNullOrEmpty(match.Groups["block2"].Value))
 					return null;
 
-				var matches = regex2.Matches(match.Groups["block2"].Value);
+				var matches = regexEvaCell.Matches(match.Groups["block2"].Value);
 				// The first three cells are the rating, the date and the comment. With fewer than
 				// three cells those fields stay unset.
 				if (matches.Count > 2)
