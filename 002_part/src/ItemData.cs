@@ -974,8 +974,7 @@ namespace ヤフオク_取引管理アプリ
 			int k = 1;
 			foreach (Match matchA in matchesA)
 			{
-				int percent = -3;
-				worker.ReportProgress(percent, "商品画像の保存中･･･。");
+				worker.ReportProgress(-3, "商品画像の保存中･･･。");
 				var url = matchA.Groups["img"].Value;
 				var ext = Path.GetExtension(url.Split('?')[0]);
 				var file1 = $"./{name}/img{k:D2}{ext}";
@@ -1022,8 +1021,7 @@ namespace ヤフオク_取引管理アプリ
 				k = 1;
 				foreach (Match matchB in matchesB)
 				{
-					int percent = -3;
-					worker.ReportProgress(percent, "追加画像の保存中･･･。");
+					worker.ReportProgress(-3, "追加画像の保存中･･･。");
 					var img = matchB.Groups["img"].Value;
 					var ext = Path.GetExtension(img.Split('?')[0]);
 					// Inline data: URIs are left in place.
