@@ -728,7 +728,7 @@ namespace ヤフオク_取引管理アプリ
 		public object[] GetObjects()
 		{
 			return new object[] { Thumbnail, TypeText1, ID, Title, Price,
-				IsOpened ? (object)null : (object)Date, Partner,
+				IsOpened ? null : (object)Date, Partner,
 				Navi.Data, Discuss.Data, Eva1, Eva2, EvaFlag,
 				SaveFlagText, Comment,
 				this};
@@ -742,7 +742,7 @@ namespace ヤフオク_取引管理アプリ
 		public object[] GetData()
 		{
 			return new object[] { TypeText1, ID, Title, Price, Num,
-				TotalPrice, IsOpened ? (object)null : (object)Date, Partner,
+				TotalPrice, IsOpened ? null : (object)Date, Partner,
 				Navi.Data, Discuss.Data, Eva1, Eva2, EvaFlag,
 				Num1, Num2,
 				SaveFlagText, CommentSingle};
