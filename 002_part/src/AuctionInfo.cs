@@ -394,9 +394,9 @@ namespace ヤフオク_取引管理アプリ
             var row = 0;
             for (var i = 0; i < list.Count; i++)
             {
-                var item = Regex.Match(list[i].Groups["value"].Value, "(?<name>(?:.|\n)+?)(<ul class=\"ProductProcedure__subItems\">(?<items>(?:.|\n)+?)</ul>|</li>)");
-                var list1 = Regex.Matches(item.Groups["items"].Value, "</span>(?<item>.+?)<.*?>");
-                var name = Regex.Replace(item.Groups["name"].Value, "(<.*?>|\n)", "");
+                var method = Regex.Match(list[i].Groups["value"].Value, "(?<name>(?:.|\n)+?)(<ul class=\"ProductProcedure__subItems\">(?<items>(?:.|\n)+?)</ul>|</li>)");
+                var list1 = Regex.Matches(method.Groups["items"].Value, "</span>(?<item>.+?)<.*?>");
+                var name = Regex.Replace(method.Groups["name"].Value, "(<.*?>|\n)", "");
                 if (list1.Count == 0)
                 {
                     info_payment += "<TD VALIGN=\"middle\" BGCOLOR=\"#EEEEEE\" WIDTH=\"1%\" COLSPAN=\"2\"><SMALL>" + name + "</SMALL></TD></TR>\n";
