@@ -481,18 +481,18 @@ namespace ヤフオク_取引管理アプリ
                 Table = Table.Replace("<!--&配送方法2-->", info_shipp8);
             }
 
-            var str = info_shipp1.Groups[1].Value;
-            str = Regex.Replace(info_shipp1.Groups[1].Value, "<.*?alt=\"(?<alt>.*?)\".*?>", "(${alt})");
-            str = Regex.Replace(str, "</.+?>", "");
-            str = Regex.Replace(str, "<.+?>", " ");
-            str = GetHtmlString(html, "送料負担");
-            var body3 = GetHtmlString(html, "発送元");
-            var body4 = GetHtmlString(html, "海外発送");
-            var body5 = GetHtmlString(html, "発送までの日数");
-            Table = Table.Replace("<&送料負担>", ShipCharge = str);
-            Table = Table.Replace("<&商品発送元地域>", body3);
-            Table = Table.Replace("<&海外発送>", body4);
-            Table = Table.Replace("<&発送日数>", ShipDays = body5);
+            var charge = info_shipp1.Groups[1].Value;
+            charge = Regex.Replace(info_shipp1.Groups[1].Value, "<.*?alt=\"(?<alt>.*?)\".*?>", "(${alt})");
+            charge = Regex.Replace(charge, "</.+?>", "");
+            charge = Regex.Replace(charge, "<.+?>", " ");
+            charge = GetHtmlString(html, "送料負担");
+            var region = GetHtmlString(html, "発送元");
+            var overseas = GetHtmlString(html, "海外発送");
+            var days = GetHtmlString(html, "発送までの日数");
+            Table = Table.Replace("<&送料負担>", ShipCharge = charge);
+            Table = Table.Replace("<&商品発送元地域>", region);
+            Table = Table.Replace("<&海外発送>", overseas);
+            Table = Table.Replace("<&発送日数>", ShipDays = days);
             Table = Table.Replace("<&寸法>", ShipSize = info_shipp6.Groups[1].Value);
             Table = Table.Replace("<&重さ>", ShipWeight = info_shipp7.Groups[1].Value);
 
@@ -500,13 +500,13 @@ namespace ヤフオク_取引管理アプリ
 
             var match7 = Regex.Match(html, "<!--\nTopicPath\n-->((?:.|\n)+?)<!--\n/TopicPath\n-->");
             var list5 = Regex.Matches(match7.Groups[1].Value, "<a.+?\\s>[\n|\\s|<b>]*(.*?)</[ab]>");
-            var info1_body1 = string.Empty;
+            var category = string.Empty;
             for (var i = 0; i < list5.Count; i++)
             {
-                if (i != 0) info1_body1 += " > ";
-                info1_body1 += list5[i].Groups[1].Value;
+                if (i != 0) category += " > ";
+                category += list5[i].Groups[1].Value;
             }
-            Table = Table.Replace("<&カテゴリ>", info1_body1);
+            Table = Table.Replace("<&カテゴリ>", category);
 
             // 商品説明を設定
 
