@@ -552,14 +552,14 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                var objRequest = WebRequest.Create(url);
-                ((HttpWebRequest)objRequest).Referer = "https://auctions.yahoo.co.jp/";
-                objRequest.Timeout = 500;
-                using (var response = objRequest.GetResponse())
+                var req = WebRequest.Create(url);
+                ((HttpWebRequest)req).Referer = "https://auctions.yahoo.co.jp/";
+                req.Timeout = 500;
+                using (var response = req.GetResponse())
                 {
                     var contentLength = response.Headers["Content-Length"];
-                    int.TryParse(contentLength, out var num);
-                    return num;
+                    int.TryParse(contentLength, out var length);
+                    return length;
                 }
             }
             catch
