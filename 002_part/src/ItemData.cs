@@ -27,8 +27,8 @@ namespace ヤフオク_取引管理アプリ
 		/// be used in paths.
 		/// </summary>
 		private static Regex regex = new Regex(@"[\\\s/:*\?""<>\|]");
-		private static Regex regex1 = new Regex(@"<!--\nAUCTION-INFO\n-->(?<block1>(?:.|\n)+?)<!--\n/AUCTION-INFO\n-->\n\n<!--\nRATION-INFO\n-->(?<block2>(?:.|\n)+?)<!--\n/RATION-INFO\n-->");
-		private static Regex regex2 = new Regex("<TD VALIGN=\"top\".*?><SMALL>(<B>)?((?:.|\n)+?)(</B>)?</SMALL></TD>");
+		private static Regex regexEva = new Regex(@"<!--\nAUCTION-INFO\n-->(?<block1>(?:.|\n)+?)<!--\n/AUCTION-INFO\n-->\n\n<!--\nRATION-INFO\n-->(?<block2>(?:.|\n)+?)<!--\n/RATION-INFO\n-->");
+		private static Regex regexEvaCell = new Regex("<TD VALIGN=\"top\".*?><SMALL>(<B>)?((?:.|\n)+?)(</B>)?</SMALL></TD>");
 		private static Regex regex3 = new Regex("<td class=\"decTabHead01Off\"><p><a href=.*?>連絡掲示板（(?<msg>[\\d,]+)）</a></p></td>");
 		private static Regex regexA2 = new Regex("<img\\ssrc=\"(?<img>.*?)\"");
 		private Regex regexB1b = new Regex("<div.*?class=\"ProductExplanation__commentBody.*?\".*?>(\r?\n)*(?<text>(?:.|\n)+?)(\r?\n)*\\s*</div>\\s*\r?\n\\s*</div>\\s*\r?\n\\s*</div>\\s*\r?\n\\s*</div>\\s*<!-- /adoc -->\\s*\r?\n");
@@ -312,12 +312,12 @@ namespace ヤフオク_取引管理アプリ
 				using (var orgImg = ExImage.FromFile(file))
 				{
 					// The thumbnail width is clamped to 180..600, with a 4:3 target box.
-					double ratio = Math.Min(600, Math.Max(180, MainForm.ThumbWidth));
-					double ratioY = ratio * 3.0 / 4.0;
+					double boxWidth = Math.Min(600, Math.Max(180, MainForm.ThumbWidth));
+					double boxHeight = boxWidth * 3.0 / 4.0;
 					// The smaller scale factor is used, so the image fills the box on one side and
 					// overflows on the other. At width 200 the box is 200x150, so 800x600 becomes
 					// 200x150 and 1000x500 becomes 300x150.
-					double resizeRatio = Math.Min(orgImg.Width / ratio, orgImg.Height / ratioY);
+					double resizeRatio = Math.Min(orgImg.Width / boxWidth, orgImg.Height / boxHeight);
 					var newWidth = (Int32)(orgImg.Width / resizeRatio);
 					var newHeight = (Int32)(orgImg.Height / resizeRatio);
 
@@ -669,17 +669,17 @@ namespace ヤフオク_取引管理アプリ
 			Oid = items[17 - offset];
 			Seller = items[18 - offset];
 			Buyer = items[19 - offset];
-			var text1 = items[20 - offset];
+			var flagText = items[20 - offset];
 			// GetText writes Flag as "0x" plus six hex digits. For example "0x000802" parses to
 			// 2050, which is Type 2 with the IsStore bit set. A plain decimal value is still
 			// accepted.
-			if (!text1.StartsWith("0x", IgnoreCase))
+			if (!flagText.StartsWith("0x", IgnoreCase))
 			{
-				int.TryParse(text1, out Flag);
+				int.TryParse(flagText, out Flag);
 			}
 			else
 			{
-				int.TryParse(text1.Substring(2), HexStyle, null, out Flag);
+				int.TryParse(flagText.Substring(2), HexStyle, null, out Flag);
 			}
 		}
 
@@ -728,7 +728,7 @@ namespace ヤフオク_取引管理アプリ
 		public object[] GetObjects()
 		{
 			return new object[] { Thumbnail, TypeText1, ID, Title, Price,
-				IsOpened ? (object)null : (object)Date, Partner,
+				IsOpened ? null : (object)Date, Partner,
 				Navi.Data, Discuss.Data, Eva1, Eva2, EvaFlag,
 				SaveFlagText, Comment,
 				this};
@@ -742,7 +742,7 @@ namespace ヤフオク_取引管理アプリ
 		public object[] GetData()
 		{
 			return new object[] { TypeText1, ID, Title, Price, Num,
-				TotalPrice, IsOpened ? (object)null : (object)Date, Partner,
+				TotalPrice, IsOpened ? null : (object)Date, Partner,
 				Navi.Data, Discuss.Data, Eva1, Eva2, EvaFlag,
 				Num1, Num2,
 				SaveFlagText, CommentSingle};
@@ -784,8 +784,8 @@ namespace ヤフオク_取引管理アプリ
 			// ignoring case. Any other object is compared by its ToString against ID.
 			if (obj.GetType().Equals(typeof(ItemData)))
 			{
-				ItemData obj2 = (ItemData)obj;
-				return string.Equals(ID, obj2.ID) && string.Equals(Partner, obj2.Partner, IgnoreCase);
+				ItemData item = (ItemData)obj;
+				return string.Equals(ID, item.ID) && string.Equals(Partner, item.Partner, IgnoreCase);
 			}
 			return ID.Equals(obj.ToString());
 		}
@@ -829,8 +829,8 @@ namespace ヤフオク_取引管理アプリ
 			IsBeta = true;
 			// Category becomes the names from the page's category path joined as "A > B > C". It
 			// is empty when no path is found.
-			var updata = Regex.Match(html, "\"category\":\\{\"path\":(?:.|\n)+?\\}\\]").Value;
-			var cates = Regex.Matches(updata, @"\{(.*?)\}");
+			var path = Regex.Match(html, "\"category\":\\{\"path\":(?:.|\n)+?\\}\\]").Value;
+			var cates = Regex.Matches(path, @"\{(.*?)\}");
 			var list = new List<string>();
 			foreach (Match cate in cates)
 			{
@@ -842,8 +842,8 @@ namespace ヤフオク_取引管理アプリ
 
 		public bool PreWork(Form form, string file, bool local)
 		{
-			var specialname = Path.GetFileNameWithoutExtension(file);
-			var specialdir = Path.Combine(Path.GetDirectoryName(file), specialname);
+			var name = Path.GetFileNameWithoutExtension(file);
+			var dir = Path.Combine(Path.GetDirectoryName(file), name);
 			var caption = "ヤフオク!取引管理アプリ  - [Webページの保存]";
 			// A local copy onto the item's own saved page is refused.
 			if (local && FileHtml == file)
@@ -855,19 +855,19 @@ namespace ヤフオク_取引管理アプリ
 			// An existing target folder is only offered for deletion when it is not the item's own
 			// folder. Yes deletes it permanently, No sends it to the recycle bin, and Cancel
 			// aborts the save.
-			if (DirHtml != specialdir)
+			if (DirHtml != dir)
 			{
-				if (Directory.Exists(specialdir))
+				if (Directory.Exists(dir))
 				{
 					var text = "フォルダが既に存在します。削除しますか？\n\n　・「はい」　　　\t: 直接捨てる\n　・「いいえ」　　\t: ごみ箱に入れる\n　・「キャンセル」\t:処理を中止する\n";
 					switch (MessageBox.Show(form, text.PadRight(20, '　'), caption,
 						MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
 					{
 						case DialogResult.Yes:
-							Directory.Delete(specialdir, recursive: true);
+							Directory.Delete(dir, recursive: true);
 							break;
 						case DialogResult.No:
-							FileSystem.DeleteDirectory(specialdir, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
+							FileSystem.DeleteDirectory(dir, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
 							break;
 						default:
 							return false;
@@ -970,22 +970,21 @@ namespace ヤフオク_取引管理アプリ
 
 			// 商品画像の保存
 			var matchesA = Regex.Matches(html1, "<img src=\"(?<img>[^>]+?)\"[^>]*?_画像\\d[^>]*?/>");
-			var list1 = new List<string>();
+			var urls = new List<string>();
 			int k = 1;
 			foreach (Match matchA in matchesA)
 			{
-				int percent = -3;
-				worker.ReportProgress(percent, "商品画像の保存中･･･。");
+				worker.ReportProgress(-3, "商品画像の保存中･･･。");
 				var url = matchA.Groups["img"].Value;
 				var ext = Path.GetExtension(url.Split('?')[0]);
 				var file1 = $"./{name}/img{k:D2}{ext}";
 				var file2 = $"{dir}\\img{k:D2}{ext}";
 				// A repeated URL is saved only once, and k counts only new images, so the files
 				// are named img01, img02 and so on with no gaps.
-				if (!list1.Contains(url))
+				if (!urls.Contains(url))
 				{
 					var image = client.GetImage(url);
-					list1.Add(url);
+					urls.Add(url);
 
 					try
 					{
@@ -1022,8 +1021,7 @@ namespace ヤフオク_取引管理アプリ
 				k = 1;
 				foreach (Match matchB in matchesB)
 				{
-					int percent = -3;
-					worker.ReportProgress(percent, "追加画像の保存中･･･。");
+					worker.ReportProgress(-3, "追加画像の保存中･･･。");
 					var img = matchB.Groups["img"].Value;
 					var ext = Path.GetExtension(img.Split('?')[0]);
 					// Inline data: URIs are left in place.
@@ -1341,7 +1339,7 @@ namespace ヤフオク_取引管理アプリ
 			data.Partner = IsSeller ? Buyer : Seller;
 
 			var html = client.DownloadText(UrlEva);
-			var match = regex1.Match(html);
+			var match = regexEva.Match(html);
 			if (!match.Success)
 				return null;
 
@@ -1351,7 +1349,7 @@ namespace ヤフオク_取引管理アプリ
 				if (string.IsNullOrEmpty(match.Groups["block2"].Value))
 					return null;
 
-				var matches = regex2.Matches(match.Groups["block2"].Value);
+				var matches = regexEvaCell.Matches(match.Groups["block2"].Value);
 				// The first three cells are the rating, the date and the comment. With fewer than
 				// three cells those fields stay unset.
 				if (matches.Count > 2)
@@ -1414,13 +1412,13 @@ namespace ヤフオク_取引管理アプリ
 		public int SendReceive(ExWebClient client)
 		{
 			var resp = string.Empty;
-			var flag = 0;
+			var result = 0;
 			var html = client.DownloadText(UrlNavi);
 			var match = Regex.Match(html, "<input.*?class=\"libBtnRedL jsOnReceiveButton\".*?location.href='(?<url>.+?)';");
 			if (!match.Success)
 			{
 				resp = html;
-				flag = 1;
+				result = 1;
 			}
 			else
 			{
@@ -1430,12 +1428,12 @@ namespace ヤフオク_取引管理アプリ
 				if (match.Success)
 				{
 					resp = html2;
-					flag = 3;
+					result = 3;
 				}
 			}
 			Navi.DoWork1b(resp);
 			Navi.WriteFile();
-			return flag;
+			return result;
 		}
 
 		/// <summary>
@@ -1449,11 +1447,11 @@ namespace ヤフオク_取引管理アプリ
 
 			// 取引ナビを取得
 			var html = client.DownloadText(UrlNavi);
-			int flag = 0;
+			int result = 0;
 			var match0 = Regex.Match(html, @"<a.*?><span>落札者を評価する</span></a>");
 			if (match0.Success)
 			{
-				flag = 1;
+				result = 1;
 			}
 			else
 			{
@@ -1491,9 +1489,9 @@ namespace ヤフオク_取引管理アプリ
 
 				// コレクションに詰める
 				var post1 = new NameValueCollection();
-				foreach (Match match4 in matches3)
+				foreach (Match hidden in matches3)
 				{
-					post1.Add(match4.Groups["name"].Value, match4.Groups["value"].Value);
+					post1.Add(hidden.Groups["name"].Value, hidden.Groups["value"].Value);
 				}
 
 				// APIにポストしてレスポンスの取得
@@ -1506,13 +1504,13 @@ namespace ヤフオク_取引管理アプリ
 				if (match0.Success)
 				{
 					html = html1;
-					flag = 3;
+					result = 3;
 				}
 			}
 
 			Navi.DoWork1b(html);
 			Navi.WriteFile();
-			return flag;
+			return result;
 		}
 
 		public ShipmentData GetShipmentData()
