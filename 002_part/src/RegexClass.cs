@@ -37,7 +37,7 @@ namespace ヤフオク_取引管理アプリ
 		/// <summary>
 		/// 正規表現変換パターンを返します
 		/// </summary>
-		public string GetDefinision(bool wide, bool narrow, bool upper, bool lower)
+		public string GetDefinition(bool wide, bool narrow, bool upper, bool lower)
 		{
 			// Special entries are inserted as their raw text, ignoring the width and case options.
 			if (this.IsSpecial)
@@ -86,7 +86,7 @@ namespace ヤフオク_取引管理アプリ
 					lower |= string.Equals("L", c.Value, compare);
 				}
 				// Width conversion runs before case conversion, matching the order in
-				// GetDefinision.
+				// GetDefinition.
 				if (wide)
 					swap = SlipData.GetWideText(swap);
 				else if (narrow)
@@ -210,7 +210,7 @@ namespace ヤフオク_取引管理アプリ
 		{
 			if (this.IsSpecial)
 				return this.Name;
-			string def = this.GetDefinision(false, false, false, false);
+			string def = this.GetDefinition(false, false, false, false);
 			return string.Format("{0} : {1}", this.Name, def);
 		}
 

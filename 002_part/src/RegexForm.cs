@@ -312,7 +312,7 @@ namespace ヤフオク_取引管理アプリ
                         bool F2 = false;
                         bool F3 = (listKeys == Keys.ShiftKey);
                         bool F6 = false;
-                        string text = item.GetDefinision(F1, F2, F3, F6);
+                        string text = item.GetDefinition(F1, F2, F3, F6);
                         // Any move while pressed over an item starts the drag; DoDragDrop returns
                         // only when the drag ends, and the list gets no mouse-up for it.
                         listBox1.DoDragDrop(text, DragDropEffects.All);
