@@ -95,18 +95,18 @@ namespace ヤフオク_取引管理アプリ
 					swap = SlipData.GetUpperText(swap);
 				else if (lower)
 					swap = SlipData.GetLowerText(swap);
-				String Num1 = m.Groups["num1"].Value;
-				String Num2 = m.Groups["num2"].Value;
+				String startText = m.Groups["num1"].Value;
+				String countText = m.Groups["num2"].Value;
 				int Start, Count;
 				// An empty number becomes -1; an unparsable one becomes 0 through TryParse.
-				if (string.IsNullOrEmpty(Num1))
+				if (string.IsNullOrEmpty(startText))
 					Start = -1;
 				else
-					int.TryParse(Num1, out Start);
-				if (string.IsNullOrEmpty(Num2))
+					int.TryParse(startText, out Start);
+				if (string.IsNullOrEmpty(countText))
 					Count = -1;
 				else
-					int.TryParse(Num2, out Count);
+					int.TryParse(countText, out Count);
 				// Count 0 or less takes the rest from Start; a positive Count with no Start takes
 				// the last Count characters. Example: "ABCDEF" with "[,2]" gives "EF", with "[2,]"
 				// gives "CDEF", with "[1,3]" gives "BCD".
