@@ -299,20 +299,20 @@ namespace ヤフオク_取引管理アプリ
                 {
                     return;
                 }
-                Point index = listBox1.PointToClient(Control.MousePosition);
-                int ind = listBox1.IndexFromPoint(index);
-                if (ind != -1)
+                Point pos = listBox1.PointToClient(Control.MousePosition);
+                int index = listBox1.IndexFromPoint(pos);
+                if (index != -1)
                 {
-                    RegexClass item = listBox1.Items[ind] as RegexClass;
+                    RegexClass item = listBox1.Items[index] as RegexClass;
                     if (item != null)
                     {
                         // listKeys holds only the last key pressed, so Ctrl and Shift are never
                         // combined. The form's KeyUp, with KeyPreview on, also clears it.
-                        bool F1 = (listKeys == Keys.ControlKey);
-                        bool F2 = false;
-                        bool F3 = (listKeys == Keys.ShiftKey);
-                        bool F6 = false;
-                        string text = item.GetDefinition(F1, F2, F3, F6);
+                        bool wide = (listKeys == Keys.ControlKey);
+                        bool narrow = false;
+                        bool upper = (listKeys == Keys.ShiftKey);
+                        bool lower = false;
+                        string text = item.GetDefinition(wide, narrow, upper, lower);
                         // Any move while pressed over an item starts the drag; DoDragDrop returns
                         // only when the drag ends, and the list gets no mouse-up for it.
                         listBox1.DoDragDrop(text, DragDropEffects.All);
