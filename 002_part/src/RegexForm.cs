@@ -218,17 +218,17 @@ namespace ヤフオク_取引管理アプリ
             if ((form.Left - this.Width) > 0)
             {
                 this.Left = form.Left - this.Width;
-                this.Top = form.Top + (int)((form.Height - this.Height) / 2);
+                this.Top = form.Top + (form.Height - this.Height) / 2;
             }
             else if (form.Width > form.Height)
             {
-                this.Left = form.Left + (int)(form.Width / 2);
-                this.Top = form.Top + (int)(form.Height / 2);
+                this.Left = form.Left + form.Width / 2;
+                this.Top = form.Top + form.Height / 2;
             }
             else
             {
                 this.Left = form.Left + form.Width;
-                this.Top = form.Top + (int)((form.Height - this.Height) / 2);
+                this.Top = form.Top + (form.Height - this.Height) / 2;
             }
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
             if (this.Left < 0)
