@@ -394,9 +394,9 @@ namespace ヤフオク_取引管理アプリ
                     if (index >= last - 2)
                     {
                         Point lastPoint = rtbox.GetPositionFromCharIndex(last);
-                        Point beforPoint = rtbox.GetPositionFromCharIndex(last - 1);
+                        Point beforePoint = rtbox.GetPositionFromCharIndex(last - 1);
                         int diff1 = Math.Abs(pos.X - lastPoint.X);
-                        int diff2 = Math.Abs(pos.X - beforPoint.X);
+                        int diff2 = Math.Abs(pos.X - beforePoint.X);
                         if (diff1 < diff2) index = last;
                     }
                     // Replacing Text raises TextChanged, which refreshes the buttons; the inserted
@@ -456,12 +456,12 @@ namespace ヤフオク_取引管理アプリ
             {
                 // Replaces the job held in Tag, not the selected one, with the edited fields and
                 // moves it to the top.
-                RegexData item0 = comboBox1.Tag as RegexData;
-                RegexData item1 = GetRegexData();
-                comboBox1.Items.Remove(item0);
-                comboBox1.Items.Insert(0, item1);
+                RegexData current = comboBox1.Tag as RegexData;
+                RegexData data = GetRegexData();
+                comboBox1.Items.Remove(current);
+                comboBox1.Items.Insert(0, data);
                 comboBox1.SelectedIndex = 0;
-                comboBox1.Tag = item1;
+                comboBox1.Tag = data;
             }
             catch (Exception excep)
             {
@@ -715,18 +715,18 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                RegexData item0 = comboBox1.Tag as RegexData;
-                RegexData item1 = GetRegexData();
+                RegexData current = comboBox1.Tag as RegexData;
+                RegexData data = GetRegexData();
                 bool nameOK = !string.IsNullOrEmpty(comboBox1.Text);
-                bool changed = editFlag = item1.IsChanged(item0);
+                bool changed = editFlag = data.IsChanged(current);
 
-                button1.Enabled = (nameOK && !comboBox1.Items.Contains(item1));
-                button2.Enabled = (nameOK && item0 != null && changed);
+                button1.Enabled = (nameOK && !comboBox1.Items.Contains(data));
+                button2.Enabled = (nameOK && current != null && changed);
                 button3.Enabled = (comboBox1.SelectedIndex != -1);
-                if (item0 != null)
+                if (current != null)
                 {
-                    item0.ExeFlag = false;
-                    item0.EditFlag = true;
+                    current.ExeFlag = false;
+                    current.EditFlag = true;
                 }
                 button7.Text = "実行";
             }
