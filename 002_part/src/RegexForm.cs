@@ -506,8 +506,8 @@ namespace ヤフオク_取引管理アプリ
                 // program must exist.
                 openFileDialog1.CheckFileExists = !(btn.Equals(button6)); ;
 
-                string[] ss = textBox.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string path = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string path = (fields.Length > 0) ? fields[0] : string.Empty;
                 char[] chs = Path.GetInvalidPathChars();
                 // Tested first because Path.GetDirectoryName throws on invalid path characters.
                 if (!string.IsNullOrEmpty(path) && (path.IndexOfAny(chs) < 0))
@@ -526,9 +526,9 @@ namespace ヤフオク_取引管理アプリ
                 {
                     path = openFileDialog1.FileName.Trim('"');
                     textBox.Text = string.Format("\"{0}\"", path);
-                    for (int i = 1; i < ss.Length; i++)
+                    for (int i = 1; i < fields.Length; i++)
                     {
-                        textBox.Text += string.Format(",\"{0}\"", ss[i]);
+                        textBox.Text += string.Format(",\"{0}\"", fields[i]);
                     }
                 }
             }
@@ -542,11 +542,11 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                string[] ss = textBox1.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string path = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox1.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string path = (fields.Length > 0) ? fields[0] : string.Empty;
                 // Only the second field is passed as arguments; later fields are ignored. The path
                 // must name an existing file, so a bare command name is refused.
-                string arg = (ss.Length > 1) ? ss[1] : string.Empty;
+                string arg = (fields.Length > 1) ? fields[1] : string.Empty;
 
                 if (string.IsNullOrEmpty(path))
                 {
@@ -576,11 +576,11 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                string[] ss = textBox2.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string file = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox2.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string file = (fields.Length > 0) ? fields[0] : string.Empty;
                 // Without a second field the file is read and written as Shift-JIS. A name
                 // Encoding.GetEncoding does not know gives a message instead.
-                string code = (ss.Length > 1) ? ss[1] : "Shift-JIS";
+                string code = (fields.Length > 1) ? fields[1] : "Shift-JIS";
 
                 Encoding enc;
                 try
