@@ -258,12 +258,12 @@ namespace ヤフオク_取引管理アプリ
                 }
                 if (this.jobs[1] == 0)
                 {
-                    using (WebClient webClient2 = new WebClient())
+                    using (WebClient webClient = new WebClient())
                     {
-                        webClient2.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
-                        webClient2.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
-                        Uri addressKit = new Uri(ZipForm.ZipHost + "/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
-                        webClient2.DownloadFileAsync(addressKit, ZipForm.zip2, 1);
+                        webClient.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
+                        webClient.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
+                        Uri address = new Uri(ZipForm.ZipHost + "/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
+                        webClient.DownloadFileAsync(address, ZipForm.zip2, 1);
                     }
                 }
             }
