@@ -309,12 +309,12 @@ namespace ヤフオク_取引管理アプリ
                 // UserState is the jobs index given to DownloadFileAsync.
                 int i = (int)e.UserState;
                 this.jobs[i] = e.ProgressPercentage;
-                int j = this.jobs[0] * this.jobs[1];
+                int percent = this.jobs[0] * this.jobs[1];
                 // A negative product means exactly one job is running, so its own percentage is
                 // shown. For example {-1, 40} gives 40%. With both running the mean is shown, so
                 // {40, 60} gives 50%.
-                j = ((j < 0) ? (-j) : (this.jobs[0] + this.jobs[1]) / 2);
-                this.button1.Text = string.Format("{0}%", j);
+                percent = ((percent < 0) ? (-percent) : (this.jobs[0] + this.jobs[1]) / 2);
+                this.button1.Text = string.Format("{0}%", percent);
             }
             catch (Exception)
             {
@@ -337,11 +337,11 @@ namespace ヤフオク_取引管理アプリ
                         this.button1.Enabled = true;
                     }
                 }
-                int i = this.jobs[0] * this.jobs[1];
+                int percent = this.jobs[0] * this.jobs[1];
                 // Same combination as the progress handler. Reading starts only when it reaches
                 // 100, e.g. {100, 100} or {-1, 100}. A partial download leaves it below 100.
-                i = ((i < 0) ? (-i) : (this.jobs[0] + this.jobs[1]) / 2);
-                if (i == 100 && !this.backgroundWorker.IsBusy)
+                percent = ((percent < 0) ? (-percent) : (this.jobs[0] + this.jobs[1]) / 2);
+                if (percent == 100 && !this.backgroundWorker.IsBusy)
                 {
                     // Clearing the buffers makes LoadFile read the new CSVs again.
                     ZipForm.text1 = ZipForm.text2 = string.Empty;
