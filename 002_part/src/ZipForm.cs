@@ -424,18 +424,18 @@ namespace ヤフオク_取引管理アプリ
         // ファイルの解凍(Vbscript)
         private Process ExpandFile(string zip, string file)
         {
-            string text = Path.Combine(ZipForm.zip_dir, "expand.vbs");
-            if (!File.Exists(text))
+            string script = Path.Combine(ZipForm.zip_dir, "expand.vbs");
+            if (!File.Exists(script))
             {
                 // The script is written from the resources only once; an existing file is reused
                 // as is.
-                File.WriteAllText(text, Properties.Resources.expand);
+                File.WriteAllText(script, Properties.Resources.expand);
             }
             Process process = new Process();
             process.StartInfo.FileName = "cscript.exe";
             // The script gets its own path, the zip path, and the folder the CSV should end up in,
             // each quoted to allow spaces.
-            process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"", text, zip, Path.GetDirectoryName(file));
+            process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"", script, zip, Path.GetDirectoryName(file));
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.UseShellExecute = false;
             process.Start();
