@@ -447,15 +447,14 @@ namespace ヤフオク_取引管理アプリ
         {
             // The key is the seven-digit code in quotes, so it matches a whole CSV field. For
             // example Zip1=12 and Zip2=34 give "0120034".
-            string str = string.Format("\"{0:D3}{1:D4}\"", this.slip.Zip1, this.slip.Zip2);
-            List<string> list = ZipForm.SearchLines(text, str);
-            List<ExSlipData> list2 = new List<ExSlipData>();
-            foreach (string obj in list)
+            string key = string.Format("\"{0:D3}{1:D4}\"", this.slip.Zip1, this.slip.Zip2);
+            List<string> lines = ZipForm.SearchLines(text, key);
+            List<ExSlipData> result = new List<ExSlipData>();
+            foreach (string line in lines)
             {
-                ExSlipData item = new ExSlipData(true, obj);
-                list2.Add(item);
+                result.Add(new ExSlipData(true, line));
             }
-            return list2;
+            return result;
         }
         // 住所から郵便番号を取得
         private List<ExSlipData> GetZipCode(string text)
@@ -464,55 +463,54 @@ namespace ヤフオク_取引管理アプリ
             // address is split into an optional prefecture, a municipality and a remainder. For
             // example 東京都千代田区丸の内 gives add1=東京都, add2=千代田区, add3=丸の内.
             Match match = Regex.Match(SlipData.GetWideText(Regex.Replace(this.slip.Address, SlipData.Separater, "")), "^(?<add1>京都府|.+?[都道府県])?(?<add2>(.+市.+区|.+?[市区町村]))(?<add3>.*)$");
-            string str = string.Format("\"{0}\"", match.Groups["add2"].Value);
+            string key = string.Format("\"{0}\"", match.Groups["add2"].Value);
             if (!string.IsNullOrEmpty(match.Groups["add1"].Value))
             {
                 // With a prefecture, the key is "prefecture","municipality" as two adjacent quoted
                 // fields.
-                str = string.Format("\"{0}\",{1}", match.Groups["add1"].Value, str);
+                key = string.Format("\"{0}\",{1}", match.Groups["add1"].Value, key);
             }
-            List<string> list = ZipForm.SearchLines(text, str);
-            string text3 = match.Groups["add3"].Value;
-            List<string> list2 = new List<string>();
+            List<string> lines = ZipForm.SearchLines(text, key);
+            string rest = match.Groups["add3"].Value;
+            List<string> hits = new List<string>();
             // The remainder is shortened by one character per pass until at least one line
             // matches. An empty remainder accepts every line. Text in full-width parentheses is
             // removed from each line before matching, and the remainder is used as a regex
             // pattern.
-            while (text3.Length >= 0 && list2.Count == 0)
+            while (rest.Length >= 0 && hits.Count == 0)
             {
-                foreach (string text2 in list)
+                foreach (string line in lines)
                 {
-                    if (text3.Length == 0 || Regex.Match(Regex.Replace(text2, "（.+?）", ""), text3).Success)
+                    if (rest.Length == 0 || Regex.Match(Regex.Replace(line, "（.+?）", ""), rest).Success)
                     {
-                        list2.Add(text2);
+                        hits.Add(line);
                     }
                 }
                 // Stops after the pass with an empty remainder, so the loop always ends.
-                if (string.IsNullOrEmpty(text3))
+                if (string.IsNullOrEmpty(rest))
                 {
                     break;
                 }
-                text3 = ((text3.Length > 0) ? text3.Substring(0, text3.Length - 1) : string.Empty);
+                rest = ((rest.Length > 0) ? rest.Substring(0, rest.Length - 1) : string.Empty);
             }
-            List<ExSlipData> list3 = new List<ExSlipData>();
-            foreach (string obj in list2)
+            List<ExSlipData> result = new List<ExSlipData>();
+            foreach (string line in hits)
             {
-                ExSlipData item = new ExSlipData(false, obj);
-                list3.Add(item);
+                result.Add(new ExSlipData(false, line));
             }
-            return list3;
+            return result;
         }
         // 行を検索
         private static List<string> SearchLines(string text, string word)
         {
             List<string> list = new List<string>();
             int index = 0;
-            string text2;
+            string line;
             // Stops at the first empty result. Advancing index by one makes the next IndexOf start
             // past the current hit, so one occurrence is never returned twice.
-            while (index < text.Length && !string.IsNullOrEmpty(text2 = ZipForm.SearchLine(text, word, ref index)))
+            while (index < text.Length && !string.IsNullOrEmpty(line = ZipForm.SearchLine(text, word, ref index)))
             {
-                list.Add(text2);
+                list.Add(line);
                 index++;
             }
             return list;
@@ -532,19 +530,19 @@ namespace ヤフオク_取引管理アプリ
         {
             // Walks back to the CRLF before the hit. The returned text starts at that CRLF and
             // ends before the next one.
-            int num = index - 2;
-            while (num > 0 && !string.Equals(text.Substring(num, 2), "\r\n"))
+            int start = index - 2;
+            while (start > 0 && !string.Equals(text.Substring(start, 2), "\r\n"))
             {
-                num--;
+                start--;
             }
-            int num2 = text.IndexOf("\r\n", index + 1) - num;
+            int length = text.IndexOf("\r\n", index + 1) - start;
             // A hit too close to the start of the text, or a line with no CRLF after it, yields an
             // empty string.
-            if (num < 0 || num2 <= 0)
+            if (start < 0 || length <= 0)
             {
                 return string.Empty;
             }
-            return text.Substring(num, num2);
+            return text.Substring(start, length);
         }
 
         // Zipアーカイブの読込み
