@@ -571,12 +571,12 @@ namespace ヤフオク_取引管理アプリ
             // Only the first code-search row decides the result: 1 when its code equals the slip's
             // and the slip address contains its address, -1 otherwise, and 0 when there is no such
             // row.
-            foreach (object obj in this.dataGridView1.Rows)
+            foreach (DataGridViewRow row in this.dataGridView1.Rows)
             {
-                ExSlipData obj2 = ((DataGridViewRow)obj).Cells["DataColumn"].Value as ExSlipData;
-                if (obj2.FromZip)
+                ExSlipData obj = row.Cells["DataColumn"].Value as ExSlipData;
+                if (obj.FromZip)
                 {
-                    return (this.slip.Zip1 == obj2.Zip1 && this.slip.Zip2 == obj2.Zip2 && this.slip.Address.Replace(SlipData.Separater, "").Contains(obj2.Address.Replace(SlipData.Separater, ""))) ? 1 : -1;
+                    return (this.slip.Zip1 == obj.Zip1 && this.slip.Zip2 == obj.Zip2 && this.slip.Address.Replace(SlipData.Separater, "").Contains(obj.Address.Replace(SlipData.Separater, ""))) ? 1 : -1;
                 }
             }
             return 0;
@@ -663,27 +663,25 @@ namespace ヤフオク_取引管理アプリ
                     foreach (ExSlipData obj in (e.Result as List<ExSlipData>))
                     {
                         int index = this.dataGridView1.Rows.Add(obj.GetObject());
-                        foreach (object obj2 in this.dataGridView1.Rows[index].Cells)
+                        foreach (DataGridViewCell cell in this.dataGridView1.Rows[index].Cells)
                         {
-                            DataGridViewCell dataGridViewCell = (DataGridViewCell)obj2;
-                            dataGridViewCell.ToolTipText = obj.GetToolTipText();
+                            cell.ToolTipText = obj.GetToolTipText();
                         }
                     }
-                    DataGridViewColumn dataGridViewColumn = this.dataGridView1.Columns["DataColumn"];
                     // Rows are re-sorted after each batch by the hidden column that holds the
                     // entry object.
-                    this.dataGridView1.Sort(dataGridViewColumn, ListSortDirection.Ascending);
+                    this.dataGridView1.Sort(this.dataGridView1.Columns["DataColumn"], ListSortDirection.Ascending);
                     // Clearing the selection keeps OK disabled until the user picks a row.
-                    foreach (object obj3 in this.dataGridView1.SelectedRows)
+                    foreach (DataGridViewRow row in this.dataGridView1.SelectedRows)
                     {
-                        ((DataGridViewRow)obj3).Selected = false;
+                        row.Selected = false;
                     }
                     this.dataGridView1.Invalidate();
-                    int num = this.CheckMatch();
+                    int match = this.CheckMatch();
                     // The label and its colour are recomputed after every batch, because the
                     // code-search row may arrive after the other results.
-                    this.label1.Text = ((num == 1) ? "【 一致 】" : ((num == -1) ? "【 不一致 】" : string.Empty));
-                    this.label1.ForeColor = ((num == -1) ? Color.Crimson : Color.Black);
+                    this.label1.Text = ((match == 1) ? "【 一致 】" : ((match == -1) ? "【 不一致 】" : string.Empty));
+                    this.label1.ForeColor = ((match == -1) ? Color.Crimson : Color.Black);
                 }
                 else
                 {
