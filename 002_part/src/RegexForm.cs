@@ -218,17 +218,17 @@ namespace ヤフオク_取引管理アプリ
             if ((form.Left - this.Width) > 0)
             {
                 this.Left = form.Left - this.Width;
-                this.Top = form.Top + (int)((form.Height - this.Height) / 2);
+                this.Top = form.Top + (form.Height - this.Height) / 2;
             }
             else if (form.Width > form.Height)
             {
-                this.Left = form.Left + (int)(form.Width / 2);
-                this.Top = form.Top + (int)(form.Height / 2);
+                this.Left = form.Left + form.Width / 2;
+                this.Top = form.Top + form.Height / 2;
             }
             else
             {
                 this.Left = form.Left + form.Width;
-                this.Top = form.Top + (int)((form.Height - this.Height) / 2);
+                this.Top = form.Top + (form.Height - this.Height) / 2;
             }
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
             if (this.Left < 0)
@@ -299,20 +299,20 @@ namespace ヤフオク_取引管理アプリ
                 {
                     return;
                 }
-                Point index = listBox1.PointToClient(Control.MousePosition);
-                int ind = listBox1.IndexFromPoint(index);
-                if (ind != -1)
+                Point pos = listBox1.PointToClient(Control.MousePosition);
+                int index = listBox1.IndexFromPoint(pos);
+                if (index != -1)
                 {
-                    RegexClass item = listBox1.Items[ind] as RegexClass;
+                    RegexClass item = listBox1.Items[index] as RegexClass;
                     if (item != null)
                     {
                         // listKeys holds only the last key pressed, so Ctrl and Shift are never
                         // combined. The form's KeyUp, with KeyPreview on, also clears it.
-                        bool F1 = (listKeys == Keys.ControlKey);
-                        bool F2 = false;
-                        bool F3 = (listKeys == Keys.ShiftKey);
-                        bool F6 = false;
-                        string text = item.GetDefinision(F1, F2, F3, F6);
+                        bool wide = (listKeys == Keys.ControlKey);
+                        bool narrow = false;
+                        bool upper = (listKeys == Keys.ShiftKey);
+                        bool lower = false;
+                        string text = item.GetDefinition(wide, narrow, upper, lower);
                         // Any move while pressed over an item starts the drag; DoDragDrop returns
                         // only when the drag ends, and the list gets no mouse-up for it.
                         listBox1.DoDragDrop(text, DragDropEffects.All);
@@ -394,9 +394,9 @@ namespace ヤフオク_取引管理アプリ
                     if (index >= last - 2)
                     {
                         Point lastPoint = rtbox.GetPositionFromCharIndex(last);
-                        Point beforPoint = rtbox.GetPositionFromCharIndex(last - 1);
+                        Point beforePoint = rtbox.GetPositionFromCharIndex(last - 1);
                         int diff1 = Math.Abs(pos.X - lastPoint.X);
-                        int diff2 = Math.Abs(pos.X - beforPoint.X);
+                        int diff2 = Math.Abs(pos.X - beforePoint.X);
                         if (diff1 < diff2) index = last;
                     }
                     // Replacing Text raises TextChanged, which refreshes the buttons; the inserted
@@ -456,12 +456,12 @@ namespace ヤフオク_取引管理アプリ
             {
                 // Replaces the job held in Tag, not the selected one, with the edited fields and
                 // moves it to the top.
-                RegexData item0 = comboBox1.Tag as RegexData;
-                RegexData item1 = GetRegexData();
-                comboBox1.Items.Remove(item0);
-                comboBox1.Items.Insert(0, item1);
+                RegexData current = comboBox1.Tag as RegexData;
+                RegexData data = GetRegexData();
+                comboBox1.Items.Remove(current);
+                comboBox1.Items.Insert(0, data);
                 comboBox1.SelectedIndex = 0;
-                comboBox1.Tag = item1;
+                comboBox1.Tag = data;
             }
             catch (Exception excep)
             {
@@ -506,8 +506,8 @@ namespace ヤフオク_取引管理アプリ
                 // program must exist.
                 openFileDialog1.CheckFileExists = !(btn.Equals(button6)); ;
 
-                string[] ss = textBox.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string path = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string path = (fields.Length > 0) ? fields[0] : string.Empty;
                 char[] chs = Path.GetInvalidPathChars();
                 // Tested first because Path.GetDirectoryName throws on invalid path characters.
                 if (!string.IsNullOrEmpty(path) && (path.IndexOfAny(chs) < 0))
@@ -526,9 +526,9 @@ namespace ヤフオク_取引管理アプリ
                 {
                     path = openFileDialog1.FileName.Trim('"');
                     textBox.Text = string.Format("\"{0}\"", path);
-                    for (int i = 1; i < ss.Length; i++)
+                    for (int i = 1; i < fields.Length; i++)
                     {
-                        textBox.Text += string.Format(",\"{0}\"", ss[i]);
+                        textBox.Text += string.Format(",\"{0}\"", fields[i]);
                     }
                 }
             }
@@ -542,11 +542,11 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                string[] ss = textBox1.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string path = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox1.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string path = (fields.Length > 0) ? fields[0] : string.Empty;
                 // Only the second field is passed as arguments; later fields are ignored. The path
                 // must name an existing file, so a bare command name is refused.
-                string arg = (ss.Length > 1) ? ss[1] : string.Empty;
+                string arg = (fields.Length > 1) ? fields[1] : string.Empty;
 
                 if (string.IsNullOrEmpty(path))
                 {
@@ -576,11 +576,11 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                string[] ss = textBox2.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
-                string file = (ss.Length > 0) ? ss[0] : string.Empty;
+                string[] fields = textBox2.Text.Split(new string[] { "\"", ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string file = (fields.Length > 0) ? fields[0] : string.Empty;
                 // Without a second field the file is read and written as Shift-JIS. A name
                 // Encoding.GetEncoding does not know gives a message instead.
-                string code = (ss.Length > 1) ? ss[1] : "Shift-JIS";
+                string code = (fields.Length > 1) ? fields[1] : "Shift-JIS";
 
                 Encoding enc;
                 try
@@ -715,18 +715,18 @@ namespace ヤフオク_取引管理アプリ
         {
             try
             {
-                RegexData item0 = comboBox1.Tag as RegexData;
-                RegexData item1 = GetRegexData();
+                RegexData current = comboBox1.Tag as RegexData;
+                RegexData data = GetRegexData();
                 bool nameOK = !string.IsNullOrEmpty(comboBox1.Text);
-                bool changed = editFlag = item1.IsChanged(item0);
+                bool changed = editFlag = data.IsChanged(current);
 
-                button1.Enabled = (nameOK && !comboBox1.Items.Contains(item1));
-                button2.Enabled = (nameOK && item0 != null && changed);
+                button1.Enabled = (nameOK && !comboBox1.Items.Contains(data));
+                button2.Enabled = (nameOK && current != null && changed);
                 button3.Enabled = (comboBox1.SelectedIndex != -1);
-                if (item0 != null)
+                if (current != null)
                 {
-                    item0.ExeFlag = false;
-                    item0.EditFlag = true;
+                    current.ExeFlag = false;
+                    current.EditFlag = true;
                 }
                 button7.Text = "実行";
             }

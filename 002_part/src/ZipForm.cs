@@ -258,12 +258,12 @@ namespace ヤフオク_取引管理アプリ
                 }
                 if (this.jobs[1] == 0)
                 {
-                    using (WebClient webClient2 = new WebClient())
+                    using (WebClient webClient = new WebClient())
                     {
-                        webClient2.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
-                        webClient2.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
-                        Uri addressKit = new Uri(ZipForm.ZipHost + "/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
-                        webClient2.DownloadFileAsync(addressKit, ZipForm.zip2, 1);
+                        webClient.DownloadProgressChanged += this.webClient_DownloadProgressChanged;
+                        webClient.DownloadFileCompleted += this.webClient_DownloadFileCompleted;
+                        Uri address = new Uri(ZipForm.ZipHost + "/zipcode/dl/jigyosyo/zip/jigyosyo.zip");
+                        webClient.DownloadFileAsync(address, ZipForm.zip2, 1);
                     }
                 }
             }
@@ -309,12 +309,12 @@ namespace ヤフオク_取引管理アプリ
                 // UserState is the jobs index given to DownloadFileAsync.
                 int i = (int)e.UserState;
                 this.jobs[i] = e.ProgressPercentage;
-                int j = this.jobs[0] * this.jobs[1];
+                int percent = this.jobs[0] * this.jobs[1];
                 // A negative product means exactly one job is running, so its own percentage is
                 // shown. For example {-1, 40} gives 40%. With both running the mean is shown, so
                 // {40, 60} gives 50%.
-                j = ((j < 0) ? (-j) : (this.jobs[0] + this.jobs[1]) / 2);
-                this.button1.Text = string.Format("{0}%", j);
+                percent = ((percent < 0) ? (-percent) : (this.jobs[0] + this.jobs[1]) / 2);
+                this.button1.Text = string.Format("{0}%", percent);
             }
             catch (Exception)
             {
@@ -337,11 +337,11 @@ namespace ヤフオク_取引管理アプリ
                         this.button1.Enabled = true;
                     }
                 }
-                int i = this.jobs[0] * this.jobs[1];
+                int percent = this.jobs[0] * this.jobs[1];
                 // Same combination as the progress handler. Reading starts only when it reaches
                 // 100, e.g. {100, 100} or {-1, 100}. A partial download leaves it below 100.
-                i = ((i < 0) ? (-i) : (this.jobs[0] + this.jobs[1]) / 2);
-                if (i == 100 && !this.backgroundWorker.IsBusy)
+                percent = ((percent < 0) ? (-percent) : (this.jobs[0] + this.jobs[1]) / 2);
+                if (percent == 100 && !this.backgroundWorker.IsBusy)
                 {
                     // Clearing the buffers makes LoadFile read the new CSVs again.
                     ZipForm.text1 = ZipForm.text2 = string.Empty;
@@ -424,18 +424,18 @@ namespace ヤフオク_取引管理アプリ
         // ファイルの解凍(Vbscript)
         private Process ExpandFile(string zip, string file)
         {
-            string text = Path.Combine(ZipForm.zip_dir, "expand.vbs");
-            if (!File.Exists(text))
+            string script = Path.Combine(ZipForm.zip_dir, "expand.vbs");
+            if (!File.Exists(script))
             {
                 // The script is written from the resources only once; an existing file is reused
                 // as is.
-                File.WriteAllText(text, Properties.Resources.expand);
+                File.WriteAllText(script, Properties.Resources.expand);
             }
             Process process = new Process();
             process.StartInfo.FileName = "cscript.exe";
             // The script gets its own path, the zip path, and the folder the CSV should end up in,
             // each quoted to allow spaces.
-            process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"", text, zip, Path.GetDirectoryName(file));
+            process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"", script, zip, Path.GetDirectoryName(file));
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.UseShellExecute = false;
             process.Start();
@@ -447,15 +447,14 @@ namespace ヤフオク_取引管理アプリ
         {
             // The key is the seven-digit code in quotes, so it matches a whole CSV field. For
             // example Zip1=12 and Zip2=34 give "0120034".
-            string str = string.Format("\"{0:D3}{1:D4}\"", this.slip.Zip1, this.slip.Zip2);
-            List<string> list = ZipForm.SearchLines(text, str);
-            List<ExSlipData> list2 = new List<ExSlipData>();
-            foreach (string obj in list)
+            string key = string.Format("\"{0:D3}{1:D4}\"", this.slip.Zip1, this.slip.Zip2);
+            List<string> lines = ZipForm.SearchLines(text, key);
+            List<ExSlipData> result = new List<ExSlipData>();
+            foreach (string line in lines)
             {
-                ExSlipData item = new ExSlipData(true, obj);
-                list2.Add(item);
+                result.Add(new ExSlipData(true, line));
             }
-            return list2;
+            return result;
         }
         // 住所から郵便番号を取得
         private List<ExSlipData> GetZipCode(string text)
@@ -464,55 +463,54 @@ namespace ヤフオク_取引管理アプリ
             // address is split into an optional prefecture, a municipality and a remainder. For
             // example 東京都千代田区丸の内 gives add1=東京都, add2=千代田区, add3=丸の内.
             Match match = Regex.Match(SlipData.GetWideText(Regex.Replace(this.slip.Address, SlipData.Separater, "")), "^(?<add1>京都府|.+?[都道府県])?(?<add2>(.+市.+区|.+?[市区町村]))(?<add3>.*)$");
-            string str = string.Format("\"{0}\"", match.Groups["add2"].Value);
+            string key = string.Format("\"{0}\"", match.Groups["add2"].Value);
             if (!string.IsNullOrEmpty(match.Groups["add1"].Value))
             {
                 // With a prefecture, the key is "prefecture","municipality" as two adjacent quoted
                 // fields.
-                str = string.Format("\"{0}\",{1}", match.Groups["add1"].Value, str);
+                key = string.Format("\"{0}\",{1}", match.Groups["add1"].Value, key);
             }
-            List<string> list = ZipForm.SearchLines(text, str);
-            string text3 = match.Groups["add3"].Value;
-            List<string> list2 = new List<string>();
+            List<string> lines = ZipForm.SearchLines(text, key);
+            string rest = match.Groups["add3"].Value;
+            List<string> hits = new List<string>();
             // The remainder is shortened by one character per pass until at least one line
             // matches. An empty remainder accepts every line. Text in full-width parentheses is
             // removed from each line before matching, and the remainder is used as a regex
             // pattern.
-            while (text3.Length >= 0 && list2.Count == 0)
+            while (rest.Length >= 0 && hits.Count == 0)
             {
-                foreach (string text2 in list)
+                foreach (string line in lines)
                 {
-                    if (text3.Length == 0 || Regex.Match(Regex.Replace(text2, "（.+?）", ""), text3).Success)
+                    if (rest.Length == 0 || Regex.Match(Regex.Replace(line, "（.+?）", ""), rest).Success)
                     {
-                        list2.Add(text2);
+                        hits.Add(line);
                     }
                 }
                 // Stops after the pass with an empty remainder, so the loop always ends.
-                if (string.IsNullOrEmpty(text3))
+                if (string.IsNullOrEmpty(rest))
                 {
                     break;
                 }
-                text3 = ((text3.Length > 0) ? text3.Substring(0, text3.Length - 1) : string.Empty);
+                rest = ((rest.Length > 0) ? rest.Substring(0, rest.Length - 1) : string.Empty);
             }
-            List<ExSlipData> list3 = new List<ExSlipData>();
-            foreach (string obj in list2)
+            List<ExSlipData> result = new List<ExSlipData>();
+            foreach (string line in hits)
             {
-                ExSlipData item = new ExSlipData(false, obj);
-                list3.Add(item);
+                result.Add(new ExSlipData(false, line));
             }
-            return list3;
+            return result;
         }
         // 行を検索
         private static List<string> SearchLines(string text, string word)
         {
             List<string> list = new List<string>();
             int index = 0;
-            string text2;
+            string line;
             // Stops at the first empty result. Advancing index by one makes the next IndexOf start
             // past the current hit, so one occurrence is never returned twice.
-            while (index < text.Length && !string.IsNullOrEmpty(text2 = ZipForm.SearchLine(text, word, ref index)))
+            while (index < text.Length && !string.IsNullOrEmpty(line = ZipForm.SearchLine(text, word, ref index)))
             {
-                list.Add(text2);
+                list.Add(line);
                 index++;
             }
             return list;
@@ -532,19 +530,19 @@ namespace ヤフオク_取引管理アプリ
         {
             // Walks back to the CRLF before the hit. The returned text starts at that CRLF and
             // ends before the next one.
-            int num = index - 2;
-            while (num > 0 && !string.Equals(text.Substring(num, 2), "\r\n"))
+            int start = index - 2;
+            while (start > 0 && !string.Equals(text.Substring(start, 2), "\r\n"))
             {
-                num--;
+                start--;
             }
-            int num2 = text.IndexOf("\r\n", index + 1) - num;
+            int length = text.IndexOf("\r\n", index + 1) - start;
             // A hit too close to the start of the text, or a line with no CRLF after it, yields an
             // empty string.
-            if (num < 0 || num2 <= 0)
+            if (start < 0 || length <= 0)
             {
                 return string.Empty;
             }
-            return text.Substring(num, num2);
+            return text.Substring(start, length);
         }
 
         // Zipアーカイブの読込み
@@ -573,12 +571,12 @@ namespace ヤフオク_取引管理アプリ
             // Only the first code-search row decides the result: 1 when its code equals the slip's
             // and the slip address contains its address, -1 otherwise, and 0 when there is no such
             // row.
-            foreach (object obj in this.dataGridView1.Rows)
+            foreach (DataGridViewRow row in this.dataGridView1.Rows)
             {
-                ExSlipData obj2 = ((DataGridViewRow)obj).Cells["DataColumn"].Value as ExSlipData;
-                if (obj2.FromZip)
+                ExSlipData obj = row.Cells["DataColumn"].Value as ExSlipData;
+                if (obj.FromZip)
                 {
-                    return (this.slip.Zip1 == obj2.Zip1 && this.slip.Zip2 == obj2.Zip2 && this.slip.Address.Replace(SlipData.Separater, "").Contains(obj2.Address.Replace(SlipData.Separater, ""))) ? 1 : -1;
+                    return (this.slip.Zip1 == obj.Zip1 && this.slip.Zip2 == obj.Zip2 && this.slip.Address.Replace(SlipData.Separater, "").Contains(obj.Address.Replace(SlipData.Separater, ""))) ? 1 : -1;
                 }
             }
             return 0;
@@ -665,27 +663,25 @@ namespace ヤフオク_取引管理アプリ
                     foreach (ExSlipData obj in (e.Result as List<ExSlipData>))
                     {
                         int index = this.dataGridView1.Rows.Add(obj.GetObject());
-                        foreach (object obj2 in this.dataGridView1.Rows[index].Cells)
+                        foreach (DataGridViewCell cell in this.dataGridView1.Rows[index].Cells)
                         {
-                            DataGridViewCell dataGridViewCell = (DataGridViewCell)obj2;
-                            dataGridViewCell.ToolTipText = obj.GetToolTipText();
+                            cell.ToolTipText = obj.GetToolTipText();
                         }
                     }
-                    DataGridViewColumn dataGridViewColumn = this.dataGridView1.Columns["DataColumn"];
                     // Rows are re-sorted after each batch by the hidden column that holds the
                     // entry object.
-                    this.dataGridView1.Sort(dataGridViewColumn, ListSortDirection.Ascending);
+                    this.dataGridView1.Sort(this.dataGridView1.Columns["DataColumn"], ListSortDirection.Ascending);
                     // Clearing the selection keeps OK disabled until the user picks a row.
-                    foreach (object obj3 in this.dataGridView1.SelectedRows)
+                    foreach (DataGridViewRow row in this.dataGridView1.SelectedRows)
                     {
-                        ((DataGridViewRow)obj3).Selected = false;
+                        row.Selected = false;
                     }
                     this.dataGridView1.Invalidate();
-                    int num = this.CheckMatch();
+                    int match = this.CheckMatch();
                     // The label and its colour are recomputed after every batch, because the
                     // code-search row may arrive after the other results.
-                    this.label1.Text = ((num == 1) ? "【 一致 】" : ((num == -1) ? "【 不一致 】" : string.Empty));
-                    this.label1.ForeColor = ((num == -1) ? Color.Crimson : Color.Black);
+                    this.label1.Text = ((match == 1) ? "【 一致 】" : ((match == -1) ? "【 不一致 】" : string.Empty));
+                    this.label1.ForeColor = ((match == -1) ? Color.Crimson : Color.Black);
                 }
                 else
                 {
