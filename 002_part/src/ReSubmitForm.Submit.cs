@@ -340,15 +340,15 @@ namespace ヤフオク_取引管理アプリ {
         /// </summary>
         private string GetDescription(string text) {
             if (this.radioButton4.Checked) {
-                string[] texta = Regex.Replace(text, "\r\n$", "").Split(new string[] { "\r\n" }, StringSplitOptions.None);
-                for (int i = 0; i < texta.Length; i++) {
-                    if (!string.IsNullOrEmpty(texta[i])) {
-                        texta[i] = string.Format("<div>{0}</div>", texta[i]);
+                string[] lines = Regex.Replace(text, "\r\n$", "").Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                for (int i = 0; i < lines.Length; i++) {
+                    if (!string.IsNullOrEmpty(lines[i])) {
+                        lines[i] = string.Format("<div>{0}</div>", lines[i]);
                     } else {
-                        texta[i] = "<br />";
+                        lines[i] = "<br />";
                     }
                 }
-                text = string.Join(string.Empty, texta);
+                text = string.Join(string.Empty, lines);
             }
             return text;
         }
@@ -399,20 +399,20 @@ namespace ヤフオク_取引管理アプリ {
                             ret |= flag;
                         }
                         if (!string.IsNullOrEmpty(fieldlist[2])) {
-                            string file2 = fieldlist[2];
+                            string descFile = fieldlist[2];
                             // A relative file name is resolved against the Template folder, not
                             // the working directory.
-                            if (!(Path.IsPathRooted(file2))) {
-                                file2 = Path.Combine(folder, file2);
+                            if (!(Path.IsPathRooted(descFile))) {
+                                descFile = Path.Combine(folder, descFile);
                             }
                             // A missing description file skips to the next row, even if this row
                             // already replaced the title, so a later row can still apply.
-                            if (!File.Exists(file2)) {
+                            if (!File.Exists(descFile)) {
                                 continue;
                             }
                             // The whole description is replaced by the file's contents, read as
                             // Shift_JIS like the CSV itself.
-                            this.textBox2.Text = File.ReadAllText(file2, sjis);
+                            this.textBox2.Text = File.ReadAllText(descFile, sjis);
                             ret |= flag;
                         }
                         if (ret) { break; }
@@ -507,28 +507,28 @@ namespace ヤフオク_取引管理アプリ {
                 int length = this.GetTextLength(text);
                 // Tag records that the over-limit warning was already shown, so it appears once
                 // per overflow and not on every keystroke.
-                bool flag = (control.Tag != null && (!string.IsNullOrEmpty(control.Tag.ToString()))) && Convert.ToBoolean(control.Tag);
+                bool warned = (control.Tag != null && (!string.IsNullOrEmpty(control.Tag.ToString()))) && Convert.ToBoolean(control.Tag);
                 bool blank = false;
-                if (!flag) {
+                if (!warned) {
                     // An empty title or description sets the flag without warning. This also keeps
                     // a later overflow from warning until the text has dropped back under the
                     // limit.
                     if ((this.textBox1.Equals(sender) && (length == 0)) || (this.textBox2.Equals(sender) && (length == 0))) {
-                        flag = true;
+                        warned = true;
                         control.Tag = true;
                         blank = true;
                     }
                 }
                 if (!blank) {
                     if (length > (limitlen * 2)) {
-                        if (!flag) {
-                            flag = true;
+                        if (!warned) {
+                            warned = true;
                             control.Tag = true;
                             string msg = string.Format("文字数が上限(全角{0:#,0}文字)を超えています。", limitlen).PadRight(Program.MsgPad);
                             this.ShowError(msg, MessageBoxIcon.Warning);
                         }
                     } else {
-                        flag = false;
+                        warned = false;
                         control.Tag = false;
                     }
                 }
@@ -837,9 +837,9 @@ namespace ヤフオク_取引管理アプリ {
                 if (this.exComboBox1.SelectedIndex == -1) {
                     return;
                 }
-                EndDayItem dt = (EndDayItem)this.exComboBox1.SelectedItem;
+                EndDayItem endDay = (EndDayItem)this.exComboBox1.SelectedItem;
                 int prevValue = (this.exComboBox2.SelectedIndex == -1) ? 0 : ((EndTimeItem)this.exComboBox2.SelectedItem).Value;
-                DateTime endtime = dt.Date;
+                DateTime endtime = endDay.Date;
                 //当日以外は0時を含むその他時刻全てを表示
                 if (this.exComboBox1.SelectedIndex != 0) {
                     endtime = endtime.AddHours(-endtime.Hour);
@@ -847,7 +847,7 @@ namespace ヤフオク_取引管理アプリ {
                 this.exComboBox2.Items.Clear();
                 // Hours are added until the day changes or endDate is reached, so the last day may
                 // be shorter.
-                while ((endtime.Day == dt.Date.Day) && (endtime < this.endDate)) {
+                while ((endtime.Day == endDay.Date.Day) && (endtime < this.endDate)) {
                     this.exComboBox2.Items.Add(new EndTimeItem(endtime));
                     endtime = endtime.AddHours(1);
                 }
