@@ -534,7 +534,7 @@ namespace ヤフオク_取引管理アプリ {
                 }
                 // The tooltip shows bytes halved as full-width characters. For example, 131 bytes
                 // reads as "全角65.5文字 (131バイト)".
-                string tip = string.Format("全角{0:#,0.0}文字 ({1:#,0}バイト)", (float)((float)length / 2), length);
+                string tip = string.Format("全角{0:#,0.0}文字 ({1:#,0}バイト)", (float)length / 2, length);
                 this.toolTip1.SetToolTip(control, tip);
                 this.toolTip1.Show(tip, control, 1500);
             } catch (Exception) {
