@@ -249,9 +249,7 @@ namespace ヤフオク_取引管理アプリ {
         private string Preview() {
             NameValueCollection param = new NameValueCollection();
             foreach (KeyValuePair<string, string> kv in this.dict) {
-                string name = kv.Key;
-                string value = kv.Value;
-                param.Add(name, value);
+                param.Add(kv.Key, kv.Value);
             }
             string uri = "https://auctions.yahoo.co.jp/sell/jp/show/preview";
 
@@ -288,8 +286,7 @@ namespace ヤフオク_取引管理アプリ {
         public bool ReSubmit(Form form, ItemData data) {
             // This runs the resubmit on the form's UI thread and blocks the caller until it
             // returns, since it reads and writes controls.
-            itemDelegate evt = new itemDelegate(this.ReSubmit);
-            return (bool)form.Invoke(evt, data);
+            return (bool)form.Invoke(new itemDelegate(this.ReSubmit), data);
         }
 
         /// <summary>
@@ -503,8 +500,7 @@ namespace ヤフオク_取引管理アプリ {
                 int limitlen = (this.textBox1.Equals(sender)) ? 65 :
                                (this.textBox6.Equals(sender)) ? 30 :
                                (this.textBox2.Equals(sender)) ? 25500 : 15;
-                string text = control.Text;
-                int length = this.GetTextLength(text);
+                int length = this.GetTextLength(control.Text);
                 // Tag records that the over-limit warning was already shown, so it appears once
                 // per overflow and not on every keystroke.
                 bool warned = (control.Tag != null && (!string.IsNullOrEmpty(control.Tag.ToString()))) && Convert.ToBoolean(control.Tag);
