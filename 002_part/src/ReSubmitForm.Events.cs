@@ -310,7 +310,7 @@ namespace ヤフオク_取引管理アプリ
 
             // The preset box turns orange when its name matches no preset or any of its fields has
             // been edited.
-            bool flag = (si == null || !string.Equals(si.Name, exComboBox11.Text))
+            bool unsaved = (si == null || !string.Equals(si.Name, exComboBox11.Text))
                 || textBox5.BackColor != SystemColors.Window
                 || checkBox18.BackColor != SystemColors.Window
                 || numericUpDown6.BackColor != SystemColors.Window
@@ -320,26 +320,26 @@ namespace ヤフオク_取引管理アプリ
 
             // toolTipFlag, which is cleared when a preset is picked, suppresses the reminder
             // tooltip.
-            if (flag && !toolTipFlag)
+            if (unsaved && !toolTipFlag)
                 toolTip2.Show(toolTipText, exComboBox11, 1500);
             else
                 toolTip2.Hide(exComboBox11);
 
-            exComboBox11.BackColor = flag ? paleOrange : SystemColors.Window;
+            exComboBox11.BackColor = unsaved ? paleOrange : SystemColors.Window;
         }
 
         private void SetLabelColor()
         {
             // These carriers are checked against exComboBox12, not the preset text, and only when
             // radioButton18 is checked.
-            bool flag = radioButton18.Checked
+            bool needsSize = radioButton18.Checked
                 && (string.Equals(exComboBox12.Text, "はこBOON")
                     || string.Equals(exComboBox12.Text, "ヤフネコ!パック (宅急便)")
                     || string.Equals(exComboBox12.Text, "ゆうパック (お手軽版)"));
 
             // The non-short-circuit & evaluates both sides; the result is the same as && here.
-            label7.BackColor = ((exComboBox9.SelectedIndex <= 0) & flag) ? paleYellow : SystemColors.Window;
-            label12.BackColor = ((exComboBox10.SelectedIndex <= 0) & flag) ? paleYellow : SystemColors.Window;
+            label7.BackColor = ((exComboBox9.SelectedIndex <= 0) & needsSize) ? paleYellow : SystemColors.Window;
+            label12.BackColor = ((exComboBox10.SelectedIndex <= 0) & needsSize) ? paleYellow : SystemColors.Window;
 
             label14.BackColor = (exComboBox13.SelectedIndex <= 0
                 && string.Equals(exComboBox12.Text, "はこBOON mini")) ? paleYellow : SystemColors.Window;
@@ -351,7 +351,7 @@ namespace ヤフオク_取引管理アプリ
 
             // For these carriers the fee is fixed, so manual fee and remote-area inputs are turned
             // off.
-            bool flag = string.Equals(value, "ヤフネコ!パック (ネコポス)")
+            bool fixedFee = string.Equals(value, "ヤフネコ!パック (ネコポス)")
                 || string.Equals(value, "ヤフネコ!パック (宅急便ｺﾝﾊﾟｸﾄ)")
                 || string.Equals(value, "ヤフネコ!パック (宅急便)")
                 || string.Equals(value, "ゆうパケット (お手軽版)")
@@ -359,9 +359,9 @@ namespace ヤフオク_取引管理アプリ
                 || string.Equals(value, "はこBOON")
                 || string.Equals(value, "はこBOON mini");
 
-            labelNum6.Enabled = labelYen6.Enabled = numericUpDown6.Enabled = radioButton18.Enabled && radioButton18.Checked && !flag;
+            labelNum6.Enabled = labelYen6.Enabled = numericUpDown6.Enabled = radioButton18.Enabled && radioButton18.Checked && !fixedFee;
 
-            checkBox18.Enabled = radioButton18.Enabled && radioButton18.Checked && !flag;
+            checkBox18.Enabled = radioButton18.Enabled && radioButton18.Checked && !fixedFee;
 
             // The remote-area fees depend on checkBox18.Enabled, so the line that sets it above
             // must run first.
@@ -394,8 +394,8 @@ namespace ヤフオク_取引管理アプリ
                     return;
                 // The tab Tag, not its position, identifies the page: tags 2 and 3 may be resized,
                 // and every other tab is locked to minSize.
-                int num = Convert.ToInt32(tabControl1.SelectedTab.Tag);
-                if (num != 2 && num != 3)
+                int tag = Convert.ToInt32(tabControl1.SelectedTab.Tag);
+                if (tag != 2 && tag != 3)
                 {
                     WindowState = FormWindowState.Normal;
                     Size = MaximumSize = minSize;
@@ -409,7 +409,7 @@ namespace ヤフオク_取引管理アプリ
                     MaximizeBox = true;
                 }
 
-                if (num == 3)
+                if (tag == 3)
                 {
                     // The description preview is rebuilt each time the tab is entered, so it
                     // reflects current edits.
@@ -418,7 +418,7 @@ namespace ヤフオク_取引管理アプリ
                         webBrowser1.Document.Focus();
                 }
 
-                if (num == 5)
+                if (tag == 5)
                 {
                     // infoFlag is set after a successful re-listing and cleared when the status
                     // page loads, so the fetch runs once per re-listing.
@@ -457,8 +457,8 @@ namespace ヤフオク_取引管理アプリ
             {
                 if (tabControl1.SelectedIndex == -1)
                     return;
-                int num = Convert.ToInt32(tabControl1.SelectedTab.Tag);
-                if ((num == 2 || num == 3) && WindowState == FormWindowState.Normal)
+                int tag = Convert.ToInt32(tabControl1.SelectedTab.Tag);
+                if ((tag == 2 || tag == 3) && WindowState == FormWindowState.Normal)
                     formSize = Size;
             }
             catch (Exception) { }
@@ -522,8 +522,8 @@ namespace ヤフオク_取引管理アプリ
             // Argument 0 loads the form values, 1 re-lists the item, and 2 fetches the auction
             // status; the value becomes e.Result for the completion handler.
             System.ComponentModel.BackgroundWorker backgroundWorker = (System.ComponentModel.BackgroundWorker)sender;
-            int num = Convert.ToInt32(e.Argument);
-            if (num == 0)
+            int mode = Convert.ToInt32(e.Argument);
+            if (mode == 0)
             {
                 backgroundWorker.ReportProgress(-1, "設定中･･･。");
 
@@ -535,17 +535,17 @@ namespace ヤフオク_取引管理アプリ
 
                 e.Result = 0;
             }
-            if (num == 1)
+            if (mode == 1)
             {
                 backgroundWorker.ReportProgress(-1, "準備中･･･。");
 
                 GetValues();
 
-                string text = Preview();
+                string html = Preview();
                 System.Threading.Thread.Sleep(100);
                 backgroundWorker.ReportProgress(-1, "再出品中･･･。");
 
-                if (ReSubmit(text))
+                if (ReSubmit(html))
                 {
                     e.Result = 1;
 
@@ -566,7 +566,7 @@ namespace ヤフオク_取引管理アプリ
                     throw new Exception("再出品に失敗しました。");
                 }
             }
-            if (num == 2)
+            if (mode == 2)
             {
                 backgroundWorker.ReportProgress(-1, "オークション情報の取得中･･･。");
                 info.DoWork(exWebClient, itemData);
@@ -682,16 +682,16 @@ namespace ヤフオク_取引管理アプリ
             string form = Regex.Match(html, @"<form method=""post"" name=""auction"">(?<form>(?:.|\n)+?)</form>").Groups["form"].Value;
             MatchCollection matches = Regex.Matches(form, @"<input.*?type=""hidden"".*?name=""(?<name>.*?)"".*?value=""(?<value>(?:.|\n)*?)"".*?>");
 
-            Dictionary<string, string> dic1 = new Dictionary<string, string>();
-            Dictionary<string, string> dic2 = new Dictionary<string, string>();
-            Dictionary<string, string> dic3 = new Dictionary<string, string>();
+            Dictionary<string, string> submitted = new Dictionary<string, string>();
+            Dictionary<string, string> pageOnly = new Dictionary<string, string>();
+            Dictionary<string, string> pageDiff = new Dictionary<string, string>();
 
             // NameValueCollection joins repeated keys with commas, so each name is added once
             // here.
             foreach (string name in data)
             {
                 string value = data[name];
-                dic1.Add(name, value);
+                submitted.Add(name, value);
             }
 
             foreach (Match match in matches)
@@ -699,19 +699,19 @@ namespace ヤフオク_取引管理アプリ
                 string name = match.Groups["name"].Value;
                 string value = match.Groups["value"].Value;
 
-                if (dic1.ContainsKey(name))
+                if (submitted.ContainsKey(name))
                 {
-                    // Equal values are removed, so dic1 ends up with only the fields that differ
+                    // Equal values are removed, so submitted ends up with only the fields that differ
                     // or that the page lacks.
-                    if (string.Equals(value, dic1[name]))
-                        dic1.Remove(name);
-                    else if (!dic3.ContainsKey(name))
-                        dic3.Add(name, value);
+                    if (string.Equals(value, submitted[name]))
+                        submitted.Remove(name);
+                    else if (!pageDiff.ContainsKey(name))
+                        pageDiff.Add(name, value);
                 }
-                else if (!dic2.ContainsKey(name))
-                    dic2.Add(name, value);
+                else if (!pageOnly.ContainsKey(name))
+                    pageOnly.Add(name, value);
             }
-            return new Dictionary<string, string>[3] { dic1, dic2, dic3 };
+            return new Dictionary<string, string>[3] { submitted, pageOnly, pageDiff };
         }
 
         private static long GetUnixTime(DateTime date)
@@ -748,16 +748,16 @@ namespace ヤフオク_取引管理アプリ
 
                 // The preset list stores ShipItem objects built from the current fields, while the
                 // other lists store plain text.
-                object obj2 = exComboBox11.Equals(exComboBox)
+                object obj = exComboBox11.Equals(exComboBox)
                     ? new ShipItem(exComboBox.Text, textBox5.Text, (int)numericUpDown6.Value, checkBox18.Checked, (int)numericUpDown7.Value, (int)numericUpDown8.Value, (int)numericUpDown9.Value)
                     : (object)exComboBox.Text;
 
-                contextMenuStrip1.Tag = obj2;
+                contextMenuStrip1.Tag = obj;
 
                 追加ToolStripMenuItem.Enabled = !string.IsNullOrEmpty(exComboBox.Text) && !exComboBox.Items.Contains(exComboBox.Text);
                 // Editing is allowed only when the current contents differ from the entry recorded
                 // at the last index.
-                修正ToolStripMenuItem.Enabled = !string.IsNullOrEmpty(exComboBox.Text) && modifyIndex != -1 && modifyIndex < exComboBox.Items.Count && (exComboBox.SelectedIndex == -1 || !exComboBox.SelectedItem.Equals(obj2));
+                修正ToolStripMenuItem.Enabled = !string.IsNullOrEmpty(exComboBox.Text) && modifyIndex != -1 && modifyIndex < exComboBox.Items.Count && (exComboBox.SelectedIndex == -1 || !exComboBox.SelectedItem.Equals(obj));
                 削除ToolStripMenuItem.Enabled = !(selectedIndex == -1);
                 上へToolStripMenuItem.Enabled = selectedIndex != -1 && selectedIndex > 0;
                 下へToolStripMenuItem.Enabled = selectedIndex != -1 && selectedIndex < exComboBox.Items.Count - 1;
@@ -926,13 +926,13 @@ namespace ヤフオク_取引管理アプリ
             string s = obj.ToString();
 
             // Length is counted in half-width units, so the 15-character limit allows 30 units.
-            int tl = GetTextLength(s);
+            int length = GetTextLength(s);
             int maxLength = 15;
 
-            if (tl > maxLength * 2)
+            if (length > maxLength * 2)
             {
-                string s2 = string.Format("文字数が上限(全角{0:#,0}文字)を超えています。", maxLength).PadRight(Program.MsgPad);
-                ShowError(s2, MessageBoxIcon.Exclamation);
+                string msg = string.Format("文字数が上限(全角{0:#,0}文字)を超えています。", maxLength).PadRight(Program.MsgPad);
+                ShowError(msg, MessageBoxIcon.Exclamation);
                 return false;
             }
 
@@ -948,16 +948,16 @@ namespace ヤフオク_取引管理アプリ
             // equality.
             if (exComboBox.Items.Contains(obj))
             {
-                string s2 = string.Format("『{0}』は、既に登録されています。", obj).PadRight(Program.MsgPad);
-                ShowError(s2, MessageBoxIcon.Exclamation);
+                string msg = string.Format("『{0}』は、既に登録されています。", obj).PadRight(Program.MsgPad);
+                ShowError(msg, MessageBoxIcon.Exclamation);
                 return false;
             }
 
             // The limit of 10 applies only to additions; editing replaces an entry in place.
             if (exComboBox.Items.Count >= 10 && !modify)
             {
-                string s2 = string.Format("登録出来る最大数は、10種類迄です。", obj).PadRight(Program.MsgPad);
-                ShowError(s2, MessageBoxIcon.Exclamation);
+                string msg = string.Format("登録出来る最大数は、10種類迄です。", obj).PadRight(Program.MsgPad);
+                ShowError(msg, MessageBoxIcon.Exclamation);
                 return false;
             }
 
