@@ -776,8 +776,7 @@ namespace ヤフオク_取引管理アプリ
 
                 if (!CheckItem(exComboBox, obj, false)) return;
 
-                int num = exComboBox.Items.Add(obj);
-                exComboBox.SelectedIndex = num;
+                exComboBox.SelectedIndex = exComboBox.Items.Add(obj);
             }
             catch (Exception ex)
             {
