@@ -249,9 +249,7 @@ namespace ヤフオク_取引管理アプリ {
         private string Preview() {
             NameValueCollection param = new NameValueCollection();
             foreach (KeyValuePair<string, string> kv in this.dict) {
-                string name = kv.Key;
-                string value = kv.Value;
-                param.Add(name, value);
+                param.Add(kv.Key, kv.Value);
             }
             string uri = "https://auctions.yahoo.co.jp/sell/jp/show/preview";
 
@@ -288,8 +286,7 @@ namespace ヤフオク_取引管理アプリ {
         public bool ReSubmit(Form form, ItemData data) {
             // This runs the resubmit on the form's UI thread and blocks the caller until it
             // returns, since it reads and writes controls.
-            itemDelegate evt = new itemDelegate(this.ReSubmit);
-            return (bool)form.Invoke(evt, data);
+            return (bool)form.Invoke(new itemDelegate(this.ReSubmit), data);
         }
 
         /// <summary>
@@ -340,15 +337,15 @@ namespace ヤフオク_取引管理アプリ {
         /// </summary>
         private string GetDescription(string text) {
             if (this.radioButton4.Checked) {
-                string[] texta = Regex.Replace(text, "\r\n$", "").Split(new string[] { "\r\n" }, StringSplitOptions.None);
-                for (int i = 0; i < texta.Length; i++) {
-                    if (!string.IsNullOrEmpty(texta[i])) {
-                        texta[i] = string.Format("<div>{0}</div>", texta[i]);
+                string[] lines = Regex.Replace(text, "\r\n$", "").Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                for (int i = 0; i < lines.Length; i++) {
+                    if (!string.IsNullOrEmpty(lines[i])) {
+                        lines[i] = string.Format("<div>{0}</div>", lines[i]);
                     } else {
-                        texta[i] = "<br />";
+                        lines[i] = "<br />";
                     }
                 }
-                text = string.Join(string.Empty, texta);
+                text = string.Join(string.Empty, lines);
             }
             return text;
         }
@@ -399,20 +396,20 @@ namespace ヤフオク_取引管理アプリ {
                             ret |= flag;
                         }
                         if (!string.IsNullOrEmpty(fieldlist[2])) {
-                            string file2 = fieldlist[2];
+                            string descFile = fieldlist[2];
                             // A relative file name is resolved against the Template folder, not
                             // the working directory.
-                            if (!(Path.IsPathRooted(file2))) {
-                                file2 = Path.Combine(folder, file2);
+                            if (!(Path.IsPathRooted(descFile))) {
+                                descFile = Path.Combine(folder, descFile);
                             }
                             // A missing description file skips to the next row, even if this row
                             // already replaced the title, so a later row can still apply.
-                            if (!File.Exists(file2)) {
+                            if (!File.Exists(descFile)) {
                                 continue;
                             }
                             // The whole description is replaced by the file's contents, read as
                             // Shift_JIS like the CSV itself.
-                            this.textBox2.Text = File.ReadAllText(file2, sjis);
+                            this.textBox2.Text = File.ReadAllText(descFile, sjis);
                             ret |= flag;
                         }
                         if (ret) { break; }
@@ -503,38 +500,37 @@ namespace ヤフオク_取引管理アプリ {
                 int limitlen = (this.textBox1.Equals(sender)) ? 65 :
                                (this.textBox6.Equals(sender)) ? 30 :
                                (this.textBox2.Equals(sender)) ? 25500 : 15;
-                string text = control.Text;
-                int length = this.GetTextLength(text);
+                int length = this.GetTextLength(control.Text);
                 // Tag records that the over-limit warning was already shown, so it appears once
                 // per overflow and not on every keystroke.
-                bool flag = (control.Tag != null && (!string.IsNullOrEmpty(control.Tag.ToString()))) && Convert.ToBoolean(control.Tag);
+                bool warned = (control.Tag != null && (!string.IsNullOrEmpty(control.Tag.ToString()))) && Convert.ToBoolean(control.Tag);
                 bool blank = false;
-                if (!flag) {
+                if (!warned) {
                     // An empty title or description sets the flag without warning. This also keeps
                     // a later overflow from warning until the text has dropped back under the
                     // limit.
                     if ((this.textBox1.Equals(sender) && (length == 0)) || (this.textBox2.Equals(sender) && (length == 0))) {
-                        flag = true;
+                        warned = true;
                         control.Tag = true;
                         blank = true;
                     }
                 }
                 if (!blank) {
                     if (length > (limitlen * 2)) {
-                        if (!flag) {
-                            flag = true;
+                        if (!warned) {
+                            warned = true;
                             control.Tag = true;
                             string msg = string.Format("文字数が上限(全角{0:#,0}文字)を超えています。", limitlen).PadRight(Program.MsgPad);
                             this.ShowError(msg, MessageBoxIcon.Warning);
                         }
                     } else {
-                        flag = false;
+                        warned = false;
                         control.Tag = false;
                     }
                 }
                 // The tooltip shows bytes halved as full-width characters. For example, 131 bytes
                 // reads as "全角65.5文字 (131バイト)".
-                string tip = string.Format("全角{0:#,0.0}文字 ({1:#,0}バイト)", (float)((float)length / 2), length);
+                string tip = string.Format("全角{0:#,0.0}文字 ({1:#,0}バイト)", (float)length / 2, length);
                 this.toolTip1.SetToolTip(control, tip);
                 this.toolTip1.Show(tip, control, 1500);
             } catch (Exception) {
@@ -837,9 +833,9 @@ namespace ヤフオク_取引管理アプリ {
                 if (this.exComboBox1.SelectedIndex == -1) {
                     return;
                 }
-                EndDayItem dt = (EndDayItem)this.exComboBox1.SelectedItem;
+                EndDayItem endDay = (EndDayItem)this.exComboBox1.SelectedItem;
                 int prevValue = (this.exComboBox2.SelectedIndex == -1) ? 0 : ((EndTimeItem)this.exComboBox2.SelectedItem).Value;
-                DateTime endtime = dt.Date;
+                DateTime endtime = endDay.Date;
                 //当日以外は0時を含むその他時刻全てを表示
                 if (this.exComboBox1.SelectedIndex != 0) {
                     endtime = endtime.AddHours(-endtime.Hour);
@@ -847,7 +843,7 @@ namespace ヤフオク_取引管理アプリ {
                 this.exComboBox2.Items.Clear();
                 // Hours are added until the day changes or endDate is reached, so the last day may
                 // be shorter.
-                while ((endtime.Day == dt.Date.Day) && (endtime < this.endDate)) {
+                while ((endtime.Day == endDay.Date.Day) && (endtime < this.endDate)) {
                     this.exComboBox2.Items.Add(new EndTimeItem(endtime));
                     endtime = endtime.AddHours(1);
                 }
