@@ -33,8 +33,8 @@ namespace ヤフオク_取引管理アプリ
                 for (int i = 0; i < exComboBox3.SelectedIndex; i++)
                 {
                     // Each re-listing adds one full duration to the start, offset by the
-                    // closing-date shift; e.g. duration 7, closingDate 0 gives end dates at
-                    // start+7, start+14, start+21 for SelectedIndex 3.
+                    // closing-date shift; e.g. duration 3, closingDate 3 gives end dates at
+                    // start+6, start+9, start+12 for SelectedIndex 3.
                     DateTime endTime = startDate.AddDays(duration * (i + 1) + closingDate);
                     labelReSubmit.Text += string.Format("{0} 回目：{1:MM月dd日(ddd)}　", i + 1, endTime);
                 }
