@@ -114,7 +114,7 @@ namespace Utilities
 
                 // Returns the bottom edge of the last wrapped line, which drives the form height
                 // below.
-                int height = SetLabeelText();
+                int height = SetLabelText();
 
                 // When the wrapped text plus a margin no longer fits in the panel, the form grows
                 // by the overflow; otherwise it stays at the design height. Minimum and maximum
@@ -180,7 +180,7 @@ namespace Utilities
         {
             try
             {
-                // Disposes every extra line label added by SetLabeelText, all of which share the
+                // Disposes every extra line label added by SetLabelText, all of which share the
                 // name "work"; disposing removes one from the panel per call, hence the loop.
                 while (panel.Controls.ContainsKey("work"))
                     panel.Controls["work"].Dispose();
@@ -231,7 +231,7 @@ namespace Utilities
 
         /// <summary>ExMessageBox.label コントロールのテキストを変換します。</summary>
         /// <returns>変換されたラベル コントロールの高さを表す System.Int32 の値。</returns>
-        private int SetLabeelText()
+        private int SetLabelText()
         {
             // Wraps Text into the designer label plus extra "work" labels stacked below it, one
             // per line, and returns the bottom of the last line.
