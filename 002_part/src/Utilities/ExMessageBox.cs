@@ -123,15 +123,15 @@ namespace Utilities
                 {
                     // Example at ratio 1 with the 101-pixel panel: text ending at 150 gives 150 +
                     // 196 - 101 = 245 as the form height.
-                    int height1 = height + (int)(196 * ratio) - panel.Height;
-                    this.MinimumSize = this.MaximumSize = new Size(Width, height1);
-                    Size = new Size(Width, height1);
+                    int formHeight = height + (int)(196 * ratio) - panel.Height;
+                    this.MinimumSize = this.MaximumSize = new Size(Width, formHeight);
+                    Size = new Size(Width, formHeight);
                 }
                 else
                 {
-                    int height1 = (int)(180 * ratio);
-                    this.MinimumSize = this.MaximumSize = new Size(Width, height1);
-                    Size = new Size(Width, height1);
+                    int formHeight = (int)(180 * ratio);
+                    this.MinimumSize = this.MaximumSize = new Size(Width, formHeight);
+                    Size = new Size(Width, formHeight);
                 }
 
                 // MessageBoxButtons values 0..5 index the rows of indexes; each row lists the
