@@ -101,7 +101,7 @@ namespace Utilities
                 // Visibility is assigned and tested in one step: MessageBoxIcon.None (0) hides the
                 // picture box and lets the label start at the left margin instead of beside the
                 // icon.
-                if (pictureBox.Visible = ((int)Icon != 0))
+                if (pictureBox.Visible = (Icon != MessageBoxIcon.None))
                 {
                     label.Left = (int)(61 * ratio);
                     label.Width = (int)(350 * ratio);
