@@ -31,7 +31,7 @@ namespace Utilities
 			{
                 iAdjWidth = iAdjWidth - this.Owner.OverflowButton.Width - this.Owner.OverflowButton.Margin.Horizontal;
             }
-			int iAdjConut = 0;
+			int iAdjCount = 0;
 			
 			foreach (ToolStripItem item in this.Owner.Items)
 			{
@@ -39,7 +39,7 @@ namespace Utilities
 				{
 					if (item is ExToolStripTextBox)
 					{
-                        iAdjConut++;
+                        iAdjCount++;
                         iAdjWidth -= item.Margin.Horizontal;
                     }
 					else
@@ -49,9 +49,9 @@ namespace Utilities
 				}
 			}
 
-			if (iAdjConut > 1)
+			if (iAdjCount > 1)
 			{
-                iAdjWidth /= iAdjConut;
+                iAdjWidth /= iAdjCount;
             }
 			// The box never shrinks below its default width, even when the strip is narrower.
 			if (iAdjWidth < this.DefaultSize.Width)
