@@ -166,8 +166,8 @@ namespace EvaSearch
         foreach (EvaData evaData in list)
         {
           // Odd flags count under role 0, even flags under role 1.
-          int num2 = ((int) evaData.Flag & 1) == 1 ? 0 : 1;
-          int index = EvaStat.indexes[(int) evaData.Flag];
+          int num2 = (evaData.Flag & 1) == 1 ? 0 : 1;
+          int index = EvaStat.indexes[evaData.Flag];
           if (index < 0)
             continue;
           bool flag = false;
@@ -182,7 +182,7 @@ namespace EvaSearch
             if (num1 < 1000)
               ++this.Count[num2, 1, index];
             ++this.Count[num2, 2, index];
-            arrayList.Add((object) evaData.ID);
+            arrayList.Add(evaData.ID);
             ++num1;
           }
           // Period 3 counts every entry, repeats included.
@@ -206,11 +206,11 @@ namespace EvaSearch
         if (this.rate[0] != -1.0)
         {
           html1 = html1.Replace("[[page1]]", "(すべて)");
-          html1 = html1.Replace("[[page2]]", string.Format("<a href=\"./page\">({0:#,0} ページまで)</a>", (object) page));
+          html1 = html1.Replace("[[page2]]", string.Format("<a href=\"./page\">({0:#,0} ページまで)</a>", page));
         }
         else
         {
-          html1 = html1.Replace("[[page1]]", string.Format("({0:#,0} ページまで)", (object) page));
+          html1 = html1.Replace("[[page1]]", string.Format("({0:#,0} ページまで)", page));
           html1 = html1.Replace("[[page2]]", "<a href=\"./all\">(すべて)</a>");
         }
         html1 = html1.Replace("[[eva]]", this.Eva.ToString("#,0"));
@@ -232,7 +232,7 @@ namespace EvaSearch
       return html1;
     }
 
-    public static string GetHtml2(int page) => Resources.eva2.Replace("[[page]]", string.Format("<a href=\"./page\">({0:#,0} ページまで)</a>", (object) page));
+    public static string GetHtml2(int page) => Resources.eva2.Replace("[[page]]", string.Format("<a href=\"./page\">({0:#,0} ページまで)</a>", page));
 
     public static string GetHtml3(string msg) => Resources.eva3.Replace("[[msg]]", msg);
   }
