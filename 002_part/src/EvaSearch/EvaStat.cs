@@ -161,32 +161,32 @@ namespace EvaSearch
     {
       try
       {
-        System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-        int num1 = 0;
+        System.Collections.ArrayList ids = new System.Collections.ArrayList();
+        int distinct = 0;
         foreach (EvaData evaData in list)
         {
           // Odd flags count under role 0, even flags under role 1.
-          int num2 = (evaData.Flag & 1) == 1 ? 0 : 1;
+          int role = (evaData.Flag & 1) == 1 ? 0 : 1;
           int index = EvaStat.indexes[evaData.Flag];
           if (index < 0)
             continue;
-          bool flag = false;
+          bool seen = false;
           // IDs are compared case-insensitively under the current culture. "auction_master" is
           // counted every time it appears.
-          foreach (string strA in arrayList)
-            flag |= string.Equals(strA, evaData.ID, StringComparison.CurrentCultureIgnoreCase);
-          if (!flag || evaData.ID.Equals("auction_master"))
+          foreach (string id in ids)
+            seen |= string.Equals(id, evaData.ID, StringComparison.CurrentCultureIgnoreCase);
+          if (!seen || evaData.ID.Equals("auction_master"))
           {
-            if (num1 < 100)
-              ++this.Count[num2, 0, index];
-            if (num1 < 1000)
-              ++this.Count[num2, 1, index];
-            ++this.Count[num2, 2, index];
-            arrayList.Add(evaData.ID);
-            ++num1;
+            if (distinct < 100)
+              ++this.Count[role, 0, index];
+            if (distinct < 1000)
+              ++this.Count[role, 1, index];
+            ++this.Count[role, 2, index];
+            ids.Add(evaData.ID);
+            ++distinct;
           }
           // Period 3 counts every entry, repeats included.
-          ++this.Count[num2, 3, index];
+          ++this.Count[role, 3, index];
         }
       }
       catch
