@@ -128,25 +128,25 @@ namespace EvaSearch
       try
       {
         System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(html, "<!--\nTITLE\n-->((?:.|\n)+?)<b><small>直近の評価の内訳</small></b>((?:.|\n)+?)<b>総合評価の内訳</b>((?:.|\n)+?)<!--\nTITLE\n-->");
-        MatchCollection matchCollection1 = System.Text.RegularExpressions.Regex.Matches(match.Groups[1].Value, "[<td align=\"center\">|<font size=\"5\">](\n)?([0-9.,\\-]+)\\s?%?(\n\\s+)?(</font>)?</td>");
-        this.Count[0, 2, 0] = Convert.ToInt32(matchCollection1[1].Groups[2].Value.Replace(",", ""));
-        this.Count[1, 2, 0] = Convert.ToInt32(matchCollection1[2].Groups[2].Value.Replace(",", ""));
+        MatchCollection totals = System.Text.RegularExpressions.Regex.Matches(match.Groups[1].Value, "[<td align=\"center\">|<font size=\"5\">](\n)?([0-9.,\\-]+)\\s?%?(\n\\s+)?(</font>)?</td>");
+        this.Count[0, 2, 0] = Convert.ToInt32(totals[1].Groups[2].Value.Replace(",", ""));
+        this.Count[1, 2, 0] = Convert.ToInt32(totals[2].Groups[2].Value.Replace(",", ""));
         // double.TryParse writes 0 on failure, so once this line runs rate[0] is no longer -1 and
         // GetHtml1 treats the stat as the full view.
-        double.TryParse(matchCollection1[3].Groups[2].Value.Replace(",", ""), out this.rate[0]);
-        double.TryParse(matchCollection1[4].Groups[2].Value.Replace(",", ""), out this.rate[1]);
-        double.TryParse(matchCollection1[5].Groups[2].Value.Replace(",", ""), out this.rate[2]);
-        MatchCollection matchCollection2 = System.Text.RegularExpressions.Regex.Matches(match.Groups[2].Value, "[<small>|<font color=\"#FF0000\">]([0-9.,]+)(</font>)?</small>");
-        this.Count[0, 0, 0] = Convert.ToInt32(matchCollection2[3].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 1, 0] = Convert.ToInt32(matchCollection2[4].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 0, 2] = Convert.ToInt32(matchCollection2[8].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 1, 2] = Convert.ToInt32(matchCollection2[9].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 0, 4] = Convert.ToInt32(matchCollection2[13].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 1, 4] = Convert.ToInt32(matchCollection2[14].Groups[1].Value.Replace(",", ""));
-        MatchCollection matchCollection3 = System.Text.RegularExpressions.Regex.Matches(match.Groups[3].Value, "[：|（]([0-9.,]+)[人|件]");
-        this.Count[0, 3, 0] = Convert.ToInt32(matchCollection3[1].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 3, 2] = Convert.ToInt32(matchCollection3[3].Groups[1].Value.Replace(",", ""));
-        this.Count[0, 3, 4] = Convert.ToInt32(matchCollection3[5].Groups[1].Value.Replace(",", ""));
+        double.TryParse(totals[3].Groups[2].Value.Replace(",", ""), out this.rate[0]);
+        double.TryParse(totals[4].Groups[2].Value.Replace(",", ""), out this.rate[1]);
+        double.TryParse(totals[5].Groups[2].Value.Replace(",", ""), out this.rate[2]);
+        MatchCollection recent = System.Text.RegularExpressions.Regex.Matches(match.Groups[2].Value, "[<small>|<font color=\"#FF0000\">]([0-9.,]+)(</font>)?</small>");
+        this.Count[0, 0, 0] = Convert.ToInt32(recent[3].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 1, 0] = Convert.ToInt32(recent[4].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 0, 2] = Convert.ToInt32(recent[8].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 1, 2] = Convert.ToInt32(recent[9].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 0, 4] = Convert.ToInt32(recent[13].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 1, 4] = Convert.ToInt32(recent[14].Groups[1].Value.Replace(",", ""));
+        MatchCollection overall = System.Text.RegularExpressions.Regex.Matches(match.Groups[3].Value, "[：|（]([0-9.,]+)[人|件]");
+        this.Count[0, 3, 0] = Convert.ToInt32(overall[1].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 3, 2] = Convert.ToInt32(overall[3].Groups[1].Value.Replace(",", ""));
+        this.Count[0, 3, 4] = Convert.ToInt32(overall[5].Groups[1].Value.Replace(",", ""));
       }
       catch
       {
