@@ -75,12 +75,12 @@ public class Form1 : Form
 	{
 		try
 		{
-			PictureBox sender2 = sender as PictureBox;
+			PictureBox pictureBox = sender as PictureBox;
 			// The icon is chosen by which picture box is painting. Any box other than 1, 2 and 3
 			// gets the viewer icon.
-			Image image = this.pictureBox1.Equals(sender2) ? (this.Settings.TopMost ? Resources.TopOn : Resources.TopOff) : (this.pictureBox2.Equals(sender2) ? (this.Settings.Save ? Resources.SaveOn : Resources.SaveOff) : (this.pictureBox3.Equals(sender2) ? Resources.Help : Resources.Viewer));
+			Image image = this.pictureBox1.Equals(pictureBox) ? (this.Settings.TopMost ? Resources.TopOn : Resources.TopOff) : (this.pictureBox2.Equals(pictureBox) ? (this.Settings.Save ? Resources.SaveOn : Resources.SaveOff) : (this.pictureBox3.Equals(pictureBox) ? Resources.Help : Resources.Viewer));
 			e.Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
-			e.Graphics.DrawImage(image, 0, 0, sender2.Width, sender2.Height);
+			e.Graphics.DrawImage(image, 0, 0, pictureBox.Width, pictureBox.Height);
 		}
 		catch (Exception ex)
 		{
