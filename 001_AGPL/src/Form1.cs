@@ -202,26 +202,26 @@ public class Form1 : Form
 	{
 	    try
 	    {
-	        string[] array = (string[])e.Data.GetData((DataFormats.FileDrop), false);
+	        string[] paths = (string[])e.Data.GetData((DataFormats.FileDrop), false);
 		
-	        List<string> list = new List<string>();
+	        List<string> files = new List<string>();
 		
-	        foreach (string text in array)
+	        foreach (string path in paths)
 	        {
 	            // Only files with a .pdf extension are kept, compared without regard to case.
 	            // Other dropped files are ignored without a message.
-	            if (string.Equals(Path.GetExtension(text), ".pdf", StringComparison.CurrentCultureIgnoreCase))
+	            if (string.Equals(Path.GetExtension(path), ".pdf", StringComparison.CurrentCultureIgnoreCase))
 	            {
-	                list.Add(text);
+	                files.Add(path);
 	            }
 	        }
 		
 	        // Enabled is set to true only when no PDF was dropped. Otherwise the form stays
 	        // disabled until RunWorkerCompleted turns it back on, which blocks a second drop while
 	        // the worker is busy.
-	        if (!(this.Enabled = (list.Count <= 0)))
+	        if (!(this.Enabled = (files.Count <= 0)))
 	        {
-	            this.backgroundWorker1.RunWorkerAsync(list);
+	            this.backgroundWorker1.RunWorkerAsync(files);
 	        }
 	    }
 	    catch (Exception ex)
