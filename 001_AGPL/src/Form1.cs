@@ -424,19 +424,19 @@ public class Form1 : Form
 
 	public string GetFileName(string inputFile)
 	{
-		string text = Path.GetDirectoryName(inputFile);
+		string dir = Path.GetDirectoryName(inputFile);
 		string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(inputFile);
-		string text2 = this.Settings.Pattern;
+		string pattern = this.Settings.Pattern;
 		// If the input folder does not exist, the application folder is used in its place for
 		// <%InputDir%>.
-		if (!Directory.Exists(text))
+		if (!Directory.Exists(dir))
 		{
-			text = Application.StartupPath;
+			dir = Application.StartupPath;
 		}
 		// Placeholders are replaced case-insensitively. InputDir is replaced first, then
 		// InputName. Example: with pattern "<%InputDir%>\<%InputName%>_out.pdf" and input
 		// C:\a\b.pdf the result is C:\a\b_out.pdf.
-		return Regex.Replace(Regex.Replace(text2, "<%InputDir%>", text, RegexOptions.IgnoreCase), "<%InputName%>", fileNameWithoutExtension, RegexOptions.IgnoreCase);
+		return Regex.Replace(Regex.Replace(pattern, "<%InputDir%>", dir, RegexOptions.IgnoreCase), "<%InputName%>", fileNameWithoutExtension, RegexOptions.IgnoreCase);
 	}
 
 	internal void ShowError(Exception ex)
