@@ -252,15 +252,15 @@ namespace Utilities
 
 	public class WordItem
 	{
-		public bool IsSeparater;
+		public bool IsSeparator;
 		public string Text = "―――――――――――――――<&sep>";
 		public object Tag = string.Empty;
 
 		public WordItem() {}
 
-		public WordItem(bool separater)
+		public WordItem(bool separator)
 		{
-			this.IsSeparater = separater;
+			this.IsSeparator = separator;
 		}
 
 		public WordItem(string text)
@@ -272,19 +272,19 @@ namespace Utilities
 			if (ss.Length > 1)
 				this.Tag = ss[1];
 			// Text that is empty or consists only of "<&tag>" leaves ss empty, so ss[0] throws.
-			this.IsSeparater = text.EndsWith("<&sep>");
+			this.IsSeparator = text.EndsWith("<&sep>");
 		}
 
 		public WordItem(string text, object tag)
 		{
 			this.Text = text;
 			this.Tag = tag;
-			this.IsSeparater = text.EndsWith("<&sep>");
+			this.IsSeparator = text.EndsWith("<&sep>");
 		}
 
 		public string GetText()
 		{
-			if (IsSeparater)
+			if (IsSeparator)
 				return string.Format("{0}{1}<&eor>\r\n", Text, Tag);
 
 			return string.Format("{0}<&tag>{1}<&eor>\r\n", Text, Tag);
@@ -292,7 +292,7 @@ namespace Utilities
 
 		public override string ToString()
 		{
-			if (IsSeparater)
+			if (IsSeparator)
 				return Text.Substring(0, Text.Length - 6);
 
 			// A 20-character text shows as its first 15 characters plus "…".
