@@ -267,11 +267,11 @@ namespace Utilities
 		{
 			// Only the first "<&tag>" part becomes Text. Separator detection looks at the whole
 			// input, including any tag.
-			string[] ss = text.Split(new string[] {"<&tag>"}, System.StringSplitOptions.RemoveEmptyEntries);
-			this.Text = ss[0];
-			if (ss.Length > 1)
-				this.Tag = ss[1];
-			// Text that is empty or consists only of "<&tag>" leaves ss empty, so ss[0] throws.
+			string[] parts = text.Split(new string[] {"<&tag>"}, System.StringSplitOptions.RemoveEmptyEntries);
+			this.Text = parts[0];
+			if (parts.Length > 1)
+				this.Tag = parts[1];
+			// Text that is empty or consists only of "<&tag>" leaves parts empty, so parts[0] throws.
 			this.IsSeparator = text.EndsWith("<&sep>");
 		}
 
