@@ -35,8 +35,7 @@ namespace Utilities
 		/// <param name="text"></param>
 		public void SetErrorText(string text)
 		{
-			string ret = Regex.Replace(text, @"(?<pre>.*?)\s*(?<msg>'.+?')\s*(?<post>.*?)", "${pre}${post}");
-			this.text = ret;
+			this.text = Regex.Replace(text, @"(?<pre>.*?)\s*(?<msg>'.+?')\s*(?<post>.*?)", "${pre}${post}");
 			SetText();
 		}
 		/// <summary>
