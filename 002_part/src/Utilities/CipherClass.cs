@@ -90,12 +90,12 @@ namespace Utilities
             //対称暗号化オブジェクトの作成
             ICryptoTransform decryptor = rijndael.CreateDecryptor();
             //バイト配列を復号する
-            byte[] encBytes = decryptor.TransformFinalBlock(strBytes, 0, strBytes.Length);
+            byte[] decBytes = decryptor.TransformFinalBlock(strBytes, 0, strBytes.Length);
             //閉じる
             decryptor.Dispose();
 
             //バイト配列文字列に変換
-            return System.Text.Encoding.UTF8.GetString(encBytes);
+            return System.Text.Encoding.UTF8.GetString(decBytes);
         }
 
         /// <summary>
