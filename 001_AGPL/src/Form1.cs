@@ -75,12 +75,12 @@ public class Form1 : Form
 	{
 		try
 		{
-			PictureBox sender2 = sender as PictureBox;
+			PictureBox pictureBox = sender as PictureBox;
 			// The icon is chosen by which picture box is painting. Any box other than 1, 2 and 3
 			// gets the viewer icon.
-			Image image = this.pictureBox1.Equals(sender2) ? (this.Settings.TopMost ? Resources.TopOn : Resources.TopOff) : (this.pictureBox2.Equals(sender2) ? (this.Settings.Save ? Resources.SaveOn : Resources.SaveOff) : (this.pictureBox3.Equals(sender2) ? Resources.Help : Resources.Viewer));
+			Image image = this.pictureBox1.Equals(pictureBox) ? (this.Settings.TopMost ? Resources.TopOn : Resources.TopOff) : (this.pictureBox2.Equals(pictureBox) ? (this.Settings.Save ? Resources.SaveOn : Resources.SaveOff) : (this.pictureBox3.Equals(pictureBox) ? Resources.Help : Resources.Viewer));
 			e.Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
-			e.Graphics.DrawImage(image, 0, 0, sender2.Width, sender2.Height);
+			e.Graphics.DrawImage(image, 0, 0, pictureBox.Width, pictureBox.Height);
 		}
 		catch (Exception ex)
 		{
@@ -202,26 +202,26 @@ public class Form1 : Form
 	{
 	    try
 	    {
-	        string[] array = (string[])e.Data.GetData((DataFormats.FileDrop), false);
+	        string[] paths = (string[])e.Data.GetData((DataFormats.FileDrop), false);
 		
-	        List<string> list = new List<string>();
+	        List<string> files = new List<string>();
 		
-	        foreach (string text in array)
+	        foreach (string path in paths)
 	        {
 	            // Only files with a .pdf extension are kept, compared without regard to case.
 	            // Other dropped files are ignored without a message.
-	            if (string.Equals(Path.GetExtension(text), ".pdf", StringComparison.CurrentCultureIgnoreCase))
+	            if (string.Equals(Path.GetExtension(path), ".pdf", StringComparison.CurrentCultureIgnoreCase))
 	            {
-	                list.Add(text);
+	                files.Add(path);
 	            }
 	        }
 		
 	        // Enabled is set to true only when no PDF was dropped. Otherwise the form stays
 	        // disabled until RunWorkerCompleted turns it back on, which blocks a second drop while
 	        // the worker is busy.
-	        if (!(this.Enabled = (list.Count <= 0)))
+	        if (!(this.Enabled = (files.Count <= 0)))
 	        {
-	            this.backgroundWorker1.RunWorkerAsync(list);
+	            this.backgroundWorker1.RunWorkerAsync(files);
 	        }
 	    }
 	    catch (Exception ex)
@@ -424,19 +424,19 @@ public class Form1 : Form
 
 	public string GetFileName(string inputFile)
 	{
-		string text = Path.GetDirectoryName(inputFile);
+		string dir = Path.GetDirectoryName(inputFile);
 		string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(inputFile);
-		string text2 = this.Settings.Pattern;
+		string pattern = this.Settings.Pattern;
 		// If the input folder does not exist, the application folder is used in its place for
 		// <%InputDir%>.
-		if (!Directory.Exists(text))
+		if (!Directory.Exists(dir))
 		{
-			text = Application.StartupPath;
+			dir = Application.StartupPath;
 		}
 		// Placeholders are replaced case-insensitively. InputDir is replaced first, then
 		// InputName. Example: with pattern "<%InputDir%>\<%InputName%>_out.pdf" and input
 		// C:\a\b.pdf the result is C:\a\b_out.pdf.
-		return Regex.Replace(Regex.Replace(text2, "<%InputDir%>", text, RegexOptions.IgnoreCase), "<%InputName%>", fileNameWithoutExtension, RegexOptions.IgnoreCase);
+		return Regex.Replace(Regex.Replace(pattern, "<%InputDir%>", dir, RegexOptions.IgnoreCase), "<%InputName%>", fileNameWithoutExtension, RegexOptions.IgnoreCase);
 	}
 
 	internal void ShowError(Exception ex)

@@ -101,7 +101,7 @@ namespace Utilities
                 // Visibility is assigned and tested in one step: MessageBoxIcon.None (0) hides the
                 // picture box and lets the label start at the left margin instead of beside the
                 // icon.
-                if (pictureBox.Visible = ((int)Icon != 0))
+                if (pictureBox.Visible = (Icon != MessageBoxIcon.None))
                 {
                     label.Left = (int)(61 * ratio);
                     label.Width = (int)(350 * ratio);
@@ -114,7 +114,7 @@ namespace Utilities
 
                 // Returns the bottom edge of the last wrapped line, which drives the form height
                 // below.
-                int height = SetLabeelText();
+                int height = SetLabelText();
 
                 // When the wrapped text plus a margin no longer fits in the panel, the form grows
                 // by the overflow; otherwise it stays at the design height. Minimum and maximum
@@ -123,15 +123,15 @@ namespace Utilities
                 {
                     // Example at ratio 1 with the 101-pixel panel: text ending at 150 gives 150 +
                     // 196 - 101 = 245 as the form height.
-                    int height1 = height + (int)(196 * ratio) - panel.Height;
-                    this.MinimumSize = this.MaximumSize = new Size(Width, height1);
-                    Size = new Size(Width, height1);
+                    int formHeight = height + (int)(196 * ratio) - panel.Height;
+                    this.MinimumSize = this.MaximumSize = new Size(Width, formHeight);
+                    Size = new Size(Width, formHeight);
                 }
                 else
                 {
-                    int height1 = (int)(180 * ratio);
-                    this.MinimumSize = this.MaximumSize = new Size(Width, height1);
-                    Size = new Size(Width, height1);
+                    int formHeight = (int)(180 * ratio);
+                    this.MinimumSize = this.MaximumSize = new Size(Width, formHeight);
+                    Size = new Size(Width, formHeight);
                 }
 
                 // MessageBoxButtons values 0..5 index the rows of indexes; each row lists the
@@ -180,7 +180,7 @@ namespace Utilities
         {
             try
             {
-                // Disposes every extra line label added by SetLabeelText, all of which share the
+                // Disposes every extra line label added by SetLabelText, all of which share the
                 // name "work"; disposing removes one from the panel per call, hence the loop.
                 while (panel.Controls.ContainsKey("work"))
                     panel.Controls["work"].Dispose();
@@ -231,7 +231,7 @@ namespace Utilities
 
         /// <summary>ExMessageBox.label コントロールのテキストを変換します。</summary>
         /// <returns>変換されたラベル コントロールの高さを表す System.Int32 の値。</returns>
-        private int SetLabeelText()
+        private int SetLabelText()
         {
             // Wraps Text into the designer label plus extra "work" labels stacked below it, one
             // per line, and returns the bottom of the last line.
