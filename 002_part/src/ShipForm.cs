@@ -639,16 +639,16 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData(SlipData slip)
+		public bool SetSlipData(SlipData slip)
 		{
 			try {
 				string urlCurr = webBrowser1.Url.ToString();
 				// The fill-in routine is chosen by the page prefix. Any other page returns false.
 				if (urlCurr.StartsWith("https://www.takuhai.jp/hacoboon/")) {
-					return SetShlipData1(slip);
+					return SetHacoBoonData(slip);
 				}
 				if (urlCurr.StartsWith("https://clickpost.jp/packages/new")) {
-					return SetShlipData2(slip);
+					return SetClickPostData(slip);
 				}
 				
 				return false;
@@ -662,7 +662,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(はこBOON)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData1(SlipData slip)
+		public bool SetHacoBoonData(SlipData slip)
 		{
 			foreach (HtmlElement item in webBrowser1.Document.Forms[0].GetElementsByTagName("input")) {
 				string idName = item.GetAttribute("name");
@@ -710,7 +710,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(クリックポスト)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData2(SlipData slip)
+		public bool SetClickPostData(SlipData slip)
 		{
 			HtmlElement resource = webBrowser1.Document.Forms[0];
 			foreach (HtmlElement item in resource.GetElementsByTagName("input")) {
@@ -736,7 +736,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(クリックポスト旧画面)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool _SetShlipData2(SlipData slip)
+		public bool SetOldClickPostData(SlipData slip)
 		{
 			HtmlElement resource = webBrowser1.Document.Forms[0];
 			foreach (HtmlElement item in resource.GetElementsByTagName("input")) {
@@ -829,7 +829,7 @@ namespace ヤフオク_取引管理アプリ
 						Directory.CreateDirectory(dir);
 					}
 					// The file name has the form "[number]「title」name(ID).pdf", where ID comes
-					// from the last SetShlipData2 call. Before that call the ID part is empty.
+					// from the last SetClickPostData call. Before that call the ID part is empty.
 					string fileName = string.Format("[{0}]「{1}」{2}({3}).pdf", num, title, name, this.pdfName);
 					try {
 						// Clipboard failures are ignored so that the navigation still goes ahead.
