@@ -853,13 +853,13 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [Method] ClickPost1 
+		/// [Method] ClickPostPage 
 		/// </summary>
 		private void ClickPost()
 		{
 			try {
 				if (shipConfig.Enabled) {
-					ClickPost1();
+					ClickPostPage();
 				}
 			}
 			catch (Exception) {
@@ -867,7 +867,7 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [timer1] ClickPost2 
+		/// [timer1] ClickPostStep 
 		/// </summary>
 		private void timer1_Tick(object sender, EventArgs e)
 		{
@@ -876,7 +876,7 @@ namespace ヤフオク_取引管理アプリ
 				// each step runs once for each arming.
 				timer1.Enabled = false;
 				if (shipConfig.Enabled) {
-					ClickPost2();
+					ClickPostStep();
 				}
 			}
 			catch (Exception) {
@@ -935,11 +935,11 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [Method] ClickPost1 
+		/// [Method] ClickPostPage 
 		/// </summary>
-		private void ClickPost1()
+		private void ClickPostPage()
 		{
-			// timer1.Tag holds the step that ClickPost2 runs after the delay. 1 enters the login
+			// timer1.Tag holds the step that ClickPostStep runs after the delay. 1 enters the login
 			// ID, 2 fills in the recipient form, 3 submits the login, and 4 reads the tracking
 			// number. A null Tag counts as 0, which does nothing.
 			int index = timer1.Tag==null ? 0 : (int)timer1.Tag;
@@ -1039,9 +1039,9 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [HTMLページのボタン注視] ClickPost2 
+		/// [HTMLページのボタン注視] ClickPostStep 
 		/// </summary>
-		private void ClickPost2()
+		private void ClickPostStep()
 		{
 			int index = timer1.Tag==null ? 0 : (int)timer1.Tag;
 			string url = webBrowser1.Url.ToString();
