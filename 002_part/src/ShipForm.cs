@@ -807,9 +807,9 @@ namespace ヤフオク_取引管理アプリ
 					Dictionary<string, string> head = new Dictionary<string, string>();
 					head.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.3; WOW64; Trident/7.0; Touch; rv:11.0) like Gecko");
 					head.Add("Content-Type", "application/x-www-form-urlencoded");
-					string hedr = string.Empty;
+					string headers = string.Empty;
 					foreach (KeyValuePair<string, string> keyValuePair in head) {
-						hedr += string.Format("{0}: {1}\r\n", keyValuePair.Key, keyValuePair.Value);
+						headers += string.Format("{0}: {1}\r\n", keyValuePair.Key, keyValuePair.Value);
 					}
 					//
 					// ファイル名の取得
@@ -837,7 +837,7 @@ namespace ヤフオク_取引管理アプリ
 					}
 					catch {
 					}
-					webBrowser1.Navigate(uri.ToString(), "_self", post, hedr);
+					webBrowser1.Navigate(uri.ToString(), "_self", post, headers);
 					return true;
 				}
 			}
@@ -1068,7 +1068,6 @@ namespace ヤフオク_取引管理アプリ
 			//===== 送り先情報を入力する
 			if (index==2 && slipForm!=null && slipForm.Item!=null) {
 				SlipData slip = slipForm.GetSlipClass();
-				ItemData item = slipForm.Item;
 				//
 				HtmlElement element = doc.GetElementById("package_zip");
 				element.InnerText = slip.Zip;
@@ -1079,9 +1078,9 @@ namespace ヤフオク_取引管理アプリ
 				element.InnerText = slip.Name;
 				element = doc.GetElementById("package_print_title");
 				element.InnerText = GetPlaceValue("ItemName");
-				foreach (HtmlElement item2 in doc.GetElementsByTagName("input")) {
-					if (string.Equals(item2.GetAttribute("name"), "new_confirm")) {
-						item2.InvokeMember("click");
+				foreach (HtmlElement item in doc.GetElementsByTagName("input")) {
+					if (string.Equals(item.GetAttribute("name"), "new_confirm")) {
+						item.InvokeMember("click");
 					}
 				}
 			}
