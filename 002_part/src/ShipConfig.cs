@@ -54,8 +54,8 @@ namespace ヤフオク_取引管理アプリ
 
         public string GetText(SlipData slip, string name)
         {
-            var tmp = this.GetValue(name);
-            string strText = tmp == null ? string.Empty : tmp.ToString();
+            var value = this.GetValue(name);
+            string strText = value == null ? string.Empty : value.ToString();
 
             // RegexList stays null until GetRegexList has run, so that call must come before
             // GetText or this loop throws.
@@ -74,15 +74,15 @@ namespace ヤフオク_取引管理アプリ
         public object GetValue(string name)
         {
             var type = this.GetType();
-            var flag = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
-            var field = type.GetField(name, flag);
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
+            var field = type.GetField(name, flags);
             if (field != null)
             {
                 var v = field.GetValue(this);
                 if (v != null) return v;
             }
 
-            var prop = type.GetProperty(name, flag);
+            var prop = type.GetProperty(name, flags);
             if (prop != null)
             {
                 var v = prop.GetValue(this);
@@ -93,10 +93,10 @@ namespace ヤフオク_取引管理アプリ
 
         public void SetValue(string name, object value)
         {
-            var flag = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
             var type = this.GetType();
 
-            var field = type.GetField(name, flag);
+            var field = type.GetField(name, flags);
             if (field != null)
             {
                 field.SetValue(this, this.GetObject(field.FieldType, value));
@@ -104,7 +104,7 @@ namespace ヤフオク_取引管理アプリ
 
             // Runs even when a field of the same name was set above; properties without a setter,
             // such as Disabled and IntMilliSec, are skipped.
-            var prop = type.GetProperty(name, flag);
+            var prop = type.GetProperty(name, flags);
             if (prop != null && prop.CanWrite)
             {
                 prop.SetValue(this, this.GetObject(prop.PropertyType, value));
@@ -194,9 +194,9 @@ namespace ヤフオク_取引管理アプリ
         public static ShipConfig Deserialize(string path)
         {
             var serializer = new XmlSerializer(typeof(ShipConfig));
-            using (var sw = new StreamReader(path, enc))
+            using (var sr = new StreamReader(path, enc))
             {
-                return (ShipConfig)serializer.Deserialize(sw);
+                return (ShipConfig)serializer.Deserialize(sr);
             }
         }
 
