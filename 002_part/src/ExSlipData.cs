@@ -40,23 +40,23 @@ namespace ヤフオク_取引管理アプリ
 			// 行から必要な列を取得する
 			MatchCollection mc = Regex.Matches(line, "\"(?<value>.*?)\"");
 			// 個人じゃなかったら事業所
-			bool IsPerson = (mc.Count == 8);
-			this.IsOffice = !IsPerson;
+			bool isPerson = (mc.Count == 8);
+			this.IsOffice = !isPerson;
 			this.FromZip = fromZip;
 			// 郵便番号を設定する
-			string zip = mc[IsPerson ? 1 : 6].Groups["value"].Value;
+			string zip = mc[isPerson ? 1 : 6].Groups["value"].Value;
 			// Splits a 7-digit code into first 3 and rest; a code shorter than 3 characters
 			// throws.
 			int.TryParse(zip.Substring(0, 3), out Zip1);
 			int.TryParse(zip.Substring(3), out Zip2);
 			// 住所を設定する
-			this.Address1 = mc[IsPerson ? 5 : 2].Groups["value"].Value;
-			this.Address2 = mc[IsPerson ? 6 : 3].Groups["value"].Value;
-			this.Address3 = mc[IsPerson ? 7 : 4].Groups["value"].Value;
+			this.Address1 = mc[isPerson ? 5 : 2].Groups["value"].Value;
+			this.Address2 = mc[isPerson ? 6 : 3].Groups["value"].Value;
+			this.Address3 = mc[isPerson ? 7 : 4].Groups["value"].Value;
 			// This placeholder text means no further area, so it is dropped.
 			if (string.Equals(this.Address3, "以下に掲載がない場合"))
 				this.Address3 = string.Empty;
-			if (!IsPerson)
+			if (!isPerson)
 			{
 				this.Name1 = mc[1].Groups["value"].Value;
 				this.Name2 = mc[0].Groups["value"].Value;
