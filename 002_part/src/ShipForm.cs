@@ -639,16 +639,16 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData(SlipData slip)
+		public bool SetSlipData(SlipData slip)
 		{
 			try {
 				string urlCurr = webBrowser1.Url.ToString();
 				// The fill-in routine is chosen by the page prefix. Any other page returns false.
 				if (urlCurr.StartsWith("https://www.takuhai.jp/hacoboon/")) {
-					return SetShlipData1(slip);
+					return SetHacoBoonData(slip);
 				}
 				if (urlCurr.StartsWith("https://clickpost.jp/packages/new")) {
-					return SetShlipData2(slip);
+					return SetClickPostData(slip);
 				}
 				
 				return false;
@@ -662,7 +662,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(はこBOON)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData1(SlipData slip)
+		public bool SetHacoBoonData(SlipData slip)
 		{
 			foreach (HtmlElement item in webBrowser1.Document.Forms[0].GetElementsByTagName("input")) {
 				string idName = item.GetAttribute("name");
@@ -710,7 +710,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(クリックポスト)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool SetShlipData2(SlipData slip)
+		public bool SetClickPostData(SlipData slip)
 		{
 			HtmlElement resource = webBrowser1.Document.Forms[0];
 			foreach (HtmlElement item in resource.GetElementsByTagName("input")) {
@@ -736,7 +736,7 @@ namespace ヤフオク_取引管理アプリ
 		/// [Method] 送り先情報を入力する(クリックポスト旧画面)
 		/// </summary>
 		/// <param name="slip">送り先情報</param>
-		public bool _SetShlipData2(SlipData slip)
+		public bool SetOldClickPostData(SlipData slip)
 		{
 			HtmlElement resource = webBrowser1.Document.Forms[0];
 			foreach (HtmlElement item in resource.GetElementsByTagName("input")) {
@@ -807,9 +807,9 @@ namespace ヤフオク_取引管理アプリ
 					Dictionary<string, string> head = new Dictionary<string, string>();
 					head.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.3; WOW64; Trident/7.0; Touch; rv:11.0) like Gecko");
 					head.Add("Content-Type", "application/x-www-form-urlencoded");
-					string hedr = string.Empty;
+					string headers = string.Empty;
 					foreach (KeyValuePair<string, string> keyValuePair in head) {
-						hedr += string.Format("{0}: {1}\r\n", keyValuePair.Key, keyValuePair.Value);
+						headers += string.Format("{0}: {1}\r\n", keyValuePair.Key, keyValuePair.Value);
 					}
 					//
 					// ファイル名の取得
@@ -829,7 +829,7 @@ namespace ヤフオク_取引管理アプリ
 						Directory.CreateDirectory(dir);
 					}
 					// The file name has the form "[number]「title」name(ID).pdf", where ID comes
-					// from the last SetShlipData2 call. Before that call the ID part is empty.
+					// from the last SetClickPostData call. Before that call the ID part is empty.
 					string fileName = string.Format("[{0}]「{1}」{2}({3}).pdf", num, title, name, this.pdfName);
 					try {
 						// Clipboard failures are ignored so that the navigation still goes ahead.
@@ -837,7 +837,7 @@ namespace ヤフオク_取引管理アプリ
 					}
 					catch {
 					}
-					webBrowser1.Navigate(uri.ToString(), "_self", post, hedr);
+					webBrowser1.Navigate(uri.ToString(), "_self", post, headers);
 					return true;
 				}
 			}
@@ -853,13 +853,13 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [Method] ClickPost1 
+		/// [Method] ClickPostPage 
 		/// </summary>
 		private void ClickPost()
 		{
 			try {
 				if (shipConfig.Enabled) {
-					ClickPost1();
+					ClickPostPage();
 				}
 			}
 			catch (Exception) {
@@ -867,7 +867,7 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [timer1] ClickPost2 
+		/// [timer1] ClickPostStep 
 		/// </summary>
 		private void timer1_Tick(object sender, EventArgs e)
 		{
@@ -876,7 +876,7 @@ namespace ヤフオク_取引管理アプリ
 				// each step runs once for each arming.
 				timer1.Enabled = false;
 				if (shipConfig.Enabled) {
-					ClickPost2();
+					ClickPostStep();
 				}
 			}
 			catch (Exception) {
@@ -935,11 +935,11 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [Method] ClickPost1 
+		/// [Method] ClickPostPage 
 		/// </summary>
-		private void ClickPost1()
+		private void ClickPostPage()
 		{
-			// timer1.Tag holds the step that ClickPost2 runs after the delay. 1 enters the login
+			// timer1.Tag holds the step that ClickPostStep runs after the delay. 1 enters the login
 			// ID, 2 fills in the recipient form, 3 submits the login, and 4 reads the tracking
 			// number. A null Tag counts as 0, which does nothing.
 			int index = timer1.Tag==null ? 0 : (int)timer1.Tag;
@@ -1039,9 +1039,9 @@ namespace ヤフオク_取引管理アプリ
 		}
 		///==================================================
 		/// <summary>
-		/// [HTMLページのボタン注視] ClickPost2 
+		/// [HTMLページのボタン注視] ClickPostStep 
 		/// </summary>
-		private void ClickPost2()
+		private void ClickPostStep()
 		{
 			int index = timer1.Tag==null ? 0 : (int)timer1.Tag;
 			string url = webBrowser1.Url.ToString();
@@ -1068,7 +1068,6 @@ namespace ヤフオク_取引管理アプリ
 			//===== 送り先情報を入力する
 			if (index==2 && slipForm!=null && slipForm.Item!=null) {
 				SlipData slip = slipForm.GetSlipClass();
-				ItemData item = slipForm.Item;
 				//
 				HtmlElement element = doc.GetElementById("package_zip");
 				element.InnerText = slip.Zip;
@@ -1079,9 +1078,9 @@ namespace ヤフオク_取引管理アプリ
 				element.InnerText = slip.Name;
 				element = doc.GetElementById("package_print_title");
 				element.InnerText = GetPlaceValue("ItemName");
-				foreach (HtmlElement item2 in doc.GetElementsByTagName("input")) {
-					if (string.Equals(item2.GetAttribute("name"), "new_confirm")) {
-						item2.InvokeMember("click");
+				foreach (HtmlElement item in doc.GetElementsByTagName("input")) {
+					if (string.Equals(item.GetAttribute("name"), "new_confirm")) {
+						item.InvokeMember("click");
 					}
 				}
 			}
