@@ -264,11 +264,11 @@ namespace ヤフオク_取引管理アプリ
                     // The last valid index of each list is kept so the context menu's edit command
                     // knows which entry to replace after the text has been edited away.
                     if (exComboBox7.Equals(sender))
-                        comboIndex1 = ((ExComboBox)sender).SelectedIndex;
+                        bankIndex = ((ExComboBox)sender).SelectedIndex;
                     if (exComboBox8.Equals(sender))
-                        comboIndex2 = ((ExComboBox)sender).SelectedIndex;
+                        payIndex = ((ExComboBox)sender).SelectedIndex;
                     if (exComboBox11.Equals(sender))
-                        comboIndex3 = ((ExComboBox)sender).SelectedIndex;
+                        shipIndex = ((ExComboBox)sender).SelectedIndex;
 
                     // The caret moves to the end so the selected text is not left highlighted.
                     if (!string.IsNullOrEmpty(((ExComboBox)sender).Text))
@@ -742,7 +742,7 @@ namespace ヤフオク_取引管理アプリ
                 ExComboBox exComboBox = (ExComboBox)((ContextMenuStrip)sender).SourceControl;
                 int selectedIndex = exComboBox.SelectedIndex;
                 // The third index applies to exComboBox11 and to any other source box.
-                int modifyIndex = exComboBox7.Equals(exComboBox) ? comboIndex1 : exComboBox8.Equals(exComboBox) ? comboIndex2 : comboIndex3;
+                int modifyIndex = exComboBox7.Equals(exComboBox) ? bankIndex : exComboBox8.Equals(exComboBox) ? payIndex : shipIndex;
 
                 修正ToolStripMenuItem.Tag = modifyIndex;
 

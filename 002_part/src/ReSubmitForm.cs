@@ -35,9 +35,9 @@ namespace ヤフオク_取引管理アプリ
 		string _html = string.Empty;
 		string _text = string.Empty;
 		int tabIndex;
-		int comboIndex1 = -1;
-		int comboIndex2 = -1;
-		int comboIndex3 = -1;
+		int bankIndex = -1;
+		int payIndex = -1;
+		int shipIndex = -1;
 		bool isBeta = false;
 		Size formSize = new Size(890, 500);
 		string description = string.Empty;
